@@ -1,0 +1,10 @@
+namespace NormeZo.DataContract
+{
+    /// <summary>
+    /// Write side of the broker port setting.
+    /// </summary>
+    public interface IPortSetter
+    {
+        int Port { set;  }
+    }
+}

@@ -1,0 +1,32 @@
+using System;
+using Newtonsoft.Json;
+
+namespace NormeZo.DataContract
+{
+    public class SubscriberInfo
+    {
+        public string Sender;
+        public int SubscriberID;
+        /// <summary>
+        /// The hash uses only SubscriberID, so two entries with the same ID hash alike even if
+        /// other fields differ.
+        /// </summary>
+        public override int GetHashCode()
+        {
+            return this.SubscriberID;
+        }
+        public DateTime ConnectedDate { get; set; }
+        public DateTime? DisconnectedDateTime { get; set; }
+
+        [JsonIgnore]
+        public string DisplayInfo
+        {
+            get
+            {
+                // Uses a 12-hour clock without AM/PM, the same pattern as
+                // Global.DefaultDateTimeFormat.
+                return $"{this.ConnectedDate.ToString("dd/MM/yy hh:mm:ss.fffff")}: {this.Sender} - {this.SubscriberID}";
+            }
+        }
+    }
+}

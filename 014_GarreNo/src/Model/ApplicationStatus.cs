@@ -1,0 +1,10 @@
+namespace GarreNo.Model
+{
+    /// <summary>
+    /// Registration state; Unknown until it has been checked.
+    /// </summary>
+    public enum ApplicationStatus
+    {
+        Unknown, Registered, Unregistered
+    }
+}

@@ -1,0 +1,8 @@
+namespace fennoren.asdu.ui.ViewModel
+{
+	public enum SoftwareMode
+	{
+		Installed,
+		AddFeature
+	}
+}

@@ -1,0 +1,7 @@
+namespace fennoren.connect.jobs.Interfaces
+{
+    public interface IJalrotraConnectSchedulerAgent : ISchedulerHubAgent
+    {
+        void StageAllCurrentLogs();
+    }
+}

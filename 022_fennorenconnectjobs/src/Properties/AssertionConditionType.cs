@@ -1,0 +1,11 @@
+namespace fennoren.connect.jobs.Properties
+{
+#pragma warning disable CA1720 //Type name contains type name
+    public enum AssertionConditionType
+    {
+        IS_TRUE = 0,
+        IS_FALSE = 1,
+        IS_NULL = 2,
+        IS_NOT_NULL = 3
+    }
+}

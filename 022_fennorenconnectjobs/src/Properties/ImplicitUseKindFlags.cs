@@ -1,0 +1,14 @@
+#pragma warning disable 1591
+
+namespace fennoren.connect.jobs.Properties
+{
+    [System.Flags]
+    public enum ImplicitUseKindFlags
+    {
+        Default = Access | Assign | InstantiatedWithFixedConstructorSignature,
+        Access = 1,
+        Assign = 2,
+        InstantiatedWithFixedConstructorSignature = 4,
+        InstantiatedNoFixedConstructorSignature = 8
+    }
+}

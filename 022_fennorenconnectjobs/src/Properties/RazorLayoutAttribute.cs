@@ -1,0 +1,9 @@
+namespace fennoren.connect.jobs.Properties
+{
+    using System;
+
+    [AttributeUsage(AttributeTargets.Property)]
+    public sealed class RazorLayoutAttribute : Attribute
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace fennoren.connect.jobs.Properties
+{
+    using System;
+    [AttributeUsage(AttributeTargets.Method)]
+    public sealed class RazorWriteLiteralMethodAttribute : Attribute
+    {
+    }
+}

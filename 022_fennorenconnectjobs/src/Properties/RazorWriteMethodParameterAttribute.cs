@@ -1,0 +1,9 @@
+namespace fennoren.connect.jobs.Properties
+{
+    using System;
+
+    [AttributeUsage(AttributeTargets.Parameter)]
+    public sealed class RazorWriteMethodParameterAttribute : Attribute
+    {
+    }
+}
