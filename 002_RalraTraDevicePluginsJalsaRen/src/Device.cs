@@ -228,8 +228,6 @@ namespace RalraTra.DevicePlugins.JalsaRen
         /// </summary>
         public void WaitForImage()
         {
-            // _sensors is null until AvailableModes has enumerated, so this throws
-            // NullReferenceException if enumeration never ran.
             if (_sensors.Length == 0)
             {
                 throw new Exception(Properties.Resources.StringNoSensorsFound);
@@ -314,7 +312,7 @@ namespace RalraTra.DevicePlugins.JalsaRen
                 throw new Exception(String.Format("{0} {1} {2}", Properties.Resources.StringErrorGetImageSize, Properties.Resources.StringErrorCode, status));
             }
 
-            int[] histogram = new Int32[65535];
+            int[] histogram = new Int32[1 << 16];
             // Two bytes per pixel. For example, 1500 x 1000 gives 3,000,000 bytes.
             byte[] imagePtr = new byte[width * height * 2];
 
@@ -525,8 +523,8 @@ namespace RalraTra.DevicePlugins.JalsaRen
         }
 
         /// <summary>
-        /// The getter returns an empty string when no mode is set. It also uses _sensors, so it
-        /// needs an earlier enumeration.
+        /// The getter returns an empty string when no mode is set. Before any enumeration the
+        /// sensor list is empty.
         /// </summary>
         public string CurrentMode
         {
@@ -599,7 +597,7 @@ namespace RalraTra.DevicePlugins.JalsaRen
 
         #endregion IMultipleMode 
 
-        Fusion_BasicSensorInfo[] _sensors;
+        Fusion_BasicSensorInfo[] _sensors = new Fusion_BasicSensorInfo[0];
         Fusion_BasicSensorInfo _selectedSensor;        
         Configuration _config;
         BinningMode _binningMode = BinningMode.None;        

@@ -232,7 +232,7 @@ namespace RalraTra.DevicePlugins.PolarisSensors
                     {
                         case ExceptionType.FATAL_ERROR:
                         {
-                            message = $"{sensor.SerialNumber}: {errorEvent}: {Resources.ResourceManager.GetString("String" + errorCode)}";
+                            message = $"{sensor.SerialNumber}: {errorEvent}: {Resources.ResourceManager.GetString("String" + (int)errorCode)}";
                             prdName += Resources.StringFatalError;
                             // A config version mismatch is remembered so OpenSensor can report a
                             // fatal error instead of the generic initialization message.
@@ -896,8 +896,7 @@ namespace RalraTra.DevicePlugins.PolarisSensors
 
         /// <summary>
         /// If the count call fails, the list is left unchanged and the failing code is returned.
-        /// Unless allBrands is set, only sensors whose product id text contains the plug-in name
-        /// are kept.
+        /// Unless allBrands is set, only sensors of the plug-in's brand are kept.
         /// </summary>
         private static ErrorCode EnumerateBrand(bool allBrands = false)
         {
@@ -917,7 +916,9 @@ namespace RalraTra.DevicePlugins.PolarisSensors
                             var listSensorFiltered = new List<PolarisSensor>();
                             foreach (var sensor in SensorList)
                             {
-                                if (ContainsBrand(new string[] { $"{sensor.ProductId}" }, new string[] { _pluginName }))
+                                // KAVOS sensors are the JalroTra brand; a SYDAVIA sensor is named by its product id.
+                                var brand = sensor.ProductId == ProductId.KAVOS1 || sensor.ProductId == ProductId.KAVOS2 ? "JalroTra" : $"{sensor.ProductId}";
+                                if (ContainsBrand(new string[] { brand }, new string[] { _pluginName }))
                                 {
                                     listSensorFiltered.Add(sensor);
                                 }

@@ -20,8 +20,8 @@ namespace fennoren.filesystem.common.configuration
 
             if (IsEnabled)
             {
-                // The whole file text is used as the share path, untrimmed.
-                NetworkShare = File.ReadAllText(path);
+                // The file's text, without surrounding white space or line ends, is the share path.
+                NetworkShare = File.ReadAllText(path).Trim();
             }
         }
     }

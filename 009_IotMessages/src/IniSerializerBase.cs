@@ -112,7 +112,7 @@ namespace IotMessages
                 return null;
             }
 
-            if (!System.DateTime.TryParse(returnValue.ToString(), out var retVal))
+            if (!System.DateTime.TryParse(returnValue.ToString(), CultureInfo.InvariantCulture, DateTimeStyles.None, out var retVal))
             {
                 return null;
             }

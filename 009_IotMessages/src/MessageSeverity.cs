@@ -1,4 +1,4 @@
-using Newtonsoft.Json;
+using System.Runtime.Serialization;
 
 namespace IotMessages
 {
@@ -7,13 +7,13 @@ namespace IotMessages
     /// </summary>
     public enum MessageSeverity
     {
-        [JsonProperty("info")]
+        [EnumMember(Value = "info")]
         Info,
-        [JsonProperty("warn")]
+        [EnumMember(Value = "warn")]
         Warning,
-        [JsonProperty("error")]
+        [EnumMember(Value = "error")]
         Error,
-        [JsonProperty("critical")]
+        [EnumMember(Value = "critical")]
         Critical
     }
 }

@@ -16,7 +16,12 @@ namespace NormeZo.DataContract
             None,
             BitewingVertical,
             BitewingHorizontal,
-            FullMouth
+            FullMouth,
+            FullSeries = FullMouth,
+            TilesOnly,
+            FreeRun,
+            BufferTilesOnly,
+            Null
         }
 
         public AcquireImageRequest(string apiKey, string sensorType, string serialNumber, string resolutionMode = null,
@@ -118,6 +123,18 @@ namespace NormeZo.DataContract
                 case AcquisitionWorkflow.None:
                     workflowParam = "none";
                     break;
+                case AcquisitionWorkflow.TilesOnly:
+                    workflowParam = "tiles only";
+                    break;
+                case AcquisitionWorkflow.FreeRun:
+                    workflowParam = "free run";
+                    break;
+                case AcquisitionWorkflow.BufferTilesOnly:
+                    workflowParam = "buffer tiles only";
+                    break;
+                case AcquisitionWorkflow.Null:
+                    workflowParam = "null";
+                    break;
             }
             this.Parameters["Workflow"] = workflowParam;   
         }
@@ -137,6 +154,18 @@ namespace NormeZo.DataContract
                     break;
                 case "bitewing horizontal":
                     this.Workflow = AcquisitionWorkflow.BitewingHorizontal;
+                    break;
+                case "tiles only":
+                    this.Workflow = AcquisitionWorkflow.TilesOnly;
+                    break;
+                case "free run":
+                    this.Workflow = AcquisitionWorkflow.FreeRun;
+                    break;
+                case "buffer tiles only":
+                    this.Workflow = AcquisitionWorkflow.BufferTilesOnly;
+                    break;
+                case "null":
+                    this.Workflow = AcquisitionWorkflow.Null;
                     break;
                 default:
                     this.Workflow = AcquisitionWorkflow.None;

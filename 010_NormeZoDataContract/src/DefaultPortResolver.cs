@@ -35,9 +35,7 @@ namespace NormeZo.DataContract
             try
             {
                 baseRegistryKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
-                // Opens with write access; if the key does not exist the port is not saved and
-                // nothing is thrown.
-                baseRegistryKey = baseRegistryKey.OpenSubKey(portSubKey, true);
+                baseRegistryKey = baseRegistryKey.CreateSubKey(portSubKey, true);
                 if (baseRegistryKey != null)
                 {
                     baseRegistryKey.SetValue(portName, _port);

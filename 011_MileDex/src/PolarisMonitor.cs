@@ -1,5 +1,4 @@
 using NormeZo;
-using NormeZo.SensorHealth;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -14,7 +13,7 @@ using Newtonsoft.Json;
 using System.Globalization;
 using System.Threading;
 using CommonData;
-using CommonData.PolarisImports;
+using static CommonData.PolarisImports;
 using Castle.Core.Internal;
 using System.Windows;
 using System.Windows.Media;
@@ -31,7 +30,7 @@ namespace MileDex
     /// <summary>
     /// The monitoring client.
     /// </summary>
-    internal class PolarisMonitor
+    internal class PolarisMonitor : INotifyPropertyChanged
     {
         /// <summary>
         /// The API key for request messages sent to the monitor
@@ -789,12 +788,24 @@ namespace MileDex
                             else
                             {
                                 // An error with no serial number cannot be tied to a sensor, so a
-                                // fixed text is shown instead.
-                                MonitorInformation._Message.Text = "Fatal Error";
+                                // fixed text is shown instead, on the UI thread that owns it.
+                                Application.Current?.Dispatcher?.Invoke(new Action(() =>
+                                {
+                                    MonitorInformation._Message.Text = "Fatal Error";
+                                }));
                             }
                         }
                         break;
                     case "log":
+                        break;
+                    case "motionstatus":
+                        // The agent reports whether the sensor moves; the gesture practice waits
+                        // for it to rest before it shows Go.
+                        var motionStatus = PolarisDataContract.PolarisMotionStatusRequest.Parse(req);
+                        if (motionStatus != null)
+                        {
+                            ViewModelLocator.GestureTool.UpdateMotionStatus(motionStatus.MotionStatus);
+                        }
                         break;
                 }
             }
@@ -993,7 +1004,7 @@ namespace MileDex
         /// A new MainWindow is created only when none exists. Show and Activate then bring it to
         /// the front.
         /// </summary>
-        private static void BringWindow()
+        internal static void BringWindow()
         {
             Application.Current?.Dispatcher?.Invoke(new Action(() =>
             {

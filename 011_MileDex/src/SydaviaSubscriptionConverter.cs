@@ -182,6 +182,9 @@ namespace MileDex
 
             if (!string.IsNullOrEmpty(newRequest))
             {
+                // The gesture practice judges the command a gesture produced.
+                ViewModelLocator.GestureTool.UpdateGestureActivity(newRequest);
+
                 var messageHelper = new MessageHelper();
                 // The integrator window takes priority; the sydavia window is tried only when it
                 // is absent.

@@ -159,14 +159,11 @@ namespace NormeZo.SensorHealth
                     //! Force trigger to stop waiting
                     triggerProcessor.Set();
 
+                    // This waits at most 400 ms for the current batch to finish.
+                    processingTask.Wait( 400 );
+
                     triggerProcessor.Dispose();
                     triggerProcessor = null;
-
-                    // This waits at most 400 ms for the current batch to finish.
-                    if( !processingTask.Wait( 400 ) )
-                    {
-                        processingTask.Dispose();
-                    }
                 }
 
                 disposedValue = true;

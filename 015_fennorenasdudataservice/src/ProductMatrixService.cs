@@ -77,9 +77,9 @@ namespace fennoren.asdu.dataservice
             {
                 return null;
             }
-            // Versions are strings, so MaxBy compares them as strings: "10.0" sorts below "9.0".
-            // MaxBy needs a non-empty list, hence the early return.
-            return versions.MaxBy(i => i.Version);
+            // Compared as parsed versions, so "10.0" ranks above "9.0". MaxBy needs a non-empty
+            // list, hence the early return.
+            return versions.MaxBy(i => i.VersionInfo);
         }
 
         public void Dispose()

@@ -19,6 +19,7 @@ namespace fennoren.aws.s3
         private const int DownloadChunkSize = 10485760;
         private bool _cancelled;
         private readonly string _downloadLocation; //base directory where all downloads will go to
+        private readonly string _localFilename;
 
         protected readonly DownloadConfiguration Config;
 
@@ -34,6 +35,33 @@ namespace fennoren.aws.s3
             _filerVerifier = new S3FileVerification();
             _downloadLocation = Config.DownloadLocation;
             InitializeS3Client(Config);
+        }
+
+        /// <summary>
+        /// A null downloadLocation keeps the configured one; a null localFilename keeps the key's
+        /// path below the remote base folder.
+        /// </summary>
+        public S3Downloader(string fileName, DownloadConfiguration config, string downloadLocation, string localFilename) : this(fileName, config)
+        {
+            _downloadLocation = downloadLocation ?? _downloadLocation;
+            _localFilename = localFilename;
+        }
+
+        /// <summary>
+        /// Where Download saves the file.
+        /// </summary>
+        protected string SavePath
+        {
+            get
+            {
+                var key = ObjectFileName.Replace("\\", "/");
+                var baseDir = Config.RemoteFileBaseDir?.Replace("\\", "/");
+                // Removes the base directory from the key so the local layout mirrors only the
+                // relative path, e.g. "base/sub/a.exe" saves as "sub/a.exe" under the download
+                // location.
+                var targetKey = string.IsNullOrEmpty(baseDir) ? key : key.Replace(baseDir, "");
+                return Path.Combine(_downloadLocation, _localFilename ?? targetKey);
+            }
         }
 
         /// <summary>
@@ -81,14 +109,10 @@ namespace fennoren.aws.s3
                     Directory.CreateDirectory(_downloadLocation);
                 }
 
-                // Removes the base directory from the key so the local layout mirrors only the
-                // relative path, e.g. "base/sub/a.exe" saves as "sub/a.exe" under the download
-                // location.
-                var targetKey = ObjectFileName.Replace(Config.RemoteFileBaseDir, "");
-                var savePath = Path.Combine(_downloadLocation, targetKey);
+                var savePath = SavePath;
 
                 // The directory part is derived by removing the file name text from the save path.
-                string savedRemoteDirName = savePath.Replace(Path.GetFileName(targetKey) ?? string.Empty, "");
+                string savedRemoteDirName = savePath.Replace(Path.GetFileName(savePath) ?? string.Empty, "");
 
                 if (!Directory.Exists(savedRemoteDirName))
                 {

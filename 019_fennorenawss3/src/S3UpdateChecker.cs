@@ -1,7 +1,10 @@
 using System;
 using System.IO;
+using System.Net;
 using System.Security.Cryptography;
+using Amazon.S3;
 using fennoren.cloud.common;
+using fennoren.cloud.common.Enum;
 using fennoren.aws.s3.Properties;
 
 namespace fennoren.aws.s3
@@ -26,6 +29,15 @@ namespace fennoren.aws.s3
         }
 
         /// <summary>
+        /// Saves to downloadLocation/localFilename; a null keeps the configured location or the
+        /// name from the key.
+        /// </summary>
+        public S3UpdateChecker(string fileName, DownloadConfiguration config, string downloadLocation, string localFilename) : base(fileName, config, downloadLocation, localFilename)
+        {
+            Error += ErrorEventHandler;
+        }
+
+        /// <summary>
         /// Hides the Errors thrown/sent when set within the Download()
         /// from the application hosting this updater.
         /// </summary>
@@ -39,7 +51,7 @@ namespace fennoren.aws.s3
         /// <summary>
         /// Method for initiating the application update checking.
         /// </summary>
-        public void DownloadUpdates()
+        public DownloadStatus DownloadUpdates()
         {
             _downloadError = false;
             try
@@ -53,8 +65,8 @@ namespace fennoren.aws.s3
                 // matches, so a local file is always replaced.
                 string key = Client.GetObjectMetadata(Config.CloudAddress, ObjectFileName).Metadata["x-amz-meta-md5chksum"];
 
-                // check if file exists in local download location
-                string fileLocation = Path.Combine(Config.DownloadLocation, ObjectFileName);
+                // check if file exists in local download location, where Download saves it
+                string fileLocation = SavePath;
 
                 if (File.Exists(fileLocation))
                 {
@@ -70,7 +82,7 @@ namespace fennoren.aws.s3
                             // An up-to-date local file ends the check without downloading.
                             if (Convert.ToBase64String(md5.ComputeHash(stream)).Equals(key))
                             {
-                                return;
+                                return DownloadStatus.Skipped;
                             }
                         }
 
@@ -99,11 +111,19 @@ namespace fennoren.aws.s3
                     {
                         File.Move(fileLocation + "backup", fileLocation);
                     }
+                    return DownloadStatus.Error;
                 }
+                return DownloadStatus.Downloaded;
+            }
+            catch (AmazonS3Exception e) when (e.StatusCode == HttpStatusCode.NotFound)
+            {
+                // A missing file is no error here: the caller may try another source.
+                return DownloadStatus.ErrorNotFound;
             }
             catch (Exception e)
             {
                 ReportError(Resource.S3Downloader_Download_Error_downloading_file, e.Message);
+                return DownloadStatus.Error;
             }
         }
     }

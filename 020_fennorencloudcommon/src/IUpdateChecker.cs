@@ -9,6 +9,6 @@ namespace fennoren.cloud.common
 		/// <summary>
 		/// Checks hash file in cloud against hash stored in database.  If hash is different new file is downloaded and local hash is updated.  Overridable for use in subclasses.
 		/// </summary>
-		void DownloadUpdates();
+		Enum.DownloadStatus DownloadUpdates();
 	}
 }

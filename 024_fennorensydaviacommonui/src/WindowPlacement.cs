@@ -30,6 +30,31 @@ namespace fennoren.sydavia.common.ui
     }
 
     /// <summary>
+    /// Win32 POINT; public fields so that XmlSerializer reads and writes them.
+    /// </summary>
+    [Serializable]
+    public struct Point
+    {
+        public int X;
+        public int Y;
+    }
+
+    /// <summary>
+    /// Win32 WINDOWPLACEMENT in its native field order, so it marshals to user32 as it is.
+    /// </summary>
+    [Serializable]
+    [StructLayout(LayoutKind.Sequential)]
+    public struct Windowplacement
+    {
+        public int length;
+        public int flags;
+        public int showCmd;
+        public Point minPosition;
+        public Point maxPosition;
+        public Rect normalPosition;
+    }
+
+    /// <summary>
     /// This class provides functionality to save and restore a window's position. In order to handle changes in the desktop resolution and devices the
     /// functionality is modeled after the WINDOWPLACEMENT implementation
     /// </summary>

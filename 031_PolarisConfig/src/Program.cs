@@ -8,11 +8,12 @@ namespace PolarisConfig
     {
         static void Main(string[] args)
         {
+            // The same flag file that the PolarisAdmin service reads.
             var path = Path.Combine(
                 Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),
-                @"FennoRen\Polaris\", @"NoService\");
+                "Jalrotra Jallador", "Polaris", "NoService");
 
-            var file = Path.Combine(path, "NoService");           
+            var file = Path.Combine(path, "Noservice");           
 
             if (args.Length == 0)
             {

@@ -162,7 +162,7 @@ namespace IotMessages.IotManagement
                     Priority = types.FirstOrDefault(t => t.Priority != null)?.Priority,
                     MaxArchiveDays = types.FirstOrDefault(t => t.MaxArchiveDays != null)?.MaxArchiveDays ?? 5,
                     MaxDailyUploadMb = types.FirstOrDefault(t => t.MaxDailyUploadMb != null)?.MaxDailyUploadMb ?? 5,
-                    FileNameTemplate = types.FirstOrDefault(t => t != null)?.FileNameTemplate
+                    FileNameTemplate = types.FirstOrDefault(t => t.FileNameTemplate != null)?.FileNameTemplate
                 };
 
                 var props = new Dictionary<string, ValidationProperty>();
@@ -363,16 +363,10 @@ namespace IotMessages.IotManagement
                         return true;
                     }
 
-                    int j = 1;
-                    foreach (var item in messageToVerify.Children())
+                    // The object as a whole is checked against the object definitions.
+                    if (valid1)
                     {
-                        // Each child of the object is wrapped in its own JObject and checked
-                        // against the object definitions.
-                        valid1 = ValidateObjectDefinitions(property.ObjectDefinitions, new JObject(item), $"{property.Name}[{j++}]") ?? valid1;
-                        if (!valid1)
-                        {
-                            break;
-                        }
+                        valid1 = ValidateObjectDefinitions(property.ObjectDefinitions, (JObject)messageToVerify, property.Name) ?? valid1;
                     }
                     return valid1;
                 case "datetime":

@@ -63,11 +63,7 @@ namespace NormeZo.DataContract.Constants
             public const string brighter = "image brighter";
             public const string darker = "image darker";
             public const string contrast_more = "image contrast more";
-            /// <summary>
-            /// The text differs from the name contrast_less; matching uses the string, not the
-            /// name.
-            /// </summary>
-            public const string contrast_less = "image brighter less";
+            public const string contrast_less = "image contrast less";
             public const string reset = "image reset";
         }
 

@@ -5,19 +5,6 @@ using System.Windows.Navigation;
 
 namespace MileDex.View
 {
-    /// <summary>
-    /// Each name except None is also the prefix of the resource keys "{name}Out" and "{name}In"
-    /// that OnNavigating and HideControlCompleted look up. A type without both storyboards
-    /// navigates without that animation.
-    /// </summary>
-    public enum TransitionType
-    {
-        None,
-        SlideAndFade,
-        Slide,
-        Fade
-    }
-
     public partial class TransitionFrame : Frame
     {
         public static readonly DependencyProperty TransitionTypeProperty = DependencyProperty.Register(

@@ -40,11 +40,12 @@ namespace MileDex.ViewModel
             // This service is separate from the injected one and only drives the tabbed About
             // area. Page order matters because LoadedCommand selects the first page, so
             // ApplicationInformation shows on load.
-            _aboutNavigationService = new NavigationService("AboutContainer");
-            _aboutNavigationService.AddPage<ApplicationInformation>(
+            var aboutService = new NavigationService("AboutContainer");
+            aboutService.AddPage<ApplicationInformation>(
                 Resources.AboutView_ui_AboutHeader );
-            _aboutNavigationService.AddPage<NoticesControl>(
+            aboutService.AddPage<NoticesControl>(
                 Resources.AboutView_ui_Notices );
+            _aboutNavigationService = aboutService;
         }
 
         #endregion

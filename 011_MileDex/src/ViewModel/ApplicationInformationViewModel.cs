@@ -121,13 +121,13 @@ namespace MileDex.ViewModel
 
         public void OnHyperlinkClicked(string hyperlinkAddress)
         {
-            Process.Start(hyperlinkAddress);
+            Process.Start(new ProcessStartInfo(hyperlinkAddress) { UseShellExecute = true });
         }
 
         public void OnEmailClicked(string hyperlinkAddress)
         {
             // The mailto: scheme makes the shell open the default mail client for the address.
-            Process.Start("mailto:" + hyperlinkAddress);
+            Process.Start(new ProcessStartInfo("mailto:" + hyperlinkAddress) { UseShellExecute = true });
         }
     }
 }

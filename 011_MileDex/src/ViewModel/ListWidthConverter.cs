@@ -17,7 +17,7 @@ namespace MileDex.ViewModel
         {
             int count;
 
-            int listWidth = 452;
+            double listWidth = 452;
 
             try
             {

@@ -77,7 +77,7 @@ namespace MileDex.ViewModel
 
         public void OnHyperlinkClicked(string hyperlinkAddress)
         {
-            Process.Start(hyperlinkAddress);
+            Process.Start(new ProcessStartInfo(hyperlinkAddress) { UseShellExecute = true });
         }
 
         /// <summary>
@@ -90,8 +90,16 @@ namespace MileDex.ViewModel
             {
                 lock (_obj)
                 {
-                    ServiceController sc = new ServiceController(PolarisServiceName);
-                    return sc.Status == ServiceControllerStatus.Running || sc.Status == ServiceControllerStatus.StartPending;
+                    try
+                    {
+                        ServiceController sc = new ServiceController(PolarisServiceName);
+                        return sc.Status == ServiceControllerStatus.Running || sc.Status == ServiceControllerStatus.StartPending;
+                    }
+                    catch (InvalidOperationException)
+                    {
+                        // The agent is not installed: the timers poll this every second.
+                        return false;
+                    }
                 }
             }
         }
@@ -161,7 +169,7 @@ namespace MileDex.ViewModel
         /// version fields from versionInfoDict by serial number. Runs synchronously on the UI
         /// thread.
         /// </summary>
-        public static void OnSensorList(object sender, ObservableCollection<SensorMonitor> sensorList, IDictionary<string, CommonData.PolarisImports.VersionInfo> versionInfoDict)
+        public static void OnSensorList(object sender, ObservableCollection<SensorMonitor> sensorList, IDictionary<string, CommonData.PolarisImports.VersionInfo> versionInfoDict = null)
         {
             App.Current?.Dispatcher?.Invoke(() =>
             {

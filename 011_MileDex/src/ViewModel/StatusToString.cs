@@ -5,7 +5,7 @@ using System.Windows.Data;
 using CommonData;
 using MileDex.BridgeResources;
 using MileDex.Utilities;
-using CommonData.PolarisImports;
+using static CommonData.PolarisImports;
 using MileDex.Properties;
 using System.Windows;
 
@@ -74,9 +74,7 @@ namespace MileDex.ViewModel
 
                         if (sensor.StatusParam == CommonData.FileType.DT_NONE && sensor.DetectorStatus != DetectorEvent.EV_NONE)
                         {
-                            // Casts the row index itself to FileType for the text, not the
-                            // sensor's StatusParam.
-                            msg = "(" + ((CommonData.FileType)value).ToString().Substring(0).Replace("_", " ") + ")";
+                            msg = "(" + sensor.StatusParam.ToString().Substring(0).Replace("_", " ") + ")";
                         }
                     }
                 });
@@ -393,10 +391,10 @@ namespace MileDex.ViewModel
 
             if (count == 0)
             {
-                return 30;
+                return 30.0;
             }
 
-            return (30 * count);
+            return (30.0 * count);
 
         }
         public object[] ConvertBack(object value, Type[] targetType, object parameter, CultureInfo culture)

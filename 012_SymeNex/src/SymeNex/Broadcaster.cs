@@ -83,6 +83,7 @@ namespace SymeNex
         {
             if (processRequestTask == null)
             {
+                stopBroadcasting.Reset();
                 processRequestTask = new Task(() => ProcessRequests(), TaskCreationOptions.LongRunning);
                 processRequestTask.Start(TaskScheduler.Default);
             }

@@ -256,9 +256,9 @@ namespace SymeNex
                 if (e.InnerException is AuthenticationException)
                 {
                     var aex = e.InnerException;
-                    DebugLogger.Instance.WriteLine("Exception: {0}", aex.Message);
+                    DebugLogger.Instance.WriteLine("Exception: {0}", (object)aex.Message);
                     if (aex.InnerException != null)
-                        DebugLogger.Instance.WriteLine("Inner exception: {0}", aex.InnerException.Message);
+                        DebugLogger.Instance.WriteLine("Inner exception: {0}", (object)aex.InnerException.Message);
                     DebugLogger.Instance.WriteLine("Authentication failed - closing the connection.", (string)null);
                 }
                 else
@@ -271,6 +271,7 @@ namespace SymeNex
                 if (isSubscribed)
                 {
                     subscriptionBroadcaster.Remove(client.GetHashCode());
+                    monitorBroadcaster.Remove(client.GetHashCode());
                     monitorBroadcaster.RemoveSubscriberInfo(client.GetHashCode());
                 }
                 if (client != null)

@@ -23,7 +23,7 @@ namespace GarreNo.Services
             // The Quartz factory is async, so the constructor blocks until the scheduler exists; a
             // failure is logged and leaves _scheduler null.
             var schedulerTask = new StdSchedulerFactory().GetScheduler();
-            schedulerTask.Wait();
+            ((IAsyncResult)schedulerTask).AsyncWaitHandle.WaitOne();
             if (schedulerTask.IsFaulted)
             {
                 logger?.Error(schedulerTask.Exception.ToString());

@@ -42,7 +42,7 @@ namespace GarreNo.ViewModel
         {
             try
             {
-                _ = Process.Start(Resources.PrivacyUrl);
+                _ = Process.Start(new ProcessStartInfo(Resources.PrivacyUrl) { UseShellExecute = true });
             }
             catch
             {

@@ -41,7 +41,7 @@ namespace GarreNo.ViewModel
                         }
                     }
                     // Open it if it is a proper notice file
-                    Process.Start(fileLocation);
+                    Process.Start(new ProcessStartInfo(fileLocation) { UseShellExecute = true });
                 }
                 catch (Exception)
                 {

@@ -169,7 +169,7 @@ namespace GarreNo.ViewModel
 
         private void LaunchURI(string uri)
         {
-            Process.Start(new ProcessStartInfo(uri));
+            Process.Start(new ProcessStartInfo(uri) { UseShellExecute = true });
         }
 
 

@@ -96,7 +96,7 @@ public class ViewModelLocator
         // Watcher and scheduler are stopped before the kernel is disposed, since after disposal
         // they can no longer be resolved.
         Kernel.Get<WindowsThemeWatcher>().Stop();
-        Kernel.Get<QuartzScheduler>().Stop();
+        ((QuartzScheduler)Kernel.Get<IJobScheduler>()).Stop();
         Kernel.Dispose();
     }
 

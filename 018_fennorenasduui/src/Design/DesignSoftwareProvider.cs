@@ -41,6 +41,14 @@ namespace fennoren.asdu.ui.Design
         {
         }
 
+        public void BeginSoftwareAction(Guid componentId, string componentVersion, SoftwareTaskTypes actionType)
+        {
+        }
+
+        public void CancelSoftwareAction(Guid actionId)
+        {
+        }
+
         public bool SendNotifications { get; set; }
 
         public void UpdateCheckForPackageInstall()

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using fennoren.asdu.common.Enums;
 
 namespace fennoren.asdu.ui.Model
 {
@@ -11,6 +12,8 @@ namespace fennoren.asdu.ui.Model
         void CheckForUpdates(bool waitOnResponse);
         bool IsAvailable { get; }
         bool SendNotifications { get; set; }
+        void BeginSoftwareAction(Guid componentId, string componentVersion, SoftwareTaskTypes actionType);
+        void CancelSoftwareAction(Guid actionId);
     }
 
     public enum SoftwareListUpdateType

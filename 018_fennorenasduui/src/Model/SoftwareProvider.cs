@@ -5,7 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows;
-using Hardcodet.Wpf.TaskbarNotification;
+using H.NotifyIcon;
 using fennoren.asdu.common;
 using fennoren.asdu.common.Enums;
 using fennoren.asdu.contract;
@@ -324,6 +324,16 @@ namespace fennoren.asdu.ui.Model
                 NotifySoftwareUpdated(SoftwareListUpdateType.UpdateCheckFailed);
             }
 
+        }
+
+        public void BeginSoftwareAction(Guid componentId, string componentVersion, SoftwareTaskTypes actionType)
+        {
+            SendMessage(new BeginSoftwareActionMsgV1 { ActionType = actionType, ComponentId = componentId, ComponentVersion = componentVersion });
+        }
+
+        public void CancelSoftwareAction(Guid actionId)
+        {
+            SendMessage(new CancelSoftwareActionMsgV1 { ActionId = actionId });
         }
 
         public bool CheckServiceRunning()

@@ -8,6 +8,7 @@ namespace fennoren.cloud.common.Enum
 		Downloaded,
 		Skipped,
 		Error,
-		ErrorNotFound
+		ErrorNotFound,
+		NotFound = ErrorNotFound
 	}
 }

@@ -41,14 +41,14 @@ namespace fennoren.sydavia.common.ui.ViewModel
         {
             // Process.Start hands the string to the shell, so a web address opens in the default
             // browser.
-            Process.Start(hyperlinkAddress);
+            Process.Start(new ProcessStartInfo(hyperlinkAddress) { UseShellExecute = true });
         }
 
         public void OnEmailClicked(string emailAddress)
         {
             // Prefixing mailto: makes the shell open the default mail client, for example mailto:
             // followed by the address.
-            Process.Start("mailto:" + emailAddress);
+            Process.Start(new ProcessStartInfo("mailto:" + emailAddress) { UseShellExecute = true });
         }
 
         private ICommand _supportHyperLinkCommand;

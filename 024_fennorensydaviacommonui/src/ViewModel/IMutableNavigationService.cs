@@ -8,5 +8,10 @@ namespace fennoren.sydavia.common.ui.ViewModel
         /// T is only constrained to a reference type, and icon defaults to an empty string.
         /// </summary>
         void AddPage<T>(string key, string localizedName = null, string icon = "") where T : class;
+
+        /// <summary>
+        /// Registers T under its type name as the key.
+        /// </summary>
+        void AddPage<T>(string localizedName = null, string icon = "") where T : class;
     }
 }

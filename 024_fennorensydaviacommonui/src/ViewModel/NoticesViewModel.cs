@@ -64,7 +64,7 @@ namespace fennoren.sydavia.common.ui.ViewModel
                 }
 
                 // The shell chooses the program from the file extension.
-                Process.Start(fileLocation);
+                Process.Start(new ProcessStartInfo(fileLocation) { UseShellExecute = true });
             }
             catch(Exception ex)
             {

@@ -1,5 +1,3 @@
-using Jalrotra.Expose.Diagnostics;
-
 namespace CommonData
 {
     public enum DetectorState
@@ -14,5 +12,25 @@ namespace CommonData
         DETECTOR_SHUTDOWN_STATE   = 7, // Connection with device disconnected
         DETECTOR_CALIBRATING_STATE= 8, // Exposure detected, waiting(Fiducial)
         DETECTOR_SUSPENDED_STATE  = 9, // Suspended mode
+
+        // Names used by other versions of the callers
+        Idle        = DETECTOR_NO_STATE,
+        Unconfigure = DETECTOR_NO_STATE,
+        Connected   = DETECTOR_CONNECTING_STATE,
+        EnableRetry = DETECTOR_ERROR_STATE,
+        Error       = DETECTOR_ERROR_STATE,
+        Monitoring  = DETECTOR_IDLE_STATE,
+        Ready       = DETECTOR_IDLE_STATE,
+        READY       = DETECTOR_IDLE_STATE,
+        SteadyState = DETECTOR_IDLE_STATE,
+        Armed       = DETECTOR_ARMED_STATE,
+        PREPARING   = DETECTOR_ARMED_STATE,
+        Acquire     = DETECTOR_ACQUIRING_STATE,
+        Exposed     = DETECTOR_ACQUIRING_STATE,
+        Inactive    = DETECTOR_SHUTDOWN_STATE,
+        CALIBRATING = DETECTOR_CALIBRATING_STATE,
+        Standby     = DETECTOR_SUSPENDED_STATE,
+        Stopped     = 100,
+        Developed   = 101,
     }
 }

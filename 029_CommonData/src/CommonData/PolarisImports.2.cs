@@ -85,7 +85,28 @@ namespace CommonData
         COMMAND_REFUSED_WHILE_IN_CALIBRATING_STATE  = 71,
         USB_IMAGE_TRANSFER_ERROR                    = 72,
         ABORTED                                     = 73,
-        COMMAND_REFUSED_WHILE_SUSPENDED             = 74
+        COMMAND_REFUSED_WHILE_SUSPENDED             = 74,
+        CONFIG_FILE_NOT_ACCESSIBLE                  = 75,
+        INVALID_IMAGE_CONTENT                       = 76,
+        PLUGIN_INIT_ERROR                           = 77,
+        STATUS_API_NOT_INITIALIZED                  = 78,
+
+        // Names used by other versions of the callers
+        POLARIS_SUCCESS                             = SUCCESS,
+        Success                                     = SUCCESS,
+        Ok                                          = SUCCESS,
+        E_NOERROR                                   = SUCCESS,
+        None                                        = SUCCESS,
+        POLARIS_INVALID_PARAM                       = 1008,  // ErrorCodeEx.POLARIS_INVALID_PARAMETER
+        POLARIS_INVALID_CMD                         = COMMAND_NOT_IMPLEMENTED,
+        POLARIS_STATUS_NOT_INIT                     = 1000,  // ErrorCodeEx.POLARIS_INITIALIZATION_ERROR
+        NoTransmission                              = USB_IMAGE_TRANSFER_ERROR,
+        MotionTimeout                               = TIMEOUT,
+        NoResponse                                  = DEVICE_NOT_AVAILABLE,
+        HighTemperature                             = DETECTOR_TEMP_TOO_HIGH,
+        NotEnoughBattery                            = DETECTOR_VOLTAGE_TOO_LOW,
+        CALIBRATIONREQUIRED                         = NO_FACTORY_GDM_IMAGE_PRESENT,
+        NotDef                                      = -1
     }
 
     public enum ErrorCodeEx
@@ -156,6 +177,7 @@ namespace CommonData
     {
         BIN1X1 = 0,//!< Detector is not binning, resulting image 2030x2320
         BIN2X2 = 1,//!< Detector binning 2x2, resulting image 1015x1160
+        BinningMode2x2 = BIN2X2,
     };
 
     public enum Acquisition
@@ -191,6 +213,26 @@ namespace CommonData
         EXPOSED_IMAGE_NOT_PLAUSIBLE_EVENT   = 22, //!< Server sends this event when the acquired image is not plausible
         EXPOSED_IMAGE_PLAUSIBLE_EVENT       = 23, //!< Server sends this event when the acquired image is plausible
         DEVICE_SUSPEND_EVENT                = 24, //!< Server sends this event when currently armed detector will be suspend after next image acquire
+
+        // Names used by other versions of the callers
+        None                                = NO_EVENT,
+        EV_NONE                             = NO_EVENT,
+        SensorDetected                      = DEVICE_CONNECTED_EVENT,
+        DetectorEventDeviceNotReady         = DEVICE_CONNECT_REFUSED_EVENT,
+        AsyncStop                           = DEVICE_DISCONNECT_REQUEST_EVENT,
+        SensorRemoved                       = DEVICE_DISCONNECTED_EVENT,
+        DeviceDisconnected                  = DEVICE_DISCONNECTED_EVENT,
+        DeviceArmed                         = DEVICE_ARMED_EVENT,
+        Exposed                             = DEVICE_EXPOSED_EVENT,
+        StartSelfCalNoCar                   = DARK_IMAGE_UPDATE_START_EVENT,
+        ExposureReady                       = 200,
+        PrepareReady                        = 201,
+        SerialNumberChanged                 = 202,
+        StateChanged                        = 203,
+        DetectorEventStateChange            = StateChanged,
+        DeviceDisarmed                      = 204,
+        AsyncStopReason                     = 205,
+        EV_ERROR_EVENT                      = 206,
     }
 
     public enum DetectorEventEx
@@ -218,7 +260,10 @@ namespace CommonData
         HISTORICAL_PROPERTIES_INTERNAL_BUF0 = 9,
         HISTORICAL_PROPERTIES_INTERNAL_BUF1 = 10,
         HISTORICAL_PROPERTIES_INTERNAL_BUF2 = 11,
-        HISTORICAL_PROPERTIES      = 12
+        HISTORICAL_PROPERTIES      = 12,
+        DT_NONE                    = -1,
+        Calibration                = GDM_IMAGE,
+        Image                      = 13
     };
 
     public enum RegisterTarget
@@ -228,6 +273,8 @@ namespace CommonData
         VOLT_CURRENT,
         ACCEL_GYRO,
         MAGNETO,
+        RegisterTarget_9D70_Electronics = ACCEL_GYRO,
+        RegisterTarget_9D70_Magnet = MAGNETO,
     };
 
     public enum SensorSignal
@@ -243,7 +290,16 @@ namespace CommonData
         FATAL_ERROR      = 0,  //!< No specific system specific error handling.  
         NORMAL_ERROR     = 1,  //!< Send error response to client.
         VALIDATION_ERROR = 2,  //!< Validation errors are caused by incorrect usage of the system and are always the fault of the client.
-        WARNING          = 3
+        WARNING          = 3,
+
+        // Names used by other versions of the callers
+        Info             = NOEXCEPTION,
+        Fatal            = FATAL_ERROR,
+        Error            = NORMAL_ERROR,
+        ExceptionError   = NORMAL_ERROR,
+        SensorError      = NORMAL_ERROR,
+        Warning          = WARNING,
+        AngleTimeOut     = 4
     }
 
     public enum ProductId
@@ -251,6 +307,15 @@ namespace CommonData
         None   = 0x0000,
         SYDAVIA  = 0x6021,
         KAVOS1 = 0x5653,
-        KAVOS2 = 0x5036
+        KAVOS2 = 0x5036,
+
+        // Names used by other versions of the callers
+        ProductIdUnknown   = None,
+        PolarisSydavia9000 = SYDAVIA,
+        PolarisVision2200  = KAVOS1,
+        PolarisFocus2300   = KAVOS2,
+        Titan              = 0x7001,
+        Phosphor2          = 0x7002,
+        Cesium2            = 0x7003
     }
 }

@@ -26,9 +26,7 @@ namespace PolarisAdmin
 
             if (System.Configuration.ConfigurationManager.AppSettings.HasKeys())
             {
-                // GetValues returns null when the key is absent, so FirstOrDefault would throw if
-                // other settings exist but sslCertificate does not.
-                string val = System.Configuration.ConfigurationManager.AppSettings.GetValues("sslCertificate").FirstOrDefault();
+                string val = System.Configuration.ConfigurationManager.AppSettings.GetValues("sslCertificate")?.FirstOrDefault();
                 if (!String.IsNullOrWhiteSpace(val))
                     certificateFile = val;
             }
@@ -41,7 +39,7 @@ namespace PolarisAdmin
         /// service for every user.
         /// </summary>
         private string noserviceFlagFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),
-                    "Jalrotra Jallador\\Polaris\\NoService\\Noservice");
+                    "Jalrotra Jallador", "Polaris", "NoService", "Noservice");
 
         #region Supporting Services
         /// <summary>

@@ -1,5 +1,4 @@
 using CommonData;
-using Jalrotra.Expose.Diagnostics;
 
 namespace PolarisAdmin
 {

@@ -47,7 +47,7 @@ namespace PolarisDataContract
         public string StatusParameters { get; set; }
 
         /// <summary>
-        /// Only StatusParameters is restored; MotionStatus stays false after parsing.
+        /// Restores StatusParameters and MotionStatus.
         /// </summary>
         protected PolarisMotionStatusRequest(IRequest commandRequest)
 			: base( commandRequest )
@@ -60,6 +60,11 @@ namespace PolarisDataContract
 					{
 						StatusParameters = pair.Value;
                         
+					}
+					else if ( pair.Key == CommandToken )
+					{
+						bool.TryParse( pair.Value, out bool motionStatus );
+						MotionStatus = motionStatus;
 					}
                 }
             }

@@ -5,7 +5,6 @@ using System.Windows.Data;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
 using fennoren.asdu.common;
-using fennoren.asdu.common.Model;
 using fennoren.asdu.ui.Model;
 using fennoren.sydavia.common.ui.Model;
 using fennoren.historian.contract;

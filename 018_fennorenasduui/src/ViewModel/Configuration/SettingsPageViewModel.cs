@@ -56,8 +56,8 @@ namespace fennoren.asdu.ui.ViewModel.Configuration
                     return;
                 }
             };
-            // Passing a directory to Process.Start opens it in the shell.
-            System.Diagnostics.Process.Start(DownloadLocation);
+            // Passing a directory to the shell opens it.
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(DownloadLocation) { UseShellExecute = true });
         }
 
         /// <summary>

@@ -8,13 +8,13 @@ namespace Polaris.DataContract
     /// <summary>
     /// Turns objects into flat string dictionaries so they can travel as text request parameters.
     /// </summary>
-    public class DataConverters
+    public static class DataConverters
     {
         /// <summary>
         /// Reads every instance field, public or private, and never properties; obj must not be
         /// null and no field may hold null, or ToString throws.
         /// </summary>
-        public static IDictionary<string, string> Struct2Dict(object obj)
+        public static IDictionary<string, string> Struct2Dict(this object obj)
         {
             var d = new Dictionary<string, string>();
 

@@ -2,7 +2,7 @@ using NormeZo.DataContract;
 using System.Collections.Generic;
 using System.Globalization;
 using Newtonsoft.Json;
-using CommonData.PolarisImports;
+using static CommonData.PolarisImports;
 
 namespace Polaris.DataContract
 {
@@ -74,8 +74,7 @@ namespace Polaris.DataContract
         }
 
         /// <summary>
-        /// Only ErrorParameters is read back; the typed fields keep their defaults on the receiving
-        /// side.
+        /// Restores the typed fields from the keys the sending constructor writes.
         /// </summary>
         protected PolarisErrorRequest(IRequest commandRequest)
             : base(commandRequest)
@@ -84,9 +83,15 @@ namespace Polaris.DataContract
             {
                 foreach (KeyValuePair<string, string> pair in commandRequest.Parameters)
                 {
-                    if (pair.Key == "ErrorParameters")
+                    switch (pair.Key)
                     {
-                        ErrorParameters = pair.Value;
+                        case "ErrorParameters": ErrorParameters = pair.Value; break;
+                        case "SerialNumber": SerialNumber = pair.Value; break;
+                        case "ExceptionType": System.Enum.TryParse(pair.Value, out CommonData.ExceptionType exceptionType); ExceptionType = exceptionType; break;
+                        case "ErrorCode": System.Enum.TryParse(pair.Value, out CommonData.ErrorCode errorCode); ErrorCode = errorCode; break;
+                        case "Status": System.Enum.TryParse(pair.Value, out CommonData.DetectorEvent status); Status = status; break;
+                        case "Param": int.TryParse(pair.Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out int param); Param = param; break;
+                        case "SensorList": SensorList = JsonConvert.DeserializeObject<List<PolarisSensor>>(pair.Value, new JsonSerializerSettings() { Culture = CultureInfo.InvariantCulture }); break;
                     }
                 }
             }

@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using Newtonsoft.Json;
-using CommonData.PolarisImports;
+using static CommonData.PolarisImports;
 
 namespace Polaris.DataContract
 {
@@ -83,8 +83,7 @@ namespace Polaris.DataContract
         }
 
         /// <summary>
-        /// Only StateParameters is restored; the other properties keep their defaults after
-        /// parsing.
+        /// Restores the typed fields from the keys the sending constructor writes.
         /// </summary>
         protected PolarisStateRequest(IRequest commandRequest)
             : base(commandRequest)
@@ -93,9 +92,17 @@ namespace Polaris.DataContract
             {
                 foreach (KeyValuePair<string, string> pair in commandRequest.Parameters)
                 {
-                    if (pair.Key == "StateParameters")
+                    switch (pair.Key)
                     {
-                        StateParameters = pair.Value;
+                        case "StateParameters": StateParameters = pair.Value; break;
+                        case "SerialNumber": SerialNumber = pair.Value; break;
+                        case "ProductId": Enum.TryParse(pair.Value, out CommonData.ProductId productId); ProductId = productId; break;
+                        case CommandToken: Enum.TryParse(pair.Value, out CommonData.DetectorState state); State = state; break;
+                        case "Status": Enum.TryParse(pair.Value, out CommonData.DetectorEvent status); Status = status; break;
+                        case "StatusParam": int.TryParse(pair.Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out int statusParam); StatusParam = statusParam; break;
+                        case "Exception": Enum.TryParse(pair.Value, out CommonData.ExceptionType exception); Exception = exception; break;
+                        case "Error": Enum.TryParse(pair.Value, out CommonData.ErrorCode error); Error = error; break;
+                        case "SensorList": SensorList = JsonConvert.DeserializeObject<List<PolarisSensor>>(pair.Value, new JsonSerializerSettings() { Culture = CultureInfo.InvariantCulture }); break;
                     }
                 }
             }

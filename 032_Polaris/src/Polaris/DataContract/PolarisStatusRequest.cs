@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using Newtonsoft.Json;
-using CommonData.PolarisImports;
+using static CommonData.PolarisImports;
 
 namespace Polaris.DataContract
 {
@@ -85,18 +85,27 @@ namespace Polaris.DataContract
         public string StatusParameters { get; set; }
 
         /// <summary>
-        /// Only StatusParameters is read back from the incoming parameters.
+        /// Restores the typed fields from the keys the sending constructor writes.
         /// </summary>
         protected PolarisStatusRequest(IRequest commandRequest)
             : base(commandRequest)
         {
             if (commandRequest != null && commandRequest.Parameters.Count > 0)
             {
+                var settings = new JsonSerializerSettings() { Culture = CultureInfo.InvariantCulture };
                 foreach (KeyValuePair<string, string> pair in commandRequest.Parameters)
                 {
-                    if (pair.Key == "StatusParameters")
+                    switch (pair.Key)
                     {
-                        StatusParameters = pair.Value;
+                        case "StatusParameters": StatusParameters = pair.Value; break;
+                        case "SerialNumber": SerialNumber = pair.Value; break;
+                        case "Param": Param = pair.Value; break;
+                        case "ProductId": Enum.TryParse(pair.Value, out CommonData.ProductId productId); ProductId = productId; break;
+                        case CommandToken: Enum.TryParse(pair.Value, out CommonData.DetectorEvent status); Status = status; break;
+                        case "Exception": Enum.TryParse(pair.Value, out CommonData.ExceptionType exception); Exception = exception; break;
+                        case "Error": Enum.TryParse(pair.Value, out CommonData.ErrorCode error); Error = error; break;
+                        case "SensorList": SensorList = JsonConvert.DeserializeObject<List<PolarisSensor>>(pair.Value, settings); break;
+                        case "VersionInfo": VersionInfo = JsonConvert.DeserializeObject<VersionInfo>(pair.Value, settings); break;
                     }
                 }
             }

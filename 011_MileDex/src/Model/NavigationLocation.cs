@@ -1,0 +1,26 @@
+using System;
+
+namespace MileDex.Model
+{
+    /// <summary>
+    ///     Tab item for navigation: the page key and the name shown for it.
+    /// </summary>
+    public class NavigationLocation
+    {
+        public NavigationLocation(string key, Uri uri, string localizedName, string icon = "")
+        {
+            LocalizedName = localizedName;
+            SourceUri = uri;
+            SourceKey = key;
+            Icon = icon;
+        }
+
+        public string SourceKey { get; }
+
+        public Uri SourceUri { get; }
+
+        public string LocalizedName { get; }
+
+        public string Icon { get; }
+    }
+}

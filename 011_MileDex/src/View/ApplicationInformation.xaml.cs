@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace MileDex.View
+{
+    public partial class ApplicationInformation : UserControl
+    {
+        public ApplicationInformation()
+        {
+            InitializeComponent();
+        }
+    }
+}

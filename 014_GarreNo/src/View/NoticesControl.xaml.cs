@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace GarreNo.View
+{
+    /// <summary>
+    ///     Interaction logic for NoticesControl.xaml
+    /// </summary>
+    public partial class NoticesControl : UserControl
+    {
+        public NoticesControl()
+        {
+            this.InitializeComponent();
+        }
+    }
+}

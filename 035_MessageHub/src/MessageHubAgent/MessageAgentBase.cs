@@ -1,0 +1,40 @@
+using System;
+using System.Collections.Generic;
+using MessageHubAgent.Messaging;
+using MessageHubCommon;
+using fennoren.sydavia.common;
+
+namespace MessageHubAgent
+{
+    /// <summary>
+    /// An agent that dispatches by message name through its Messages table; messages without an
+    /// entry go to ReceivedMessage.
+    /// </summary>
+    public abstract class MessageAgentBase : AgentBase
+    {
+        protected MessageAgentBase(IMessageClientFactory clientFactory, AgentConfiguration configuration, ILogger logger)
+            : base(clientFactory, configuration, logger)
+        {
+        }
+
+        protected abstract Dictionary<string, Func<MessageParams, HubMessageBase>> Messages { get; }
+
+        /// <summary>Connects in the background; OnConnected follows once the hub answers.</summary>
+        protected void ConnectAsync() => MessageClient.Start();
+
+        protected virtual void ReceivedMessage(MessageParams msg)
+        {
+        }
+
+        protected sealed override HubMessageBase ProcessMessage(MessageParams messageParams)
+        {
+            string name = messageParams.MsgBase?.Message;
+            if (name != null && Messages != null && Messages.TryGetValue(name, out var handler))
+            {
+                return handler(messageParams);
+            }
+            ReceivedMessage(messageParams);
+            return null;
+        }
+    }
+}

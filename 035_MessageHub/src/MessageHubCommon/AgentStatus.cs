@@ -1,0 +1,9 @@
+namespace MessageHubCommon
+{
+    public enum AgentStatus
+    {
+        Disconnected,
+        Connecting,
+        Connected,
+    }
+}

@@ -1,0 +1,29 @@
+using System;
+
+namespace MessageHubCommon
+{
+    /// <summary>
+    /// Routing data of one hub message. The hub fills in Sender; a message without a Target goes to
+    /// every other agent, one with a Target only to that agent.
+    /// </summary>
+    public class MessageHeader
+    {
+        public Guid MessageId { get; set; } = Guid.NewGuid();
+
+        public string Sender { get; set; }
+
+        public string SenderName { get; set; }
+
+        public string Target { get; set; }
+
+        public Guid? ResponseTo { get; set; }
+
+        /// <summary>
+        /// Header of a reply: addressed to this message's sender only.
+        /// </summary>
+        public MessageHeader CreateResponseHeader()
+        {
+            return new MessageHeader { Target = Sender, ResponseTo = MessageId };
+        }
+    }
+}

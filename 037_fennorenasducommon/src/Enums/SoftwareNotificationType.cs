@@ -1,0 +1,9 @@
+namespace fennoren.asdu.common.Enums
+{
+    public enum SoftwareNotificationType
+    {
+        Notification,
+        NewInstallOptions,
+        Alert
+    }
+}
