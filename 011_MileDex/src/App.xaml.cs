@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Threading.Tasks;
 using System.Windows;
 using H.NotifyIcon;
 using MileDex.BridgeResources;
@@ -37,9 +38,11 @@ namespace MileDex
             _notifyIcon.DataContext = _monitor;
             _notifyIcon.ForceCreate();
 
-            _monitor.Start();
+            // Subscribing waits for the broker (and the monitor pauses 1.5 s after connecting), so
+            // it runs off the UI thread.
             _converter = new SydaviaSubscriptionConverter(Id);
-            _converter.Start();
+            Task.Run(() => _monitor.Start());
+            Task.Run(() => _converter.Start());
 
             ProcessCommandLineArgs(e.Args);
         }

@@ -17,7 +17,7 @@ namespace fennoren.asdu.installation
             {
                 var cdReader = new CDReader(fileStream, true, true);
 
-                ExtractDirectory(cdReader.Root, extractionPath + "\\", "");
+                ExtractDirectory(cdReader.Root, extractionPath + Path.DirectorySeparatorChar, "");
 
                 cdReader.Dispose();
             }
@@ -53,7 +53,7 @@ namespace fennoren.asdu.installation
 
         private static string CombineWithin(string basePath, string name)
         {
-            var combined = basePath + "\\" + name;
+            var combined = basePath + Path.DirectorySeparatorChar + name;
             var baseFull = Path.GetFullPath(basePath).TrimEnd('\\', '/') + Path.DirectorySeparatorChar;
             var combinedFull = Path.GetFullPath(combined).TrimEnd('\\', '/') + Path.DirectorySeparatorChar;
             if (!combinedFull.StartsWith(baseFull, StringComparison.OrdinalIgnoreCase))

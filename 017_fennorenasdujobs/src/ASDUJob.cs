@@ -69,6 +69,10 @@ namespace fennoren.asdu.jobs
 			{
 				try
 				{
+					// The job key's name is the job's id, which its progress and errors carry
+					// and which cancel requests name.
+					JobId = context.JobDetail.Key.Name;
+					ActionId = context.MergedJobDataMap.GetString("actionId") ?? JobId;
 					Log?.Debug("Calling OnExecute");
 					OnExecute(context);
 				}
@@ -106,7 +110,7 @@ namespace fennoren.asdu.jobs
 		/// </summary>
 		protected virtual void Error(string errorMessage, string innerMessage)
 		{
-			Log.Error(errorMessage + " " + innerMessage);
+			Log?.Error(errorMessage + " " + innerMessage);
 			SchedulerHubAgent.Error(JobId, ComponentId, Version, errorMessage);
 			// new Guid throws if ComponentId is not a valid GUID, and then Interrupted is left
 			// unset.

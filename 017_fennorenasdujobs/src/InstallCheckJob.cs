@@ -146,12 +146,12 @@ namespace fennoren.asdu.jobs
                 if (bInstalled)
                 {
                     HistorianPublisher?.AddEvent(compId, installedComponent.ComponentDefinition.Name, Environment.MachineName,
-                        Version, DateTime.Now, Resources.Category_Install, EventSeverity.Information, Resources.Installation_Title,
+                        compVer, DateTime.Now, Resources.Category_Install, EventSeverity.Information, Resources.Installation_Title,
                         Resources.Installation_Component_Version_Installed + installedComponent.ComponentDefinition.Name + " " + installedComponent.Version);
                 }
                 else
                 {
-                    HistorianPublisher?.AddEvent(compId, installedComponent.ComponentDefinition.Name, Environment.MachineName, Version,
+                    HistorianPublisher?.AddEvent(compId, installedComponent.ComponentDefinition.Name, Environment.MachineName, compVer,
                         DateTime.Now, Resources.Category_Install, EventSeverity.Warning, Resources.Installation_Title,
                         Resources.Installation_Component_Install_Failed + installedComponent.ComponentDefinition.Name + " " + installedComponent.Version);
                 }

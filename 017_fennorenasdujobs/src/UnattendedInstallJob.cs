@@ -127,12 +127,12 @@ namespace fennoren.asdu.jobs
         }
 
         /// <summary>
-        /// Cleanup detaches the handlers from the installer, so it relies on an installer having
-        /// been created.
+        /// Cleanup detaches the handlers from the installer, when one was created.
         /// </summary>
         protected override void Cleanup()
         {
             base.Cleanup();
+            if (_installer == null) return;
             _installer.Error -= JobErrorEventHandler;
             _installer.StatusUpdate -= JobStatusEventHandler;
             _installer = null;

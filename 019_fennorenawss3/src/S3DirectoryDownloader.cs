@@ -41,9 +41,16 @@ namespace fennoren.aws.s3
                     Prefix = _remotePath?.EndsWith("/") ?? false ? _remotePath : _remotePath == null ? null : _remotePath + "/"
                 };
 
-                var response = Client.ListObjects(listRequest);
-                // Keys ending in "/" are folder placeholder objects and are excluded.
-                var s3Objects = response.S3Objects.Where(o => !o.Key.EndsWith("/"));
+                // A listing holds at most 1000 keys; the rest is asked for from the last key on.
+                var s3Objects = new List<S3Object>();
+                ListObjectsResponse response;
+                do
+                {
+                    response = Client.ListObjects(listRequest);
+                    // Keys ending in "/" are folder placeholder objects and are excluded.
+                    s3Objects.AddRange(response.S3Objects.Where(o => !o.Key.EndsWith("/")));
+                    listRequest.Marker = response.NextMarker ?? response.S3Objects.LastOrDefault()?.Key;
+                } while (response.IsTruncated == true);
 
                 DownloadFiles(s3Objects);
             }
@@ -67,7 +74,7 @@ namespace fennoren.aws.s3
                 {
                     var getRequest = new GetObjectRequest
                     {
-                        BucketName = o.BucketName,
+                        BucketName = _bucket,
                         Key = o.Key
                     };
                     using (var response = Client.GetObject(getRequest))

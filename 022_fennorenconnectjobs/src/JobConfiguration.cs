@@ -113,15 +113,15 @@ namespace fennoren.connect.jobs
         }
 
         /// <summary>
-        /// StartTime is not compared, so DailyFromHour(6) and DailyFromHour(8) are equal; only the
-        /// four other settings decide equality.
+        /// StartTime and the four other settings decide equality.
         /// </summary>
         public override bool Equals(object obj)
         {
             // Exact type match, so an instance of a subclass never equals a JobConfiguration.
             if (obj == null || this.GetType() != obj.GetType()) return false;
             var rhs = (JobConfiguration) obj;
-            return rhs.AutoExecute == this.AutoExecute &&
+            return rhs.StartTime == this.StartTime &&
+                   rhs.AutoExecute == this.AutoExecute &&
                    rhs.NumberOfRetries == this.NumberOfRetries &&
                    rhs.RepeatInterval == this.RepeatInterval &&
                    rhs.Repeats == this.Repeats;
@@ -133,7 +133,7 @@ namespace fennoren.connect.jobs
         /// </summary>
         public override int GetHashCode()
         {
-            return AutoExecute.GetHashCode() ^ NumberOfRetries.GetHashCode() ^ RepeatInterval.GetHashCode() ^
+            return StartTime.GetHashCode() ^ AutoExecute.GetHashCode() ^ NumberOfRetries.GetHashCode() ^ RepeatInterval.GetHashCode() ^
                    Repeats.GetHashCode();
         }
     }

@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Threading.Tasks;
+using FileInfo = System.IO.FileInfo;
 
 namespace fennoren.connect.jobs
 {
@@ -138,9 +139,8 @@ namespace fennoren.connect.jobs
                 maxFilenameSizeInMb = 1000;
             }
 
-            // The product is int arithmetic, for example 1000 MB gives 1,048,576,000 bytes.
-            // Settings of 2048 MB or more overflow to a negative limit, which rejects every file.
-            var maxFilesizeInBytes = maxFilenameSizeInMb*1024*1024;
+            // The product is long arithmetic, for example 1000 MB gives 1,048,576,000 bytes.
+            var maxFilesizeInBytes = maxFilenameSizeInMb*1024L*1024;
             if (sourceFile.Length > maxFilesizeInBytes)
             {
                 _kernel.Get<ILogDorbefenStatus>()

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.Threading.Tasks;
 using IotMessages;
-using fennoren.common.Providers;
 using fennoren.sydavia.common;
 using fennoren.sydavia.common.Interfaces;
 using Ninject;
@@ -35,7 +34,7 @@ namespace fennoren.connect.jobs
                     // The key is a hash of that text, so MeteredAction can throttle repeat sends
                     // of an unchanged status. The event time and severity are set only inside the
                     // action, so they do not affect the key.
-                    meteredAction.Invoke(hash.GetHashCode(), () =>
+                    meteredAction.Invoke(BitConverter.ToInt32(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes(hash)), 0), () =>
                     {
                         status.WithCurrentEventTime();
                         status.Severity = MessageSeverity.Info;

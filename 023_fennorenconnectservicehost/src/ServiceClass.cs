@@ -42,7 +42,7 @@ namespace fennoren.connect.servicehost
         private const string SchedulerTaskDatabase = "JalrotraConnectTaskStore-1.4.0.db";
 
         private static readonly string SchedulerTaskConnection = 
-            $"Data Source={LoggingConstants.SchedulerDataFolder}\\{SchedulerTaskDatabase};Version=3;";
+            $"Data Source={Path.Combine(LoggingConstants.SchedulerDataFolder, SchedulerTaskDatabase)};Version=3;";
 
         private StandardKernel _kernel;
 

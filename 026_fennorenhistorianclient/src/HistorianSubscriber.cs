@@ -56,6 +56,12 @@ namespace fennoren.historianclient
 				Filter = new EventsFilterV1 { Page = 0, PageSize = defaultPageSize, Severity = EventSeverity.Error, Component = null, Version = null, Category = null, StartDate = null, EndDate = null }
 			};
 			SendMessage(message);
+			// A request made before the connection was up goes out now.
+			if (pendingMessage != null)
+			{
+				SendMessage(pendingMessage);
+				pendingMessage = null;
+			}
 		}
 
 		private bool TrySendMessage(HubMessageBase message)
@@ -73,7 +79,7 @@ namespace fennoren.historianclient
 			else
 			{
 				// Only the latest unsent message is kept; a second call before connecting replaces
-				// the first, and nothing here resends it.
+				// the first, and OnConnected sends it.
 				pendingMessage = message;
 				return false;
 			}

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Text;
 using fennoren.asdu.common.Interfaces;
 using fennoren.scheduler.common;
+using fennoren.sydavia.common;
 
 namespace fennoren.asdu.common
 {
@@ -16,6 +17,7 @@ namespace fennoren.asdu.common
     /// change of the file is read into the same objects, raising their PropertyChanged and then
     /// UpdatesReadHandler.
     /// </summary>
+    [ServiceProvider]
     public class IniSchedulerConfigurationService : ISchedulerConfigurationService, IDisposable
     {
         private readonly string _file = ASDUConstants.ASDUConfigFile;

@@ -54,9 +54,9 @@ namespace SoftwareManager.Tests
                 sys.InstallationSignatures.Add(new InstallationSignatureIni { Path = Path.Combine(dir, "sys.ini"), Name = "Present", IniSection = "System", IniValue = "1" });
                 var b10 = Ver(b, "1.0", new InstallationSignatureFile { Path = Path.Combine(dir, "b.dll"), Name = "b.dll" });
                 b10.Products.Add(product);
-                b10.ComponentDependencies.Add(new ComponentDependency { Component = d, MinVersion = "1.0" });
                 var b11 = Ver(b, "1.1", new InstallationSignatureFile { Path = Path.Combine(dir, "b.dll"), Name = "b.dll" }, ReleaseStatusEnum.PreRelease);
                 b11.Products.Add(product);
+                b11.ComponentDependencies.Add(new ComponentDependency { Component = d, MinVersion = "1.0" });
                 foreach (var cv in new[]
                          {
                              Ver(a, "1.0", Ini("a.ini", "A", "1.0")), Ver(a, "2.0", Ini("a.ini", "A", "2.0")), Ver(a, "10.0", Ini("a.ini", "A", "10.0")),
@@ -64,6 +64,7 @@ namespace SoftwareManager.Tests
                              Ver(d, "1.0", new InstallationSignatureFile { Path = Path.Combine(dir, "d.dll"), Name = "d.dll" })
                          })
                 {
+                    if (cv.ComponentDefinition == a) cv.Products.Add(product);
                     sys.ComponentVersions.Add(cv);
                 }
                 ctx.SystemDefinitions.Add(sys);

@@ -21,7 +21,6 @@ namespace SoftwareManager.Tests
                 Assert.Single(system.InstallationSignatures);
 
                 var a2 = svc.SelectComponentVersion(ProductMatrix.A, "2.0");
-                System.Console.WriteLine("TYPE " + a2.GetType() + " " + a2.Component_Id + " " + a2.InstallationSignatures.Count);
                 Assert.Equal("Alpha", a2.ComponentDefinition.Name);
                 Assert.Equal("/install", a2.InstallCommands.OfType<fennoren.asdu.db.productmatrix.model.InstallCommandRun>().Single().Command);
                 Assert.Null(svc.SelectComponentVersion(ProductMatrix.A, "3.0"));

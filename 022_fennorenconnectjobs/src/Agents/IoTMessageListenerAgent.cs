@@ -111,7 +111,7 @@ namespace fennoren.connect.jobs.Agents
                         _log?.Error($"{ex}");
                     }
 
-                    using (var ioPipe = new NamedPipeServerStream(PipeName,
+                    using (var ioPipe = NamedPipeServerStreamAcl.Create(PipeName,
                                                                   PipeDirection.In,
                                                                   numNamePipeInstances,
                                                                   PipeTransmissionMode.Message,
@@ -190,7 +190,7 @@ namespace fennoren.connect.jobs.Agents
         {
             try
             {
-                var jo = JObject.Parse(message);
+                var jo = Newtonsoft.Json.JsonConvert.DeserializeObject<JObject>(message, new Newtonsoft.Json.JsonSerializerSettings { DateParseHandling = Newtonsoft.Json.DateParseHandling.None });
                 foreach (var messageHandler in _messageHandlers)
                 {
                     if (messageHandler.CanHandleMessage(jo))

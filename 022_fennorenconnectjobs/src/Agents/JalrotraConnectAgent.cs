@@ -284,7 +284,8 @@ namespace fennoren.connect.jobs.Agents
             _allowedToUpload = isScheduleDifferent.StartTime != TimeSpan.MinValue;
             _config.JobSchedule = isScheduleDifferent;
             Scheduler.RemoveJob<RequestLogsJob>(_logCollectionJobId);
-            Scheduler.AddJob<RequestLogsJob>(_logCollectionJobId.ToString(), _config.JobSchedule);
+            if (_allowedToUpload)
+                Scheduler.AddJob<RequestLogsJob>(_logCollectionJobId.ToString(), _config.JobSchedule);
         }
 
         public void Dispose()

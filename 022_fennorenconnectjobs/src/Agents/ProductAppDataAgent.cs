@@ -103,7 +103,7 @@ namespace fennoren.connect.jobs.Agents
             {
                 IJobDetail job = Scheduler.GetJobDetail(jk).Result;
                 string contactKey = _contactDataSerializer.Read()?.ContactKey;
-                if (job.JobDataMap["contactkey"].ToString() != contactKey)
+                if (job.JobDataMap["contactkey"]?.ToString() != contactKey)
                 {
                     job.JobDataMap["contactkey"] = contactKey;
                     Scheduler.AddJob(job, true);
@@ -111,7 +111,10 @@ namespace fennoren.connect.jobs.Agents
 
                 ITrigger oldTrigger = Scheduler.GetTrigger(new TriggerKey(e.ProductId.ToString(), GroupName)).Result;
                 ITrigger newTrigger = BuildTrigger(e, jk);
-                Scheduler.RescheduleJob(oldTrigger.Key, newTrigger);
+                if (oldTrigger != null)
+                    Scheduler.RescheduleJob(oldTrigger.Key, newTrigger);
+                else
+                    Scheduler.ScheduleJob(newTrigger);
                 Scheduler.TriggerJob(jk);
             }
             else

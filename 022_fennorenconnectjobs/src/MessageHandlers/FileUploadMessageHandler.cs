@@ -71,7 +71,7 @@ namespace fennoren.connect.jobs.MessageHandlers
                     ["maxAssetSizeMB"] = uploadFileMessage.MaxUploadLimitMB ?? "",
                     ["contenttype"] = contentType,
                     ["localAssetDeletionMode"] = $"{uploadFileMessage.SourceDeletionMode}",
-                    ["contactkey"] = _contactDataSerializer.Read().ContactKey
+                    ["contactkey"] = _contactDataSerializer.Read()?.ContactKey
                 };
 
                 if (uploadFileMessage.IsDevelopment)

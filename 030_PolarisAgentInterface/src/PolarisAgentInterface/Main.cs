@@ -14,7 +14,7 @@ using PolarisStatusRequest = Polaris.DataContract.PolarisStatusRequest;
 namespace PolarisAgentInterface
 {
     using System.Net;
-    using Log4.Net;
+    using log4net;
 
     /// <summary>
     /// Automation agent to send events to QtianInterface

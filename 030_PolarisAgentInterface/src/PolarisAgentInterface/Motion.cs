@@ -3,7 +3,7 @@ using System.Diagnostics;
 using System.Threading;
 using System.Windows.Media.Media3D;
 using CommonData;
-using Log4.Net;
+using log4net;
 using Microsoft.Win32;
 using Signal.Processing;
 using Gesture_Recognition;

@@ -1,6 +1,5 @@
 using CommonData;
-using Log4.Net;
-using Signal.Gestures.API;
+using log4net;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -199,7 +198,7 @@ namespace PolarisAgentInterface
 
                     // Sensors other than the 9D model are handled only under the maintenance
                     // license.
-                    if (sensor.ProductId != ProductId9D && PolarisAgentInterface.AppLicense != CommonData.PolarisImports.LicenseMaintenance)
+                    if ((ushort)sensor.ProductId != ProductId9D && PolarisAgentInterface.AppLicense != CommonData.PolarisImports.LicenseMaintenance)
                         continue;
 
                     MotionDescriptor md = new MotionDescriptor()
@@ -257,7 +256,7 @@ namespace PolarisAgentInterface
 
                     // The license check follows the removal, so a sensor that is no longer
                     // eligible ends up removed and not re-added.
-                    if (sensor.ProductId != ProductId9D && PolarisAgentInterface.AppLicense != CommonData.PolarisImports.LicenseMaintenance)
+                    if ((ushort)sensor.ProductId != ProductId9D && PolarisAgentInterface.AppLicense != CommonData.PolarisImports.LicenseMaintenance)
                         return;
 
                     MotionDescriptor msd = new MotionDescriptor()
@@ -419,7 +418,7 @@ namespace PolarisAgentInterface
                     {
                         // Without the maintenance license, Cerberus and Rufus sensors are dropped;
                         // Append then re-adds every sensor by the same rules.
-                        if ((d.ProductId == CerberusProductId || d.ProductId == RufusProductId) &&
+                        if (((ushort)d.ProductId == CerberusProductId || (ushort)d.ProductId == RufusProductId) &&
                             PolarisAgentInterface.AppLicense != CommonData.PolarisImports.LicenseMaintenance)
                         {
                             Remove(d.SensorId);

@@ -5,7 +5,7 @@ using System.Globalization;
 using System.Linq;
 using System.Threading;
 using CommonData;
-using Log4.Net;
+using log4net;
 using PolarisInterface;
 using static CommonData.PolarisImports;
 

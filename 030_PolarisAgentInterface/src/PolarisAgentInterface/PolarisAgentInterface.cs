@@ -13,7 +13,7 @@ using System.Threading.Tasks;
 using CommonData;
 using static CommonData.PolarisImports;
 using NormeZo;
-using Log4.Net;
+using log4net;
 using Newtonsoft.Json;
 using Polaris.DataContract;
 using PolarisAgentInterface.Messages;
@@ -102,8 +102,7 @@ namespace PolarisAgentInterface
                     {
                         if (Client != null)
                         {
-                            Client.LingerState.Enabled = true;
-                            Client.LingerState.LingerTime = 0;
+                            Client.LingerState = new LingerOption(true, 0);
                             Client.GetStream().FlushAsync();
                             Client.Client?.Shutdown(SocketShutdown.Both);
                             Client.Close();
@@ -780,33 +779,6 @@ namespace PolarisAgentInterface
             }
         }
 
-        private static ErrorCode Setup9D(ulong deviceId)
-        {
-            ErrorCode response = ErrorCode.POLARIS_INVALID_PARAM;
-
-            foreach (Settings9D.Register record in Settings9D.SettingsXLG)
-            {
-                byte[] data = { record.Value };
-                response = PolarisImports.SetReg(deviceId, RegisterTarget.RegisterTarget_9D70_Electronics, record.Addr, data, 1);
-                if (response != ErrorCode.POLARIS_SUCCESS)
-                {
-                    break;
-                }
-            }
-
-            foreach (Settings9D.Register record in Settings9D.SettingsMag)
-            {
-                byte[] data = { record.Value };
-                response = PolarisImports.SetReg(deviceId, RegisterTarget.RegisterTarget_9D70_Magnet, record.Addr, data, 1);
-                if (response != ErrorCode.POLARIS_SUCCESS)
-                {
-                    break;
-                }
-            }
-
-            return response;
-        }
-
         /// <summary>
         /// The library is called only for a non-empty licensee. Otherwise the result of the last
         /// real initialization is returned.
@@ -1107,7 +1079,7 @@ namespace PolarisAgentInterface
                 {
                     lock (_subscribers)
                     {
-                        var tmp = _subscribers.Where(item => item.Client != subscriber.Client);
+                        var tmp = _subscribers.Where(item => item.Client != subscriber.Client).ToList();
                         _subscribers.Clear();
                         _subscribers.UnionWith(tmp);
                     }

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Timers;
 using System.Management;
 using System.Security.Principal;
-using Log4.Net;
+using log4net;
 using System.Runtime;
 
 namespace WMITools

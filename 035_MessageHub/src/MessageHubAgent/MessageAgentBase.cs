@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
+using System.Runtime.CompilerServices;
 using MessageHubAgent.Messaging;
 using MessageHubCommon;
 using fennoren.sydavia.common;
@@ -10,11 +12,18 @@ namespace MessageHubAgent
     /// An agent that dispatches by message name through its Messages table; messages without an
     /// entry go to ReceivedMessage.
     /// </summary>
-    public abstract class MessageAgentBase : AgentBase
+    public abstract class MessageAgentBase : AgentBase, INotifyPropertyChanged
     {
         protected MessageAgentBase(IMessageClientFactory clientFactory, AgentConfiguration configuration, ILogger logger)
             : base(clientFactory, configuration, logger)
         {
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
 
         protected abstract Dictionary<string, Func<MessageParams, HubMessageBase>> Messages { get; }

@@ -17,7 +17,7 @@ namespace fennoren.asdu.db.productmatrix
     [DbConfigurationType(typeof(ProductMatrixDbConfiguration))]
     public class ProductMatrixContext : DbContext
     {
-        public const string DefaultConnectionString = "data source=|DataDirectory|/ProductMatrix.db";
+        public const string DefaultConnectionString = "data source=|DataDirectory|/ProductMatrix.db;BinaryGUID=False";
         private const string SchemaResource = "fennoren.asdu.db.productmatrix.productmatrix_sqlite.sql";
 
         static ProductMatrixContext()

@@ -6,9 +6,9 @@ namespace Signal.Processing
 {
     /// <summary>
     /// Finds gestures in a position trace. A burst is a run of samples moving faster than
-    /// BurstSpeed; a burst mostly along Z is a tap, one mostly backwards along X is a shake. A
-    /// gesture is reported only once the trace has been quiet for QuietSamples, so a tap series
-    /// is counted whole.
+    /// BurstSpeed; a burst mostly along Z is a tap, any other is a move, and a series of moves
+    /// that starts backwards along X is a shake. A series is judged once it has been quiet for
+    /// QuietSamples, so a tap series is counted whole.
     /// </summary>
     public class Analyzer
     {
@@ -20,7 +20,11 @@ namespace Signal.Processing
 
         public ActivityType Analyze(Vector3D[] positions)
         {
+            // Each burst is kept as its first excursion: from where it started to where it first
+            // turns back, so a shake that returns still shows its direction.
             var bursts = new List<Vector3D>();
+            var excursion = new Vector3D();
+            bool turned = false;
             int quiet = 0;
             int start = -1;
             for (int i = 1; i < positions.Length; i++)
@@ -29,14 +33,22 @@ namespace Signal.Processing
                 if (fast)
                 {
                     if (start < 0)
+                    {
                         start = i - 1;
+                        excursion = new Vector3D();
+                        turned = false;
+                    }
+                    if (!turned && (positions[i] - positions[start]).Length >= excursion.Length)
+                        excursion = positions[i] - positions[start];
+                    else
+                        turned = true;
                     quiet = 0;
                 }
                 else
                 {
                     if (start >= 0)
                     {
-                        bursts.Add(positions[i - 1] - positions[start]);
+                        bursts.Add(excursion);
                         start = -1;
                     }
                     quiet++;
@@ -44,23 +56,30 @@ namespace Signal.Processing
             }
 
             _moving = start >= 0 || quiet < QuietSamples;
-            if (start >= 0 || quiet < QuietSamples || bursts.Count == 0)
+            // A series is judged once, when it has just been quiet for QuietSamples.
+            if (start >= 0 || quiet != QuietSamples || bursts.Count == 0)
                 return ActivityType.None;
 
-            int taps = 0, shakes = 0, others = 0;
+            int taps = 0, moves = 0;
+            bool backward = false;
             foreach (var burst in bursts)
             {
                 if (Math.Abs(burst.Z) >= Math.Abs(burst.X) && Math.Abs(burst.Z) >= Math.Abs(burst.Y))
+                {
                     taps++;
-                else if (-burst.X > ShakeDistance && -burst.X >= Math.Abs(burst.Y))
-                    shakes++;
+                }
                 else
-                    others++;
+                {
+                    // The first move gives the shake's direction; the later ones are its return.
+                    if (moves == 0)
+                        backward = -burst.X > ShakeDistance && -burst.X >= Math.Abs(burst.Y);
+                    moves++;
+                }
             }
 
             if (taps == 0)
-                return shakes > 0 && others == 0 ? ActivityType.ShakeBackward : ActivityType.None;
-            if (shakes + others > 0 || taps > 4)
+                return backward ? ActivityType.ShakeBackward : ActivityType.None;
+            if (moves > 0 || taps > 4)
                 return taps > 1 ? ActivityType.TapMix : ActivityType.None;
             switch (taps)
             {

@@ -12,7 +12,7 @@ namespace Signal.Processing
         /// <summary>
         /// Weight of the previous gravity estimate in the low-pass filter.
         /// </summary>
-        private const double GravityFilter = 0.9;
+        private const double GravityFilter = 0.98;
 
         /// <summary>
         /// Share of the velocity kept from one sample to the next, so integration drift dies out.
