@@ -7,8 +7,6 @@ namespace NormeZo.SensorHealth
     /// </summary>
     public interface ISensorHealthLogger
     {
-        string CurrentDirectory { get; }
-
         void Log(IRequest request);
     }
 }

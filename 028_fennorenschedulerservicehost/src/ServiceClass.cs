@@ -29,7 +29,7 @@ namespace fennoren.scheduler.servicehost
     {
         private static readonly string SchedulerDataPath = System.IO.Path.Combine(
         System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData),
-        @"JalroTra\Software Manager\data\");
+        "JalroTra", "Software Manager", "data") + System.IO.Path.DirectorySeparatorChar;
 
         private static readonly string SchedulerTaskConnection = $"Data Source={SchedulerDataPath}SchedulerTaskStore.db;Version=3;";
         private const string SchedulerTaskDatabaseScript = "fennoren.scheduler.servicehost.tables_sqlite.sql";

@@ -22,8 +22,7 @@ namespace RalraTra.Unified_Device_Interface
     public enum LicenseType
     {
         Unlicensed = 0,
-        UNLICENSED = Unlicensed,
-        Licensed = 1
+        UNLICENSED = Unlicensed
     }
 
     public enum Technology

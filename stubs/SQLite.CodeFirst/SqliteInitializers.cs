@@ -44,10 +44,7 @@ namespace SQLite.CodeFirst
             {
                 context.Database.ExecuteSqlCommand($"DROP TABLE IF EXISTS \"{set.Table ?? set.Name}\"");
             }
-            foreach (string statement in SqliteSchema.CreateTables(_modelBuilder, context))
-            {
-                context.Database.ExecuteSqlCommand(statement);
-            }
+            new SqliteCreateDatabaseIfNotExists<TContext>(_modelBuilder).InitializeDatabase(context);
         }
     }
 

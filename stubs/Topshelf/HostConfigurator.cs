@@ -1,6 +1,6 @@
-// Stand-in for Topshelf's HostConfigurator: records what the program configures; the service
-// settings (account, start mode, recovery, timeouts) only matter to an installed Windows service
-// and are kept for the host's start message.
+// Stand-in for Topshelf's HostConfigurator: records the service, its names and the command-line
+// definitions; the service settings (account, start mode, recovery, timeouts, description) only
+// matter to an installed Windows service and are accepted without effect.
 using System;
 using System.Collections.Generic;
 
@@ -10,24 +10,22 @@ namespace Topshelf.HostConfigurators
     {
         internal Func<ServiceControl> ServiceFactory;
         internal readonly Dictionary<string, Action<string>> CommandLineDefinitions = new Dictionary<string, Action<string>>(StringComparer.OrdinalIgnoreCase);
-        internal string ServiceName, DisplayName, Description, Account, StartMode;
-        internal TimeSpan StartTimeout, StopTimeout;
-        internal readonly ServiceRecoveryConfigurator Recovery = new ServiceRecoveryConfigurator();
+        internal string ServiceName, DisplayName;
 
         /// <summary>Where the host writes its own messages (console unless a logging extension replaces it).</summary>
         public Action<string> HostLog { get; set; } = Console.WriteLine;
 
-        public void SetStartTimeout(TimeSpan timeout) => StartTimeout = timeout;
-        public void SetStopTimeout(TimeSpan timeout) => StopTimeout = timeout;
+        public void SetStartTimeout(TimeSpan timeout) { }
+        public void SetStopTimeout(TimeSpan timeout) { }
 
         public void Service<T>() where T : class, ServiceControl, new() => ServiceFactory = () => new T();
 
-        public void RunAsLocalSystem() => Account = "LocalSystem";
-        public void StartAutomatically() => StartMode = "Automatic";
+        public void RunAsLocalSystem() { }
+        public void StartAutomatically() { }
 
-        public void EnableServiceRecovery(Action<ServiceRecoveryConfigurator> configure) => configure(Recovery);
+        public void EnableServiceRecovery(Action<ServiceRecoveryConfigurator> configure) => configure(new ServiceRecoveryConfigurator());
 
-        public void SetDescription(string description) => Description = description;
+        public void SetDescription(string description) { }
         public void SetDisplayName(string displayName) => DisplayName = displayName;
         public void SetServiceName(string serviceName) => ServiceName = serviceName;
 
@@ -37,12 +35,8 @@ namespace Topshelf.HostConfigurators
 
     public class ServiceRecoveryConfigurator
     {
-        internal readonly List<int> RestartDelaysMinutes = new List<int>();
-        internal bool CrashOnly;
-        internal int ResetPeriodDays;
-
-        public ServiceRecoveryConfigurator RestartService(int delayInMinutes) { RestartDelaysMinutes.Add(delayInMinutes); return this; }
-        public ServiceRecoveryConfigurator OnCrashOnly() { CrashOnly = true; return this; }
-        public ServiceRecoveryConfigurator SetResetPeriod(int days) { ResetPeriodDays = days; return this; }
+        public ServiceRecoveryConfigurator RestartService(int delayInMinutes) => this;
+        public ServiceRecoveryConfigurator OnCrashOnly() => this;
+        public ServiceRecoveryConfigurator SetResetPeriod(int days) => this;
     }
 }

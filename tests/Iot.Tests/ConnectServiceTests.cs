@@ -69,9 +69,12 @@ namespace Iot.Tests
             }
         }
 
+        /// <summary>
+        /// What an installation provides: the settings and support-contact folders and the credentials profile.
+        /// </summary>
         private static void WriteCredentials()
         {
-            Directory.CreateDirectory(LoggingConstants.SettingsFolder);
+            Directory.CreateDirectory(LoggingConstants.SupportContactFolder);
             File.WriteAllText(LoggingConstants.CredentialsProfilesFile,
                 "[DORBEFEN_Production]\naws_access_key_id = testing\naws_secret_access_key = testing\nregion = us-east-1\n");
         }
@@ -114,7 +117,7 @@ namespace Iot.Tests
             WriteCredentials();
             File.Delete(LoggingConstants.ContactDataFile);
             var database = Path.Combine(LoggingConstants.SchedulerDataFolder, "JalrotraConnectTaskStore-1.4.0.db");
-            File.Delete(database);
+            if (File.Exists(database)) File.Delete(database);
             var devConfig = Path.Combine(AppContext.BaseDirectory, "DevelopmentConfiguration.ini");
             File.WriteAllText(devConfig, "[JalrotraConnect]\nRemoteProfile=DORBEFEN_Test\n");
             var statusLog = new DeviceLoggingPaths().GetLoggingFilePath(IotMessageFactory.DorbefenProductId, DateTime.Now, MacAddrUtil.GetFirstMacAddress());

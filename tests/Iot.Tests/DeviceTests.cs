@@ -60,6 +60,7 @@ namespace Iot.Tests
             WaitUntilGone(file);
             Assert.Empty(alerts);
             device.Dispose();
+            Directory.Delete(LoggingConstants.GetProductLoggingFolder(pid), true);
         }
     }
 }

@@ -61,6 +61,7 @@ namespace Iot.Tests
             Assert.True(Guid.TryParse(alert["alertId"].ToString(), out _));
 
             Assert.Throws<Exception>(() => new MessageBasedLogger(Msg("iottest.unknown", highId)));
+            Directory.Delete(LoggingConstants.GetProductLoggingFolder(pid), true);
         }
 
         [Fact]
@@ -178,6 +179,7 @@ namespace Iot.Tests
             await writer.ArchiveFile(staged[0]);
             Assert.Empty(Directory.GetFiles(paths.GetArchiveFolderPath(pid, "SN1", old)));
             Assert.Single(new LogFileScanner(writer.DeviceLogging).ScanForLogFiles());
+            Directory.Delete(LoggingConstants.GetProductLoggingFolder(pid), true);
         }
 
         [Fact]

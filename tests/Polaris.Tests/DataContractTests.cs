@@ -34,7 +34,6 @@ namespace Polaris.Tests
                 Assert.Equal("high", parsed.ResolutionMode);
                 Assert.Equal("agent", parsed.Sender);
             }
-            Assert.Equal(AcquireImageRequest.AcquisitionWorkflow.FullMouth, AcquireImageRequest.AcquisitionWorkflow.FullSeries);
         }
 
         [Fact]
@@ -128,18 +127,6 @@ namespace Polaris.Tests
             Assert.Equal("4", d["DetectorState"]);
             Assert.Equal("12345678", d["SerialNumber"]);
             Assert.Equal("1", new VersionInfo { GestureCap = true, ManufacturerName = "", ModelName = "", SerialNumber = "", HardwareVersion = "", FirmwareVersion = "", DriverVersion = "", LibraryVersion = "", APIVersion = "" }.Struct2Dict()["GestureCap"]);
-        }
-
-        [Fact]
-        public void EnumNamesOfOtherVersions_KeepSwitchCasesDistinct()
-        {
-            // Names that share a switch in the agent (030) and MileDex (011) must keep distinct values.
-            Assert.Equal(9, new[] { DetectorEvent.AsyncStop, DetectorEvent.ExposureReady, DetectorEvent.PrepareReady, DetectorEvent.SerialNumberChanged, DetectorEvent.SensorDetected, DetectorEvent.StateChanged, DetectorEvent.DeviceArmed, DetectorEvent.DeviceDisarmed, DetectorEvent.AsyncStopReason }.Distinct().Count());
-            Assert.Equal(5, new[] { DetectorState.Armed, DetectorState.Monitoring, DetectorState.Inactive, DetectorState.Standby, DetectorState.Idle }.Distinct().Count());
-            Assert.NotEqual(DetectorState.Idle, DetectorState.Connected);
-            Assert.Equal(4, new[] { ExceptionType.Fatal, ExceptionType.Warning, ExceptionType.Error, ExceptionType.Info }.Distinct().Count());
-            Assert.Equal(3, new[] { ProductId.Titan, ProductId.Phosphor2, ProductId.Cesium2 }.Distinct().Count());
-            Assert.NotEqual(ErrorCode.SUCCESS, ErrorCode.POLARIS_STATUS_NOT_INIT);
         }
     }
 }

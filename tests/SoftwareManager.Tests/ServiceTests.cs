@@ -27,7 +27,7 @@ namespace SoftwareManager.Tests
         [Fact]
         public void Service_StartsWithItsTaskStoreAndAgent()
         {
-            var store = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"JalroTra\Software Manager\data\") + "SchedulerTaskStore.db";
+            var store = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "JalroTra", "Software Manager", "data", "SchedulerTaskStore.db");
             Assert.True(File.Exists(store));
             // the agent answers on the hub
             _fx.Ui.Next<GetFullComponentsListResponseMsgV1>();

@@ -1,5 +1,3 @@
-using System;
-
 namespace MileDex.Model
 {
     /// <summary>
@@ -7,17 +5,14 @@ namespace MileDex.Model
     /// </summary>
     public class NavigationLocation
     {
-        public NavigationLocation(string key, Uri uri, string localizedName, string icon = "")
+        public NavigationLocation(string key, string localizedName, string icon = "")
         {
             LocalizedName = localizedName;
-            SourceUri = uri;
             SourceKey = key;
             Icon = icon;
         }
 
         public string SourceKey { get; }
-
-        public Uri SourceUri { get; }
 
         public string LocalizedName { get; }
 

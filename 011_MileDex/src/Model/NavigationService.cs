@@ -47,7 +47,7 @@ namespace MileDex.Model
         {
             _pages[key] = typeof(T);
             _locations.RemoveAll(l => l.SourceKey == key);
-            _locations.Add(new NavigationLocation(key, null, localizedName, icon));
+            _locations.Add(new NavigationLocation(key, localizedName, icon));
         }
 
         public void NavigateTo(string pageKey)

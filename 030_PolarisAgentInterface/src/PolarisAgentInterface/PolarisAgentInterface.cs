@@ -779,6 +779,37 @@ namespace PolarisAgentInterface
             }
         }
 
+        // Not built: nothing calls it, and the 9D register tables it writes (Settings9D.Register,
+        // SettingsXLG, SettingsMag) are not in the repository.
+#if SETTINGS_9D_REGISTERS
+        private static ErrorCode Setup9D(ulong deviceId)
+        {
+            ErrorCode response = ErrorCode.POLARIS_INVALID_PARAM;
+
+            foreach (Settings9D.Register record in Settings9D.SettingsXLG)
+            {
+                byte[] data = { record.Value };
+                response = PolarisImports.SetReg(deviceId, RegisterTarget.RegisterTarget_9D70_Electronics, record.Addr, data, 1);
+                if (response != ErrorCode.POLARIS_SUCCESS)
+                {
+                    break;
+                }
+            }
+
+            foreach (Settings9D.Register record in Settings9D.SettingsMag)
+            {
+                byte[] data = { record.Value };
+                response = PolarisImports.SetReg(deviceId, RegisterTarget.RegisterTarget_9D70_Magnet, record.Addr, data, 1);
+                if (response != ErrorCode.POLARIS_SUCCESS)
+                {
+                    break;
+                }
+            }
+
+            return response;
+        }
+#endif
+
         /// <summary>
         /// The library is called only for a non-empty licensee. Otherwise the result of the last
         /// real initialization is returned.

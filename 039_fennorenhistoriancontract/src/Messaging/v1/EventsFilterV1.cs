@@ -22,10 +22,6 @@ namespace fennoren.historian.contract.Messaging.v1
     /// <summary>The same criteria for the page after previous, which ended at keyOffset.</summary>
     public class NextPageFilterV1 : EventsFilterV1
     {
-        public NextPageFilterV1()
-        {
-        }
-
         public NextPageFilterV1(EventsFilterV1 previous, int keyOffset)
         {
             Page = previous.Page + 1;

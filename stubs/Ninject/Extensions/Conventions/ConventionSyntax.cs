@@ -1,5 +1,5 @@
 // Stand-in for Ninject.Extensions.Conventions: kernel.Bind(c => c.FromAssembliesInPath(dir)
-// .SelectAllClasses()/.Select(...).WithAttribute(...)/.InheritedFrom<T>()/.Where(...)
+// .SelectAllClasses()/.Select(...).WithAttribute(...)/.InheritedFrom<T>()
 // .BindAllInterfaces().Configure(...)). Each selected class gets one binding for all its
 // interfaces, so a singleton is one instance whichever interface asks for it.
 using System;
@@ -45,7 +45,7 @@ namespace Ninject.Extensions.Conventions
 
         public ConventionSyntax InheritedFrom<T>() => Where(t => typeof(T).IsAssignableFrom(t) && t != typeof(T));
 
-        public ConventionSyntax Where(Func<Type, bool> filter)
+        private ConventionSyntax Where(Func<Type, bool> filter)
         {
             _filters.Add(filter);
             return this;
