@@ -28,8 +28,9 @@ namespace fennoren.asdu.jobs
 			try
 			{
 				var jdMap = context.MergedJobDataMap;
-				ComponentId = jdMap.GetString("componentId");
-				Version = jdMap.GetString("componentVersion");
+				// The recurring cleanup carries no component; missing keys leave null.
+				jdMap.TryGetString("componentId", out ComponentId);
+				jdMap.TryGetString("componentVersion", out Version);
 
 				var downloadDir = _downloadConfig.DownloadLocation;
 				var installOptions =

@@ -98,8 +98,7 @@ namespace fennoren.asdu.jobs
                 Interrupted = true;
                 return;
             }
-            // These handlers are detached in Cleanup, which dereferences the installer and so also
-            // depends on it having been created.
+            // These handlers are detached in Cleanup.
             _installer.Error += JobErrorEventHandler;
             _installer.StatusUpdate += JobStatusEventHandler;
 

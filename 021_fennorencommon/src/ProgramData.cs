@@ -50,7 +50,16 @@ namespace fennoren.common
         /// </summary>
         private static string GetValueFromRegistry(string baseKey, string valueName)
         {
-            var value = Registry.GetValue($@"HKEY_LOCAL_MACHINE\SOFTWARE\{baseKey}", valueName, null) as string;
+            string value;
+            try
+            {
+                value = Registry.GetValue($@"HKEY_LOCAL_MACHINE\SOFTWARE\{baseKey}", valueName, null) as string;
+            }
+            catch (PlatformNotSupportedException)
+            {
+                // No registry on this system: the value is absent.
+                return null;
+            }
             if (!string.IsNullOrWhiteSpace(value))
             {
                 return value;
@@ -229,7 +238,7 @@ namespace fennoren.common
 
         private static string GetCurrentUserString(string strFieldName, string strValueName, string strDefault)
         {
-            var objKey = Registry.CurrentUser.OpenSubKey(strFieldName);
+            var objKey = Registry.CurrentUser?.OpenSubKey(strFieldName);
             if (objKey == null)
             {
                 return strDefault;
@@ -245,7 +254,7 @@ namespace fennoren.common
 
         private static int GetCurrentUserInt(string strDatabase, string strDatabaseMode, int iDefault)
         {
-            var objKey = Registry.CurrentUser.OpenSubKey(strDatabase);
+            var objKey = Registry.CurrentUser?.OpenSubKey(strDatabase);
             if (objKey == null)
             {
                 return iDefault;

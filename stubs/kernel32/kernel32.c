@@ -5,8 +5,7 @@
  * Exports GetPrivateProfileString/WritePrivateProfileString/GetPrivateProfileInt with the
  * W suffix (UTF-16 strings, CharSet.Unicode), the A suffix (UTF-8, CharSet.Ansi on Linux) and no suffix (either).
  * Sections and keys compare case-insensitively; values are trimmed and lose one pair of quotes.
- * A NULL section lists the section names, a NULL key lists the section's keys (each NUL-terminated,
- * the list ends with a second NUL). Writing a NULL key deletes the section, a NULL value the key.
+ * Writing a NULL value deletes the key.
  * Backslashes in file names are taken as path separators.
  */
 #include <ctype.h>
@@ -118,56 +117,19 @@ static int find_key(ini_file *ini, int start, const char *key, int *end)
     return found;
 }
 
-/* Appends s and its NUL to a double-NUL list; returns 0 once the buffer is full. */
-static int list_add(char *buf, uint32_t size, uint32_t *pos, const char *s)
-{
-    size_t n = strlen(s);
-    if (*pos + n + 2 > size)
-    {
-        if (size >= 2)
-        {
-            size_t room = size - 2 - *pos;
-            memcpy(buf + *pos, s, room);
-            buf[size - 2] = 0; buf[size - 1] = 0;
-            *pos = size - 2;
-        }
-        return 0;
-    }
-    memcpy(buf + *pos, s, n + 1);
-    *pos += n + 1;
-    buf[*pos] = 0;
-    return 1;
-}
-
 uint32_t GetPrivateProfileStringA(const char *section, const char *key, const char *def, char *buf, uint32_t size, const char *file)
 {
     ini_file ini;
     char name[4096], value[4096], *v;
     const char *raw;
-    uint32_t pos = 0;
-    int i, start, end, line;
+    int start, end, line;
     if (!buf || size == 0) return 0;
     buf[0] = 0;
-    if (size > 1) buf[1] = 0;
+    if (!section || !key) return 0;
     pthread_mutex_lock(&ini_lock);
     ini_load(file, &ini);
     pthread_mutex_unlock(&ini_lock);
-    if (!section)
-    {
-        for (i = 0; i < ini.count; i++)
-            if (section_name(ini.lines[i], name, sizeof name) && !list_add(buf, size, &pos, name)) break;
-        ini_free(&ini);
-        return pos;
-    }
     start = find_section(&ini, section);
-    if (!key)
-    {
-        if (start >= 0)
-            for (i = start + 1; i < ini.count && !section_name(ini.lines[i], name, sizeof name); i++)
-                if (key_name(ini.lines[i], name, sizeof name, &raw) && !list_add(buf, size, &pos, name)) break;
-        ini_free(&ini);
-        return pos;
-    }
     line = start >= 0 ? find_key(&ini, start, key, &end) : -1;
     if (line >= 0)
     {
@@ -193,16 +155,12 @@ int WritePrivateProfileStringA(const char *section, const char *key, const char 
     char *path, *newline = NULL;
     FILE *f;
     int i, start, end = 0, line = -1, skip_from = -1, skip_to = -1, insert_at = -1;
-    if (!section || !file) return 0;
+    if (!section || !key || !file) return 0;
     pthread_mutex_lock(&ini_lock);
     ini_load(file, &ini);
     start = find_section(&ini, section);
-    if (start >= 0 && key) line = find_key(&ini, start, key, &end);
-    if (!key)
-    {
-        if (start >= 0) { find_key(&ini, start, "", &end); skip_from = start; skip_to = end; }
-    }
-    else if (!string)
+    if (start >= 0) line = find_key(&ini, start, key, &end);
+    if (!string)
     {
         if (line >= 0) { skip_from = line; skip_to = line + 1; }
     }
@@ -267,7 +225,7 @@ static char *to_utf8(const wchar16 *w)
     return s;
 }
 
-/* Converts len bytes (NULs included) of UTF-8 into out; returns the UTF-16 units written. */
+/* Converts len bytes of UTF-8 into out; returns the UTF-16 units written. */
 static uint32_t from_utf8(const char *s, uint32_t len, wchar16 *out, uint32_t size)
 {
     uint32_t i = 0, o = 0;
@@ -294,13 +252,12 @@ uint32_t GetPrivateProfileStringW(const wchar16 *section, const wchar16 *key, co
 {
     char *s = to_utf8(section), *k = to_utf8(key), *d = to_utf8(def), *f = to_utf8(file);
     char *tmp = malloc((size_t)size * 4 + 2);
-    uint32_t n = 0, list = !s || !k;
-    if (buf && size > list)
+    uint32_t n = 0;
+    if (buf && size > 0)
     {
         n = GetPrivateProfileStringA(s, k, d, tmp, size * 4, f);
-        n = from_utf8(tmp, n, buf, size - 1 - list);
+        n = from_utf8(tmp, n, buf, size - 1);
         buf[n] = 0;
-        if (list) buf[n + 1] = 0;
     }
     free(s); free(k); free(d); free(f); free(tmp);
     return n;

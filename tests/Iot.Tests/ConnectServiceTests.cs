@@ -190,8 +190,11 @@ namespace Iot.Tests
 
                 // Removing the schedule drops the download job and schedules the folder's cleanup.
                 File.Delete(Path.Combine(LoggingConstants.IotAppDataRootFolder, appProduct.ToString(), "schedule.json"));
-                Thread.Sleep(1000);
-                service.Command(201);
+                for (int i = 0; i < 50 && service.Count("Type:fennoren.connect.jobs.IoTProductAppDataCleanupJob") == 0; i++)
+                {
+                    service.Command(201);
+                    Thread.Sleep(200);
+                }
                 service.WaitFor("Type:fennoren.connect.jobs.IoTProductAppDataCleanupJob");
                 Assert.Equal(0, service.Stop());
             }

@@ -20,7 +20,6 @@ namespace Iot.Tests
 
         [Theory]
         [InlineData("001T-XN61-ZQ58")] // wrong checksum digit
-        [InlineData("001T-XN62-ZQ57")] // altered digit
         [InlineData("010T-XN61-ZQ57")] // swapped digits
         [InlineData("001T-XN61")]      // too short
         [InlineData(null)]

@@ -15,29 +15,16 @@ namespace Iot.Tests
     {
         private static string TempFolder() => Directory.CreateTempSubdirectory().FullName;
 
-        private static readonly object DefinitionsLock = new object();
-
-        /// <summary>
-        /// Definitions for MessageBasedLogger, written once into the settings folder before its
-        /// definitions manager first loads them.
-        /// </summary>
-        internal static void WriteTestDefinitions()
-        {
-            lock (DefinitionsLock)
-            {
-                Directory.CreateDirectory(LoggingConstants.SettingsFolder);
-                File.WriteAllText(Path.Combine(LoggingConstants.SettingsFolder, "iottest.json"),
-                    "{\"Priority\":\"normal\",\"properties\":[{\"Name\":\"productId\",\"type\":\"string\",\"Required\":true},{\"Name\":\"serialNum\",\"type\":\"string\",\"Required\":true}]}");
-                File.WriteAllText(Path.Combine(LoggingConstants.SettingsFolder, "iottest.none.json"), "{\"Priority\":\"none\",\"properties\":[]}");
-                File.WriteAllText(Path.Combine(LoggingConstants.SettingsFolder, "iottest.high.json"),
-                    "{\"Priority\":\"high\",\"FileNameTemplate\":\"(?<serialNum>).alert\",\"properties\":[]}");
-            }
-        }
-
         [Fact]
         public async System.Threading.Tasks.Task MessageBasedLogger_RoutesByPriority_ToMemoryDailyLogAndAlertFolder()
         {
-            WriteTestDefinitions();
+            // Definitions in the settings folder, written before MessageBasedLogger's definitions manager first loads them.
+            Directory.CreateDirectory(LoggingConstants.SettingsFolder);
+            File.WriteAllText(Path.Combine(LoggingConstants.SettingsFolder, "iottest.json"),
+                "{\"Priority\":\"normal\",\"properties\":[{\"Name\":\"productId\",\"type\":\"string\",\"Required\":true},{\"Name\":\"serialNum\",\"type\":\"string\",\"Required\":true}]}");
+            File.WriteAllText(Path.Combine(LoggingConstants.SettingsFolder, "iottest.none.json"), "{\"Priority\":\"none\",\"properties\":[]}");
+            File.WriteAllText(Path.Combine(LoggingConstants.SettingsFolder, "iottest.high.json"),
+                "{\"Priority\":\"high\",\"FileNameTemplate\":\"(?<serialNum>).alert\",\"properties\":[]}");
             var pid = Guid.NewGuid();
             string Msg(string type, string id) =>
                 $"{{\"messageType\":\"{type}\",\"productId\":\"{pid}\",\"serialNum\":\"SN7\",\"messageId\":\"{id}\"}}";

@@ -3,9 +3,6 @@ using System.IO;
 using fennoren.asdu.common;
 using fennoren.asdu.db.productmatrix;
 using fennoren.asdu.db.productmatrix.model;
-using Xunit;
-
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace SoftwareManager.Tests
 {
@@ -13,8 +10,8 @@ namespace SoftwareManager.Tests
     /// Builds the product matrix the service reads (ProductMatrix.db in the data folder) with the
     /// signature files in a temp folder:
     /// system S (installed: sys.ini [System] Present=1) offers A 1.0 (installed), A 2.0 and A 10.0
-    /// (not installed), B 1.0 (not installed, product whose primary component is A), B 1.1
-    /// (pre-release), C 1.0 (not installed, no installed product line), D 1.0 (installed: d.dll exists).
+    /// (not installed), B 1.0 (not installed), B 1.1 (pre-release, needs D), all in a product whose
+    /// primary component is A; C 1.0 (not installed, no product) and D 1.0 (installed: d.dll exists).
     /// </summary>
     public static class ProductMatrix
     {

@@ -119,18 +119,25 @@ namespace SoftwareManager.Tests
         }
 
         [Fact]
-        public void S3Downloader_Md5MismatchLeavesErrFile()
+        public void S3Downloader_FailedChecksLeaveErrFile()
         {
-            Put("base/Beta/setup.bin", new byte[] { 1, 2, 3 }, Convert.ToBase64String(new byte[16]));
             _config.RemoteFileBaseDir = "base/";
-            var errors = new List<string>();
-            var downloader = new S3ServiceProviderFactory(_config).CreateNewDownloader("Beta/setup.bin");
-            downloader.Error += (e, inner) => errors.Add(e);
-            downloader.Download();
+            Put("base/Beta/setup.bin", new byte[] { 1, 2, 3 }, Convert.ToBase64String(new byte[16]));
+            // a PE image must carry a valid signature
+            Put("base/Gamma/setup.exe", Encoding.ASCII.GetBytes("MZ unsigned"));
 
-            Assert.Equal(new[] { "Error validating download" }, errors);
-            Assert.True(File.Exists(Path.Combine(_config.DownloadLocation, "Beta", "setup.err")));
-            Assert.False(File.Exists(Path.Combine(_config.DownloadLocation, "Beta", "setup.bin")));
+            foreach (var (file, error) in new[] { ("Beta/setup.bin", "Error validating download"), ("Gamma/setup.exe", "Invalid signing certificate.") })
+            {
+                var errors = new List<string>();
+                var downloader = new S3ServiceProviderFactory(_config).CreateNewDownloader(file);
+                downloader.Error += (e, inner) => errors.Add(e);
+                downloader.Download();
+
+                Assert.Equal(new[] { error }, errors);
+                var local = Path.Combine(_config.DownloadLocation, file);
+                Assert.True(File.Exists(Path.ChangeExtension(local, ".err")));
+                Assert.False(File.Exists(local));
+            }
         }
 
         [Fact]

@@ -51,7 +51,8 @@ namespace SoftwareManager.Tests
             _fx.Ui.Send(new GetFullComponentsListMsgV1());
             ServiceFixture.Wait(() => _fx.Ui.All<GetFullComponentsListResponseMsgV1>().Count > before, "component list");
             var list = _fx.Ui.All<GetFullComponentsListResponseMsgV1>().Last().Components.ToDictionary(c => c.Title);
-            Assert.Equal(SoftwareStates.UpdateAvailable, list["Alpha"].State);
+            // an update, downloaded or not (another test may have downloaded it)
+            Assert.Contains(list["Alpha"].State, new[] { SoftwareStates.UpdateAvailable, SoftwareStates.ApplicationUpdateAvailableDownloadComplete });
             Assert.Equal($"{ProductMatrix.A}_10.0", list["Alpha"].Id);
             Assert.Equal(SoftwareStates.Installed, list["Delta"].State);
         }
@@ -85,12 +86,26 @@ namespace SoftwareManager.Tests
         [Fact]
         public void Download_CanBeCancelled()
         {
-            _fx.Ui.Send(new BeginSoftwareActionMsgV1 { ActionType = SoftwareTaskTypes.Download, ComponentId = ProductMatrix.B, ComponentVersion = "1.0" });
-            var progress = _fx.Ui.Next<SoftwareProgressMsgV1>(m => m.ComponentId == ProductMatrix.B);
-            _fx.Ui.Send(new CancelSoftwareActionMsgV1 { ActionId = progress.ActionId });
+            var memory = new MemoryAppender();
+            var hierarchy = (Hierarchy)LogManager.GetRepository(typeof(Logger).Assembly);
+            hierarchy.Root.AddAppender(memory);
+            try
+            {
+                _fx.Ui.Send(new BeginSoftwareActionMsgV1 { ActionType = SoftwareTaskTypes.Download, ComponentId = ProductMatrix.B, ComponentVersion = "1.0" });
+                var progress = _fx.Ui.Next<SoftwareProgressMsgV1>(m => m.ComponentId == ProductMatrix.B);
+                _fx.Ui.Send(new CancelSoftwareActionMsgV1 { ActionId = progress.ActionId });
 
+                // the job ends (Cleanup) after the downloader stopped
+                string Log() => string.Join("\n", memory.GetEvents().Select(e => e.RenderedMessage));
+                ServiceFixture.Wait(() => Log().Contains("Clean Job..." + ProductMatrix.B), "download job ends");
+                Assert.Contains("Canceled..." + ProductMatrix.B, Log());
+            }
+            finally
+            {
+                hierarchy.Root.RemoveAppender(memory);
+            }
             var folder = Path.Combine(ASDUConstants.ASDUDownloadPath, "Beta", "1.0");
-            ServiceFixture.Wait(() => !File.Exists(Path.Combine(folder, "setup.part")), "partial file removed");
+            Assert.False(File.Exists(Path.Combine(folder, "setup.part")));
             Assert.False(File.Exists(Path.Combine(folder, "setup.exe")));
             Assert.DoesNotContain(_fx.Ui.All<SoftwareStateChangedMsgV1>(m => m.ComponentId == ProductMatrix.B), m => m.State == SoftwareStates.Downloaded);
         }
@@ -141,6 +156,33 @@ namespace SoftwareManager.Tests
 
     public class JobTests
     {
+        [Fact]
+        public void IniSchedulerConfigurationService_SharesSettingsThroughItsFile()
+        {
+            File.Delete(ASDUConstants.ASDUConfigFile);
+            using (var ui = new IniSchedulerConfigurationService())
+            using (var service = new IniSchedulerConfigurationService())
+            {
+                Assert.True(service.UpdateCheckConfiguration.AutoExecute);
+                var changed = new System.Collections.Concurrent.ConcurrentQueue<string>();
+                service.UpdateCheckConfiguration.PropertyChanged += (s, e) => changed.Enqueue(e.PropertyName);
+                var read = 0;
+                service.UpdatesReadHandler += (s, e) => System.Threading.Interlocked.Increment(ref read);
+
+                ui.UpdateCheckConfiguration.StartTime = TimeSpan.FromHours(5);
+                ServiceFixture.Wait(() => read > 0 && service.UpdateCheckConfiguration.StartTime == TimeSpan.FromHours(5), "settings read again");
+                Assert.Contains("StartTime", changed);
+
+                // installers are run from where they are downloaded
+                ui.DownloadConfiguration.DownloadLocation = "/srv/downloads";
+            }
+            var again = new IniSchedulerConfigurationService();
+            Assert.Equal("/srv/downloads", again.InstallConfiguration.InstallerDirectory);
+            Assert.Equal("/srv/downloads", again.DownloadConfiguration.DownloadSettings.DownloadLocation);
+            again.Dispose();
+            File.Delete(ASDUConstants.ASDUConfigFile);
+        }
+
         [Fact]
         public void IoTAppDataRegisterJob_RegistersProductSchedule()
         {

@@ -103,7 +103,11 @@ namespace SoftwareManagerUi.Tests
             app.Execute();
             Assert.Equal(SoftwareTaskTypes.Install, _service.Next<BeginSoftwareActionMsgV1>("beginsoftwareaction").ActionType);
 
-            Model(ToolId).Modify();
+            // An installed component runs its program (here it has none) and asks the service nothing.
+            var tool = Model(ToolId);
+            tool.Execute();
+            Assert.False(string.IsNullOrEmpty(tool.ErrorText));
+            tool.Modify();
             begin = _service.Next<BeginSoftwareActionMsgV1>("beginsoftwareaction");
             Assert.Equal((SoftwareTaskTypes.Install, ToolId), (begin.ActionType, begin.ComponentId));
 

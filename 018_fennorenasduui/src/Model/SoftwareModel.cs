@@ -62,8 +62,14 @@ namespace fennoren.asdu.ui.Model
             switch (State)
             {
                 case SoftwareStates.Installed:
-                    if (!string.IsNullOrEmpty(Executable))
+                    try
+                    {
                         Process.Start(new ProcessStartInfo(Executable) { UseShellExecute = true, WorkingDirectory = Path.GetDirectoryName(Executable) ?? "" });
+                    }
+                    catch (Exception e)
+                    {
+                        ErrorText = e.Message;
+                    }
                     break;
                 case SoftwareStates.Downloaded:
                     _provider?.BeginSoftwareAction(ComponentId, Version, SoftwareTaskTypes.Install);
