@@ -110,7 +110,7 @@ namespace fennoren.asdu.jobs
 		/// </summary>
 		protected virtual void Error(string errorMessage, string innerMessage)
 		{
-			Log?.Error(errorMessage + " " + innerMessage);
+			Log.Error(errorMessage + " " + innerMessage);
 			SchedulerHubAgent.Error(JobId, ComponentId, Version, errorMessage);
 			// new Guid throws if ComponentId is not a valid GUID, and then Interrupted is left
 			// unset.

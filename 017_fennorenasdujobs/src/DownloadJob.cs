@@ -49,7 +49,7 @@ namespace fennoren.asdu.jobs
 			Interrupted = true;
 			// Throws if no downloader has been assigned yet or if it has been cleared by Cleanup.
 			_downloader.Cancel();
-			Log?.Info("Canceled..." + ComponentId + "|" + Version);
+			Log.Info("Canceled..." + ComponentId + "|" + Version);
 		}
 
 		protected override void Cleanup()
@@ -58,7 +58,7 @@ namespace fennoren.asdu.jobs
 			SchedulerHubAgent.MessageReceived -=
 				SchedulerHubAgentOnMessageReceived;
 			_downloader = null;
-			Log?.Info("Clean Job..." + ComponentId + "|" + Version);
+			Log.Info("Clean Job..." + ComponentId + "|" + Version);
 		}
 	}
 }

@@ -36,7 +36,7 @@ namespace fennoren.asdu.jobs
 
         protected override void OnExecute(IJobExecutionContext context)
         {
-            Log?.Info("Starting update check job");
+            Log.Info("Starting update check job");
             try
             {
                 // Only the primary checker is checked for null; the secondary is used without a
@@ -50,9 +50,9 @@ namespace fennoren.asdu.jobs
                 _primaryDownloader.Error += JobErrorEventHandler;
                 _secondaryDownloader.Error += JobErrorEventHandler;
                 
-                Log?.Info("Downloading latest product definitions...");
+                Log.Info("Downloading latest product definitions...");
                 var status = _primaryDownloader.DownloadUpdates();
-                Log?.Info($"Download status { status }");
+                Log.Info($"Download status { status }");
                 // Only NotFound moves on to the global source; every other status, failures
                 // included, stays with the primary result.
                 if (status == DownloadStatus.NotFound)
@@ -60,9 +60,9 @@ namespace fennoren.asdu.jobs
                     // Set before the secondary download so that an error logged in Error names the
                     // source that failed.
                     _currentDownloader = "secondary";
-                    Log?.Info("Primary product information not found, trying global product definitions...");
+                    Log.Info("Primary product information not found, trying global product definitions...");
                     status = _secondaryDownloader.DownloadUpdates();
-                    Log?.Info($"Download status { status }");
+                    Log.Info($"Download status { status }");
                 }
                 // The completion event is skipped after an error, but the install check below is
                 // still scheduled.
@@ -79,7 +79,7 @@ namespace fennoren.asdu.jobs
                     // The message is passed on as the raw string, with no deserialize step.
                     jobParams["message"] = context.MergedJobDataMap.GetString("message");
                 }
-                Log?.Info("Scheduling install check job.");
+                Log.Info("Scheduling install check job.");
                 SchedulerHubAgent.Scheduler.AddJob<InstallCheckJob>(jobParams);
 
             }
@@ -88,7 +88,7 @@ namespace fennoren.asdu.jobs
                 // Handlers are detached in finally so they come off even when a download throws.
                 if (_primaryDownloader != null) _primaryDownloader.Error -= JobErrorEventHandler;
                 if (_secondaryDownloader != null) _secondaryDownloader.Error -= JobErrorEventHandler;
-                Log?.Info("Complete update check job");
+                Log.Info("Complete update check job");
             }
         }
 
@@ -103,7 +103,7 @@ namespace fennoren.asdu.jobs
                 Environment.MachineName, Version, DateTime.Now, Resources.UpdateCheckJob_Execute_Update_Check,
                 EventSeverity.Critical, Resources.UpdateCheckJob_Execute_Update_Check_Complete,
                 errorMessage + "\r\n" + innerMessage);
-            Log?.Error("Download Check Failed [" + _currentDownloader + "] : " + errorMessage + "\r\n" + innerMessage);
+            Log.Error("Download Check Failed [" + _currentDownloader + "] : " + errorMessage + "\r\n" + innerMessage);
             SchedulerHubAgent.SendNotification(Guid.Empty.ToString(), Guid.Empty.ToString(),
                 SoftwareNotificationType.Alert,
                 Resources.UpdateCheckJob_Execute_Update_Check_Error,

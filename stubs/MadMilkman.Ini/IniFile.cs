@@ -39,25 +39,17 @@ namespace MadMilkman.Ini
 
     public class IniSection
     {
-        internal IniSection(string name)
-        {
-            Name = name;
-        }
-
-        public string Name { get; }
         public IniKeyCollection Keys { get; } = new IniKeyCollection();
     }
 
     public class IniKey
     {
-        internal IniKey(string name, string value)
+        internal IniKey(string value)
         {
-            Name = name;
             Value = value;
         }
 
-        public string Name { get; }
-        public string Value { get; set; }
+        public string Value { get; }
     }
 
     /// <summary>
@@ -73,7 +65,7 @@ namespace MadMilkman.Ini
 
         internal IniSection Add(string name)
         {
-            if (!_sections.TryGetValue(name, out var s)) _sections[name] = s = new IniSection(name);
+            if (!_sections.TryGetValue(name, out var s)) _sections[name] = s = new IniSection();
             return s;
         }
     }
@@ -93,7 +85,7 @@ namespace MadMilkman.Ini
 
         internal void Add(string name, string value)
         {
-            _keys[name] = new IniKey(name, value);
+            _keys[name] = new IniKey(value);
         }
     }
 }

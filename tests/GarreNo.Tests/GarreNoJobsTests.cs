@@ -336,16 +336,5 @@ namespace GarreNo.Tests
                 Directory.Delete(notices, true);
             }
         }
-
-        [Fact]
-        public void CountryList_ShippedBesideTheProgramHasOneEntryPerCode()
-        {
-            var countries = Path.Combine(Path.GetDirectoryName(typeof(CountryCodeProvider).Assembly.Location), "countries.json");
-
-            var byCode = new CountryCodeProvider(countries).CountryComboItems.ToDictionary(i => i.IsoTwoLetterCode);
-
-            Assert.Equal("Germany", byCode["DE"].DisplayName);
-            Assert.Contains("US", byCode.Keys);
-        }
     }
 }

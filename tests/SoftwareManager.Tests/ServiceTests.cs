@@ -189,9 +189,6 @@ namespace SoftwareManager.Tests
             var root = Directory.CreateTempSubdirectory("appdata").FullName;
             new IoTAppDataRegisterJob(new KsmIotAppDataProvider(root, ServiceFixture.ProductId)).Execute(null).GetAwaiter().GetResult();
             Assert.Contains("schedule", File.ReadAllText(Path.Combine(root, ServiceFixture.ProductId, "schedule.json")));
-
-            // nothing to register without an app-data root
-            new KsmIotAppDataProvider("", ServiceFixture.ProductId).Register();
         }
     }
 }

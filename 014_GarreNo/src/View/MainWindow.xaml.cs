@@ -1,7 +1,6 @@
 using GarreNo.ViewModel;
 using System.ComponentModel;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Input;
 
 namespace GarreNo.View

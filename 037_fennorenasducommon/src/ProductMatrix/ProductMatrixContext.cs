@@ -35,7 +35,6 @@ namespace fennoren.asdu.db.productmatrix
         public DbSet<ProductLine> ProductLines { get; set; }
         public DbSet<ComponentVersion> ComponentVersions { get; set; }
         public DbSet<Component> Components { get; set; }
-        public DbSet<Product> Products { get; set; }
 
         private static DbConnection CreateConnection(string nameOrConnectionString)
         {

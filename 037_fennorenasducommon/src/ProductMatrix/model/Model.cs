@@ -7,8 +7,7 @@ namespace fennoren.asdu.db.productmatrix.model
     public enum ReleaseStatusEnum
     {
         Released,
-        PreRelease,
-        Withdrawn
+        PreRelease
     }
 
     /// <summary>
