@@ -72,7 +72,7 @@ namespace fennoren.asdu.jobs
 					// The job key's name is the job's id, which its progress and errors carry
 					// and which cancel requests name.
 					JobId = context.JobDetail.Key.Name;
-					ActionId = context.MergedJobDataMap.GetString("actionId") ?? JobId;
+					ActionId = context.MergedJobDataMap.GetString("actionId");
 					Log?.Debug("Calling OnExecute");
 					OnExecute(context);
 				}

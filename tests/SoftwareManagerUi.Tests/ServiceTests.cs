@@ -5,6 +5,7 @@ using System.Threading;
 using fennoren.asdu.common;
 using fennoren.asdu.common.Enums;
 using fennoren.asdu.ui.Model;
+using fennoren.historian.contract.Messaging.v1;
 using MessageHubAgent.Messaging;
 using SoftwareManager.Tests;
 using Xunit;
@@ -14,11 +15,19 @@ namespace SoftwareManagerUi.Tests
     /// <summary>
     /// SoftwareProvider against the software manager service 028 through the hub stand-in. The
     /// service, its hub and its S3 data come from the service's own test fixture (linked, with its
-    /// ProductMatrixFixture.cs, which also turns test parallelization off, so the hubs of this
-    /// project's test classes never overlap).
+    /// ProductMatrixFixture.cs). The "hub" collection keeps this project's hubs from overlapping:
+    /// each fixture points MESSAGEHUB_URL at its own.
     /// </summary>
+    [Collection("hub")]
     public class ServiceTests : IClassFixture<ServiceFixture>
     {
+        private readonly ServiceFixture _fx;
+
+        public ServiceTests(ServiceFixture fx)
+        {
+            _fx = fx;
+        }
+
         private static void Until(Func<bool> condition, string what)
         {
             Assert.True(SpinWait.SpinUntil(condition, TimeSpan.FromSeconds(60)), "timed out waiting for " + what);
@@ -27,6 +36,9 @@ namespace SoftwareManagerUi.Tests
         [Fact]
         public void ServiceList_Download_AndRefusedInstall_RunThroughTheProvider()
         {
+            // The UI comes after the service's first update check: an install check asked for while
+            // that check replaces the product matrix can break the download (reported to swm).
+            _fx.Ui.Next<AddEventMsgV1>(e => e.Category == "Update Check");
             using var provider = new SoftwareProvider(new SignalRMessageClientFactory(), "SoftwareProviderAgent");
             var lists = 0;
             provider.SoftwareUpdatedEventHandler += (s, e) => { if (e.UpdateType == SoftwareListUpdateType.Add) Interlocked.Increment(ref lists); };

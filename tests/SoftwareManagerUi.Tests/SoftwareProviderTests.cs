@@ -19,6 +19,7 @@ namespace SoftwareManagerUi.Tests
     /// <summary>
     /// The software manager UI's SoftwareProvider against a service agent through the hub stand-in.
     /// </summary>
+    [Collection("hub")]
     public class SoftwareProviderTests : IClassFixture<HubFixture>, IDisposable
     {
         private static readonly Guid AppId = Guid.NewGuid();

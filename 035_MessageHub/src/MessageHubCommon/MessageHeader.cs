@@ -1,5 +1,3 @@
-using System;
-
 namespace MessageHubCommon
 {
     /// <summary>
@@ -8,22 +6,16 @@ namespace MessageHubCommon
     /// </summary>
     public class MessageHeader
     {
-        public Guid MessageId { get; set; } = Guid.NewGuid();
-
         public string Sender { get; set; }
 
-        public string SenderName { get; set; }
-
         public string Target { get; set; }
-
-        public Guid? ResponseTo { get; set; }
 
         /// <summary>
         /// Header of a reply: addressed to this message's sender only.
         /// </summary>
         public MessageHeader CreateResponseHeader()
         {
-            return new MessageHeader { Target = Sender, ResponseTo = MessageId };
+            return new MessageHeader { Target = Sender };
         }
     }
 }

@@ -20,7 +20,8 @@ namespace fennoren.asdu.common.Enums
         UpdatesAvailable = ApplicationUpdateAvailableNotDownloaded,
         AvailableForDownload = ApplicationUpdateAvailableNotDownloaded,
 
-        ApplicationUpdateAvailableDownloadComplete = 3,
+        // A downloaded update is installed like any downloaded version: the UI offers Install for it.
+        ApplicationUpdateAvailableDownloadComplete = NotInstalledDownloadComplete,
         Uploaded = ApplicationUpdateAvailableDownloadComplete,
 
         Installed = 4,

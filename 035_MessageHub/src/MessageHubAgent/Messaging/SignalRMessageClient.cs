@@ -87,7 +87,6 @@ namespace MessageHubAgent.Messaging
                 throw new InvalidOperationException($"{Name} is not connected to the message hub at {_configuration.HubUrl}.");
             }
             message.Header ??= new MessageHeader();
-            message.Header.SenderName = Name;
             connection.SendAsync("Send", message.ToString()).GetAwaiter().GetResult();
         }
 
