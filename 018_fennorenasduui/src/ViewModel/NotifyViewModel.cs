@@ -7,7 +7,7 @@ using fennoren.asdu.ui.View;
 namespace fennoren.asdu.ui.ViewModel
 {
     /// <summary>
-    /// Drives the tray icon: opening the main window, checking for updates and exit. It holds the
+    /// Drives the tray icon: opening the main window and exit. It holds the
     /// main view model, so the software provider and its hub connection start with the tray icon.
     /// </summary>
     public class NotifyViewModel : ViewModelBase
@@ -22,7 +22,6 @@ namespace fennoren.asdu.ui.ViewModel
         }
 
         public ICommand OpenCommand { get; }
-        public ICommand CheckForUpdatesCommand => _main.CheckForUpdatesCommand;
         public ICommand ExitApplicationCommand { get; }
 
         /// <summary>
