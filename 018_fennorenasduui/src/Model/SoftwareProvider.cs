@@ -305,13 +305,14 @@ namespace fennoren.asdu.ui.Model
             {
                 NotifySoftwareUpdated(SoftwareListUpdateType.UpdateCheck);
 
+                // Reset before sending, so that a response arriving at once is not lost.
+                _updateCheckEvent.Reset();
                 SendMessage(new BeginSoftwareActionMsgV1
                 {
                     ActionType = SoftwareTaskTypes.CheckForUpdates
                 });
                 if (waitOnResponse)
                 {
-                    _updateCheckEvent.Reset();
                     // wait for a response from the service
                     if (!_updateCheckEvent.WaitOne(30000))
                     {

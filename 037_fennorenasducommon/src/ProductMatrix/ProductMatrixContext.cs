@@ -12,7 +12,9 @@ namespace fennoren.asdu.db.productmatrix
     /// <summary>
     /// The product matrix, a SQLite database. A "name=" connection string is looked up in the
     /// application's configuration; when it is not there the database is ProductMatrix.db in the
-    /// data folder. dropAndCreate empties the database and lays down its tables again.
+    /// data folder. dropAndCreate empties the database and lays down its tables again; without it
+    /// a missing file is not created, so a reader never leaves an empty file where the update
+    /// check moves the downloaded one.
     /// </summary>
     [DbConfigurationType(typeof(ProductMatrixDbConfiguration))]
     public class ProductMatrixContext : DbContext
@@ -26,7 +28,7 @@ namespace fennoren.asdu.db.productmatrix
         }
 
         public ProductMatrixContext(string nameOrConnectionString, bool dropAndCreate)
-            : base(CreateConnection(nameOrConnectionString), true)
+            : base(CreateConnection(nameOrConnectionString, dropAndCreate), true)
         {
             if (dropAndCreate) CreateSchema();
         }
@@ -36,7 +38,7 @@ namespace fennoren.asdu.db.productmatrix
         public DbSet<ComponentVersion> ComponentVersions { get; set; }
         public DbSet<Component> Components { get; set; }
 
-        private static DbConnection CreateConnection(string nameOrConnectionString)
+        private static DbConnection CreateConnection(string nameOrConnectionString, bool dropAndCreate)
         {
             var connectionString = nameOrConnectionString;
             if (nameOrConnectionString.StartsWith("name="))
@@ -44,7 +46,9 @@ namespace fennoren.asdu.db.productmatrix
                 connectionString = ConfigurationManager.ConnectionStrings[nameOrConnectionString.Substring(5)]?.ConnectionString
                                    ?? DefaultConnectionString;
             }
-            return new SQLiteConnection(connectionString);
+            var builder = new SQLiteConnectionStringBuilder(connectionString);
+            if (!dropAndCreate) builder.FailIfMissing = true;
+            return new SQLiteConnection(builder.ConnectionString);
         }
 
         private void CreateSchema()
