@@ -219,14 +219,17 @@ namespace fennoren.asdu.installation
         }
 
         /// <summary>
-        /// Opens a separate service per lookup. Returns null when the dependency is null.
+        /// Opens a separate service per lookup. Returns null when the dependency is null. The
+        /// definition that the install options read is loaded before the service is disposed.
         /// </summary>
         private ComponentVersion GetComponentDependency(ComponentDependency dependency)
         {
             if (dependency == null) return null;
             using (var productsService = new ProductMatrixService())
             {
-                return productsService.SelectComponentVersion(dependency.ComponentId, dependency.MinVersion);
+                var cv = productsService.SelectComponentVersion(dependency.ComponentId, dependency.MinVersion);
+                _ = cv?.ComponentDefinition;
+                return cv;
             }
         }
     }

@@ -3,6 +3,8 @@ using System.Linq;
 using fennoren.asdu.common;
 using fennoren.asdu.common.Enums;
 using fennoren.asdu.dataservice;
+using fennoren.asdu.db.productmatrix;
+using fennoren.asdu.db.productmatrix.model;
 using fennoren.asdu.installation;
 using Xunit;
 
@@ -60,6 +62,28 @@ namespace SoftwareManager.Tests
             Assert.Contains(all, o => o.Title == "Beta" && o.Version == "1.1");
             // without normalising, every newer version of A is an update
             Assert.Equal(new[] { "10.0", "2.0" }, all.Where(o => o.Title == "Alpha").Select(o => o.Version).OrderBy(v => v));
+        }
+
+        [Fact]
+        public void InstallChecker_ListsMissingDependencyBesideComponent()
+        {
+            // B 1.0 needs D 3.1, which is not installed and not in the system's list
+            var dir = ProductMatrix.Build();
+            File.Delete(Path.Combine(dir, "d.dll"));
+            using (var ctx = new ProductMatrixContext(DbSettings.ProductMatrixConnection, false))
+            {
+                var d31 = new ComponentVersion { Component_Id = ProductMatrix.D, Version = "3.1", Location = "Delta/3.1/setup.exe" };
+                d31.InstallationSignatures.Add(new InstallationSignatureFile { Path = Path.Combine(dir, "d31.dll"), Name = "d31.dll" });
+                ctx.ComponentVersions.Add(d31);
+                ctx.ComponentVersions.Single(cv => cv.Component_Id == ProductMatrix.B && cv.Version == "1.0")
+                    .ComponentDependencies.Add(new ComponentDependency { ComponentId = ProductMatrix.D, MinVersion = "3.1" });
+                ctx.SaveChanges();
+            }
+
+            var options = new InstallServiceProvider().CreateNewInstallChecker(new InstallCheckConfiguration(), dir).GetInstallOptions(true).ToDictionary(o => o.Title);
+            Assert.Equal(SoftwareStates.NotInstalledNotDownloaded, options["Beta"].State);
+            Assert.Equal("3.1", options["Delta"].Version);
+            Assert.Equal(SoftwareStates.NotInstalledNotDownloaded, options["Delta"].State);
         }
 
         [Fact]
