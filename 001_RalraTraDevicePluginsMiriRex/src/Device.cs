@@ -112,12 +112,13 @@ namespace RalraTra.DevicePlugins.MiriRex
         _pluginName = pluginName;
       }
 
-      // This throws if the path cannot be loaded. It also resets nothing, so a reference from an
-      // earlier open can stay set.
+      // This throws if the path cannot be loaded. A loaded driver replaces both references from
+      // an earlier open.
       pluginObj = PluginScanner.OpenPlugin(_pluginName);
       if (pluginObj != null)
       {
         Process curProcess = Process.GetCurrentProcess();
+        _device = null;
         _deviceEx = pluginObj as IDigitalSensorEx;
         if (_deviceEx != null)
         {
@@ -321,7 +322,10 @@ namespace RalraTra.DevicePlugins.MiriRex
 				for (int i = 0; i < modes.Length; i++)
 				{
 					var splittedModes = modeSplitterPattern.Split(modes[i]);
-					modes[i] = splittedModes[1];
+					if (splittedModes.Length > 1)
+					{
+						modes[i] = splittedModes[1];
+					}
 				}
 			}
 			return modes;
