@@ -153,6 +153,7 @@ namespace RalraTra.DevicePlugins.MiriRex
 			var plugins = new List<PluginInfo>();
 			foreach (var plugin in pluginsInfo.Where(pi => pi.Name != pluginName).ToArray())
 			{
+				modes = new String[] { };
 				// OpenPlugin is outside the try block, so a driver that cannot be loaded throws
 				// out of this method.
 				var currentPlugin = OpenPlugin(plugin.InternalID.Split(new char[] { ',' })[1]);
@@ -175,8 +176,8 @@ namespace RalraTra.DevicePlugins.MiriRex
 					}
 				}
 				catch (Exception) { }
-				// modes is not reset between drivers, so one that throws or implements neither
-				// interface is judged by the previous driver's modes.
+				// modes is reset for each driver, so one that throws or implements neither
+				// interface reports no modes.
 				if (modes != null)
 				{
 					if (modes.Length <= 2 && modes.Length != 0 && modes[0].Contains(_modePattern))
