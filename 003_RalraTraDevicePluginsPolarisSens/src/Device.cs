@@ -33,6 +33,7 @@ namespace RalraTra.DevicePlugins.PolarisSensors
         private static bool _hasSensorDetectedXray;
         private static bool _isImageReadyForTransfer;
         private static PolarisSensor[] SensorList { get; set; } = new PolarisSensor[0];
+        private static readonly object SensorListLock = new object();
         private static int _sensorCount;
         private static bool _hasHardwareErrorOccurred;
         private static bool _configMismatch;
@@ -199,7 +200,7 @@ namespace RalraTra.DevicePlugins.PolarisSensors
                 var message = string.Empty;
                 var prdName = string.Empty;
                 var sensor = new PolarisSensor();
-                lock (SensorList)
+                lock (SensorListLock)
                 {
                     for (var i = 0; i < SensorList?.Length; i++)
                     {
@@ -313,7 +314,7 @@ namespace RalraTra.DevicePlugins.PolarisSensors
                                 {
                                     _hasHardwareErrorOccurred = true;
                                 }
-                                lock (SensorList)
+                                lock (SensorListLock)
                                 {
                                     SensorList = new PolarisSensor[0];
                                 }
@@ -518,7 +519,7 @@ namespace RalraTra.DevicePlugins.PolarisSensors
         /// </summary>
         public void WaitForImage()
         {
-            lock (SensorList)
+            lock (SensorListLock)
             {
                 if (SensorList.Length == 0)
                 {
@@ -769,7 +770,7 @@ namespace RalraTra.DevicePlugins.PolarisSensors
                     if (!Progress.Startup.WaitOne(250))
                     {
                         int SLCount;
-                        lock (SensorList)
+                        lock (SensorListLock)
                         {
                             SLCount = SensorList.Length;
                         }
@@ -791,7 +792,7 @@ namespace RalraTra.DevicePlugins.PolarisSensors
                         }
                     }
 
-                    lock (SensorList)
+                    lock (SensorListLock)
                     {
                         if (SensorList.Length == 0)
                         {
@@ -823,14 +824,14 @@ namespace RalraTra.DevicePlugins.PolarisSensors
                 switch (_binningMode)
                 {
                     case BinningMode.UltraResolution:
-                        lock (SensorList)
+                        lock (SensorListLock)
                         {
                             return SensorList.Length == 0
                                 ? "Ultra Resolution Mode"
                                 : $"{_selectedSensor.SerialNumber} - Ultra Resolution Mode";
                         }
                     case BinningMode.HighResolution:
-                        lock (SensorList)
+                        lock (SensorListLock)
                         {
                             return SensorList.Length == 0
                                 ? "High Resolution Mode"
@@ -857,7 +858,7 @@ namespace RalraTra.DevicePlugins.PolarisSensors
 
                     var serialNumber = values[0].Trim();
                     modetemp = values[1].Trim();
-                    lock (SensorList)
+                    lock (SensorListLock)
                     {
                         _selectedSensor = SensorList.FirstOrDefault(s => s.SerialNumber == serialNumber);
                     }
@@ -866,7 +867,7 @@ namespace RalraTra.DevicePlugins.PolarisSensors
                 {
                     // A bare mode name selects the first listed sensor. With an empty list, the
                     // previous selection is kept.
-                    lock (SensorList)
+                    lock (SensorListLock)
                     {
                         if (SensorList.Length != 0)
                         {
@@ -901,7 +902,7 @@ namespace RalraTra.DevicePlugins.PolarisSensors
         private static ErrorCode EnumerateBrand(bool allBrands = false)
         {
             ErrorCode result;
-            lock (SensorList)
+            lock (SensorListLock)
             {
                 _sensorCount = 0;
                 result = PolarisImports.GetSensorCount.Invoke(out _sensorCount);
@@ -975,7 +976,7 @@ namespace RalraTra.DevicePlugins.PolarisSensors
                 EnumerateBrand(true);
 
                 bool connecting;
-                lock (SensorList)
+                lock (SensorListLock)
                 {
                     connecting = SensorList.Any(sensor =>
                         sensor.DetectorState == DetectorState.DETECTOR_CONNECTING_STATE ||
@@ -991,7 +992,7 @@ namespace RalraTra.DevicePlugins.PolarisSensors
         {
             EnumerateBrand(true);
             bool found;
-            lock (SensorList)
+            lock (SensorListLock)
             {
                 found = SensorList.Any(sensor => sensor.SensorId == serNum);
             }
