@@ -322,13 +322,23 @@ namespace IotMessages
                     {
                         // Placeholders whose field is absent from the message stay in the file
                         // name unchanged.
-                        fileNameTemplate = fileNameTemplate.Replace($"(?<{group}>)", FormatField(group));
+                        fileNameTemplate = fileNameTemplate.Replace($"(?<{group}>)", ToSafeFileNamePart(FormatField(group)));
                     }
                 }
             }
 
             return Path.Combine(DeviceLogging.LoggingPaths.GetAlertsFolderPath(DeviceLogging.ProductId), 
                                 fileNameTemplate);
+        }
+
+        private static string ToSafeFileNamePart(string value)
+        {
+            foreach (char c in Path.GetInvalidFileNameChars())
+            {
+                value = value.Replace(c, '_');
+            }
+
+            return value.Replace("..", "__");
         }
 
         private string FormatField(string propertyName) 
