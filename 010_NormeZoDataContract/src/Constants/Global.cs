@@ -6,7 +6,7 @@ namespace NormeZo.DataContract.Constants
         /// Used when the registry holds no port value.
         /// </summary>
         public const int DefaultPort = 9060;
-        public const string DefaultDateTimeFormat = "dd/MM/yy hh:mm:ss.fffff";
+        public const string DefaultDateTimeFormat = "dd/MM/yy HH:mm:ss.fffff";
 
     }
 }
