@@ -299,17 +299,17 @@ namespace MileDex
                 switch (req.Command.ToLowerInvariant())
                 {
                     case "service_active":
-                        lock (MonitorInformationViewModel.Sensors)
+                        Application.Current?.Dispatcher?.Invoke(new Action(() =>
                         {
-                            // The NoSensors text is shown only when the displayed list is empty.
-                            if (MonitorInformationViewModel.Sensors.Count == 0 && MonitorInformation._Message != null)
+                            lock (MonitorInformationViewModel.Sensors)
                             {
-                                Application.Current?.Dispatcher?.Invoke(new Action(() =>
+                                // The NoSensors text is shown only when the displayed list is empty.
+                                if (MonitorInformationViewModel.Sensors.Count == 0 && MonitorInformation._Message != null)
                                 {
                                     MonitorInformation._Message.Text = MileDex.Properties.Resources.NoSensors;
-                                }));
+                                }
                             }
-                        }
+                        }));
                         break;
                     case "service_shutdown":
                         Application.Current?.Dispatcher?.Invoke(new Action(() =>
