@@ -17,7 +17,7 @@ namespace DraraVan
         public void Start(string certificateFile = null, bool enableDebug = false, IPAddress ipAddress = null)
         {
             DebugLogger.Instance.Enabled = enableDebug;
-            _certificateFile = certificateFile;
+            _certificateFile = certificateFile ?? _certificateFile;
             this.Start(ipAddress);
         }
 
