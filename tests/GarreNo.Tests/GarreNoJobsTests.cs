@@ -214,6 +214,15 @@ namespace GarreNo.Tests
         }
 
         [Fact]
+        public void AccountService_StartsWhenASharedCopyIsUnreadable()
+        {
+            Directory.CreateDirectory(SharedFolder);
+            File.WriteAllText(SharedFile, "{\"ContactKey\":");
+
+            Assert.True(StartAccountService().IsSignUpNeeded);
+        }
+
+        [Fact]
         public void AccountSync_TakesTheSharedCopyOnlyWhenItIsNewer()
         {
             var local = NewAccount(TestKey);

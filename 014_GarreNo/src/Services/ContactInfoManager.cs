@@ -150,9 +150,18 @@ namespace GarreNo.Services
                 var sharedFile = Path.Combine(sharedFolder, "DorbefenOptIn.json");
                 if (File.Exists(sharedFile))
                 {
-                    // A missing or unreadable file or malformed JSON throws out of this method.
-                    // The constructor does not catch it, but SyncAccountSettings does.
-                    var remoteAccountInfo = JsonConvert.DeserializeObject<OptInMessage>(File.ReadAllText(sharedFile));
+                    // A missing or unreadable file or malformed JSON is logged and that share is
+                    // skipped, so the remaining shares are still checked.
+                    OptInMessage remoteAccountInfo;
+                    try
+                    {
+                        remoteAccountInfo = JsonConvert.DeserializeObject<OptInMessage>(File.ReadAllText(sharedFile));
+                    }
+                    catch (Exception exception)
+                    {
+                        this._logger?.Warn($"Unreadable Remote Settings - Share[{sharedFolder}] : {exception.Message}");
+                        continue;
+                    }
 
                     if (remoteAccountInfo != null && IsContactKeyValid(remoteAccountInfo.ContactKey))
                     {
@@ -305,7 +314,7 @@ namespace GarreNo.Services
                 }
                 catch (Exception exception)
                 {
-                    _logger.Error(exception.ToString());
+                    _logger?.Error(exception.ToString());
                 }
                 finally
                 {
