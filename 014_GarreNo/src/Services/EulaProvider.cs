@@ -44,13 +44,14 @@ namespace GarreNo.Services
             {
                 try
                 {
-                    _eulaIndex = JsonConvert.DeserializeObject<EulaIndex>(File.ReadAllText(_eulaIndexFilename));
+                    var eulaIndex = JsonConvert.DeserializeObject<EulaIndex>(File.ReadAllText(_eulaIndexFilename));
                     // The write time is kept so SyncEulaIndices can spot a changed index file and
                     // reload it.
-                    _eulaIndex.ModifiedDateTime = File.GetLastWriteTime(_eulaIndexFilename);
+                    eulaIndex.ModifiedDateTime = File.GetLastWriteTime(_eulaIndexFilename);
                     // The neutral English entry is the fallback when no file exists for the user's
                     // language.
-                    _eulaIndex.Default = _eulaIndex.EulaEntries.FirstOrDefault(i => i.Culture.IsNeutralCulture && i.Culture.TwoLetterISOLanguageName == "en");
+                    eulaIndex.Default = eulaIndex.EulaEntries.FirstOrDefault(i => i.Culture.IsNeutralCulture && i.Culture.TwoLetterISOLanguageName == "en");
+                    _eulaIndex = eulaIndex;
                 }
                 catch (Exception ex)
                 {
