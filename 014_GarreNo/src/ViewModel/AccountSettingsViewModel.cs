@@ -259,10 +259,10 @@ namespace GarreNo.ViewModel
             set
             {
                 // Country follows the selection, and its setter runs the Country rules; a null
-                // selection would throw here.
+                // selection clears Country.
                 if (Set(ref _countrySelection, value))
                 {
-                    Country = _countrySelection.IsoTwoLetterCode;
+                    Country = _countrySelection?.IsoTwoLetterCode;
                 }
             }
         }
@@ -480,7 +480,7 @@ namespace GarreNo.ViewModel
 
                 TryCountrySelection(_optInInfo.Country);
 
-                IsOptIn = _optInInfo.OptIn;
+                Set(ref _isOptIn, _optInInfo.OptIn, nameof(IsOptIn));
 
                 IsEditingAllowed = AllowEditing();
             }
@@ -505,8 +505,9 @@ namespace GarreNo.ViewModel
         private void TryCountrySelection(string countryCode)
         {
             // Falls back to the current region's code; if that is also absent, selection stays
-            // null. TryGetValue throws when countryCode is null.
-            if (!_countrySelectionCollectionReverseLookup.TryGetValue(countryCode, out var selection))
+            // null. A null countryCode goes straight to the fallback.
+            CountryComboItem selection = null;
+            if (countryCode == null || !_countrySelectionCollectionReverseLookup.TryGetValue(countryCode, out selection))
             {
                 _countrySelectionCollectionReverseLookup.TryGetValue(RegionInfo.CurrentRegion.TwoLetterISORegionName, out selection);
             }
