@@ -13,7 +13,7 @@ namespace fennoren.asdu.installation
         /// </summary>
         public static void ExtractIso(string isoName, string extractionPath)
         {
-            using (var fileStream = File.Open(isoName, FileMode.Open))
+            using (var fileStream = File.Open(isoName, FileMode.Open, FileAccess.Read))
             {
                 var cdReader = new CDReader(fileStream, true, true);
 
