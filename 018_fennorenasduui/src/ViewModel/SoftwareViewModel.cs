@@ -274,7 +274,7 @@ namespace fennoren.asdu.ui.ViewModel
             {
                 switch (State)
                 {
-                    case SoftwareStates.RemovalAvailable:
+                    case SoftwareStates.UpdateAvailable:
                         return Resources.SoftwareViewModel_ActionText_Update;
                     case SoftwareStates.Downloaded:
                         return Resources.SoftwareViewModel_ActionText_Install;
