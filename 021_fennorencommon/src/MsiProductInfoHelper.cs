@@ -68,7 +68,7 @@ namespace fennoren.common
             var sidBuffer = new StringBuilder(512);
 
             uint index = 0;
-            // Passed by ref, so the SID buffer size can be rewritten by each call; it is not reset
+            // Passed by ref, so the SID buffer size can be rewritten by each call; it is reset
             // between iterations.
             uint dwSidSize = 512;
 
@@ -93,6 +93,7 @@ namespace fennoren.common
 
                 // increment for next iteration
                 index++;
+                dwSidSize = 512;
             }
 
             // Adds registry entries after the installer list, so the same product can appear twice
