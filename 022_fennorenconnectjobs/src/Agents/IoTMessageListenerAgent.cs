@@ -195,8 +195,8 @@ namespace fennoren.connect.jobs.Agents
                 {
                     if (messageHandler.CanHandleMessage(jo))
                     {
-                        _log.Info("Message handler " + messageHandler.GetType().Name + " invoked");
-                        _log.Debug(message);
+                        _log?.Info("Message handler " + messageHandler.GetType().Name + " invoked");
+                        _log?.Debug(message);
                         messageHandler.HandleMessage(jo);
                         break;
                     }
@@ -204,7 +204,7 @@ namespace fennoren.connect.jobs.Agents
             }
             catch (Exception ex)
             {
-                _log.Error($"Error processing message\r\n{message}\r\n{ex}");
+                _log?.Error($"Error processing message\r\n{message}\r\n{ex}");
             }
         }
     }
