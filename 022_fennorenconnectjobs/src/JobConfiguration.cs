@@ -88,7 +88,7 @@ namespace fennoren.connect.jobs
             {
                 RepeatInterval = 0,
                 StartTime = delay,
-                Repeats = -1
+                Repeats = 0
             };
         }
 
