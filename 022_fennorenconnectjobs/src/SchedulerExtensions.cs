@@ -39,7 +39,7 @@ namespace fennoren.connect.jobs
             // always overwritten with the generated id.
             job.JobDataMap["actionId"] = actionId;
 
-            Scheduler.ScheduleJob(job, trigger);
+            Scheduler.ScheduleJob(job, trigger).GetAwaiter().GetResult();
 
             return actionId;
         }
@@ -63,7 +63,7 @@ namespace fennoren.connect.jobs
 
             job.JobDataMap["actionId"] = actionId;
 
-            Scheduler.ScheduleJob(job, jobTrigger);
+            Scheduler.ScheduleJob(job, jobTrigger).GetAwaiter().GetResult();
 
             return actionId;
         }
@@ -84,7 +84,7 @@ namespace fennoren.connect.jobs
 
             job.JobDataMap["actionId"] = jobId;
 
-            Scheduler.ScheduleJob(job, trigger);
+            Scheduler.ScheduleJob(job, trigger).GetAwaiter().GetResult();
 
             return jobId;
         }
@@ -127,7 +127,7 @@ namespace fennoren.connect.jobs
 
             job.JobDataMap["actionId"] = actionId;
 
-            Scheduler.ScheduleJob(job, trigger);
+            Scheduler.ScheduleJob(job, trigger).GetAwaiter().GetResult();
 
             return actionId;
         }
