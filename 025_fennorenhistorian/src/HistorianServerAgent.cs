@@ -61,9 +61,9 @@ namespace fennoren.historian
                 events = AddStartDateFilter(events, request.Filter);
                 events = AddEndDateFilter(events, request.Filter);
 
-                // Paging below walks this order, so the key cutoff assumes newer events have
-                // higher keys.
-                events = events.OrderByDescending(e => e.Date);
+                // Paging below walks this order and cuts by key, so events are ordered by key,
+                // newest insert first.
+                events = events.OrderByDescending(e => e.EventKey);
 
                 // The query is passed as IEnumerable, so paging runs in memory after all filtered
                 // rows are fetched.

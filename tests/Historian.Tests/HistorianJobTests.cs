@@ -71,14 +71,14 @@ namespace Historian.Tests
             string[] Titles(System.Collections.Generic.List<fennoren.historian.contract.Messaging.v1.HistorianEventV1> events) =>
                 events.Select(e => e.Summary).ToArray();
 
-            Assert.Equal(new[] { "title 0", "title 1", "title 2" }, Titles(Query(source)));
-            Assert.Equal(new[] { "title 0", "title 1", "title 2" }, Titles(Query(source.Substring(3))));
+            Assert.Equal(new[] { "title 2", "title 1", "title 0" }, Titles(Query(source)));
+            Assert.Equal(new[] { "title 2", "title 1", "title 0" }, Titles(Query(source.Substring(3))));
             Assert.Equal(new[] { "title 0" }, Titles(Query(source, version: "1.0")));
             Assert.Equal(new[] { "title 1" }, Titles(Query(source, category: "Download")));
-            Assert.Equal(new[] { "title 1", "title 2" }, Titles(Query(source, severity: EventSeverity.Error)));
+            Assert.Equal(new[] { "title 2", "title 1" }, Titles(Query(source, severity: EventSeverity.Error)));
             // A start date counts from the start of its day, an end date to the end of its day.
-            Assert.Equal(new[] { "title 0", "title 1" }, Titles(Query(source, start: Noon.AddDays(-3).Date.AddHours(23))));
-            Assert.Equal(new[] { "title 1", "title 2" }, Titles(Query(source, end: Noon.AddDays(-3).Date)));
+            Assert.Equal(new[] { "title 1", "title 0" }, Titles(Query(source, start: Noon.AddDays(-3).Date.AddHours(23))));
+            Assert.Equal(new[] { "title 2", "title 1" }, Titles(Query(source, end: Noon.AddDays(-3).Date)));
             Assert.Empty(Query(source, version: "1.0", severity: EventSeverity.Error));
         }
 
@@ -98,6 +98,14 @@ namespace Historian.Tests
             Assert.Equal(Enumerable.Range(0, 5).Select(i => $"title {4 - i}"), second.Select(e => e.Summary));
             Assert.True(second.Max(e => e.EventKey) < first.Min(e => e.EventKey));
             HistorianFixture.Wait(() => !agent.IsNextPageAvailable(), "no page after the last");
+
+            // Dates given out of insertion order still page without repeats or gaps.
+            string late = NewSource();
+            Add(25, i => (Guid.NewGuid(), late, "1.0", "Install", EventSeverity.Info, Noon.AddMinutes(-i)));
+            var pages = Query(late);
+            HistorianFixture.Wait(agent.IsNextPageAvailable, "next page offered");
+            pages.AddRange(_f.Subscriber.Request(agent.GetNextPage));
+            Assert.Equal(Enumerable.Range(0, 25).Select(i => $"title {24 - i}"), pages.Select(e => e.Summary));
         }
 
         [Fact]
