@@ -177,7 +177,7 @@ namespace CommonData
         public static extern ErrorCode SetReg(ulong deviceId, RegisterTarget registerTarget, byte address, byte[] data, ulong length);
 
         [DllImport(APIDirect, CallingConvention = CallingConvention.StdCall)]
-        public static extern ErrorCode GetReg(ulong deviceId, RegisterTarget registerTarget, byte address, out byte[] data, ulong length);
+        public static extern ErrorCode GetReg(ulong deviceId, RegisterTarget registerTarget, byte address, [Out] byte[] data, ulong length);
 
         [DllImport(APIDirect, CallingConvention = CallingConvention.StdCall)]
         public static extern ErrorCode GetCRC(ulong deviceId, FileType fileType, out ushort crc);
