@@ -14,10 +14,9 @@ namespace PolarisAdmin
     public class PolarisAdminSubscriber
     {
         /// <summary>
-        /// Static, so every instance shares one subscriber and constructing a second instance
-        /// replaces it.
+        /// Per instance, so each instance manages its own subscriber.
         /// </summary>
-        private static AutomationSubscriber subscriber;
+        private AutomationSubscriber subscriber;
 
         /// <summary>
         /// Always empty here; the set is handed to Subscribe as the command tag filter.
