@@ -308,6 +308,7 @@ namespace PolarisAgentInterface
             _commandTagFilters.Add("acquire image");
             _commandTagFilters.Add("voiceCommand");
             _commandTagFilters.Add("CancelAcquistionRequest");
+            _commandTagFilters.Add("monitor_up");
             _subscriber.CommandRequested += CommandRequested;
             _subscriber.OnConnected += OnConnected;
             _subscriber.OnReconnecting += OnReconnecting;
@@ -446,12 +447,14 @@ namespace PolarisAgentInterface
         private static readonly ILog _log = LogManager.GetLogger(typeof(PolarisAgentSubscriber));
 
         /// <summary>
-        /// Disposing only sets the flag; it does not stop or unsubscribe.
+        /// Disposing stops and unsubscribes the subscriber if it is still running, then sets the flag.
         /// </summary>
         private void Dispose(bool disposing)
         {
             if (!IsDisposed)
             {
+                if (disposing && _subscriber != null)
+                    Stop();
                 IsDisposed = true;
             }
         }
