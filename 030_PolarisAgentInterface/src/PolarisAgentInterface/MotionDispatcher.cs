@@ -211,6 +211,9 @@ namespace PolarisAgentInterface
                         State = sensor.DetectorState,
                     };
 
+                    if (!IsGesturesEnabled())
+                        md.MotionSuspend.Set();
+
                     lock (MotionList)
                     {
                         MotionList.Add(md);
