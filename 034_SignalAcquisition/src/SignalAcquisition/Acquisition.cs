@@ -51,6 +51,7 @@ namespace SignalAcquisition
                 return false;
             // Subscribed before the commands below are sent, so their replies reach OnDataReceived
             // too.
+            _serialPort.DataReceived -= OnDataReceived;
             _serialPort.DataReceived += OnDataReceived;
             _serialPort.Send("*setdb159V1");
             _serialPort.Send("*dev");
@@ -73,6 +74,7 @@ namespace SignalAcquisition
             }
             catch (Exception)
             {
+                _serialPort.Close();
                 return false;
             }
             return true; 
@@ -111,8 +113,8 @@ namespace SignalAcquisition
         }
 
         /// <summary>
-        /// The flag is set before Initialize, so a failed first call leaves AcquisitionStarted true
-        /// and later calls return true without retrying.
+        /// The flag is set before Initialize and cleared again if the call fails, so a later call
+        /// retries.
         /// </summary>
         public bool Start()
         {
@@ -126,7 +128,10 @@ namespace SignalAcquisition
                 if (!_initialized)
                 {
                     if (!Initialize())
+                    {
+                        AcquisitionStarted = false;
                         return false;
+                    }
                     _initialized = true;
                 }
 
@@ -142,23 +147,27 @@ namespace SignalAcquisition
                 Console.WriteLine(ex);
             }
 
+            AcquisitionStarted = false;
             return false;
         }
 
         private void ReadMeasurementQueue()
         {
-            while (true)
+            while (AcquisitionStarted)
             {
                 try
                 {
                     _dataAvilablEvent.WaitOne();
-                    // The event can be set when the queue is empty, and that ends this loop for
-                    // good; the Count read here is outside the lock.
-                    if (_queueDataString.Count == 0)
-                        break;
                     string message;
                     lock (_queueDataStringSync)
+                    {
+                        // The event can be set when the queue is empty; the loop then waits again.
+                        if (_queueDataString.Count == 0)
+                            continue;
                         message = _queueDataString.Dequeue();
+                        if (_queueDataString.Count > 0)
+                            _dataAvilablEvent.Set();
+                    }
 
                     if (string.IsNullOrEmpty(message))
                         continue;
@@ -192,6 +201,10 @@ namespace SignalAcquisition
             _serialPort.Send("*stop");
             _serialPort.Send("*Zon");
             _serialPort.Close();
+            AcquisitionStarted = false;
+            _initialized = false;
+            _busy.Set();
+            _dataAvilablEvent.Set();
         }
 
         /// <summary>
@@ -202,7 +215,7 @@ namespace SignalAcquisition
         {
             try
             {
-                while (true)
+                while (AcquisitionStarted)
                 {
                     _busy.Reset();
 
