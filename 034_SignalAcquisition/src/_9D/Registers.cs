@@ -83,7 +83,7 @@ namespace _9D
             OUT_Z_L_M = 0x2C,
             OUT_Z_H_M = 0x2D,
             INT_CFG_M = 0x30,
-            INT_SRC_M = 0x30,
+            INT_SRC_M = 0x31,
             INT_THS_L_M = 0x32,
             INT_THS_H_M = 0x33;
 
