@@ -23,9 +23,8 @@ namespace NormeZo.DataContract
         {
             get
             {
-                // Uses a 12-hour clock without AM/PM, the same pattern as
-                // Global.DefaultDateTimeFormat.
-                return $"{this.ConnectedDate.ToString("dd/MM/yy hh:mm:ss.fffff")}: {this.Sender} - {this.SubscriberID}";
+                // Uses a 24-hour clock, the same pattern as Global.DefaultDateTimeFormat.
+                return $"{this.ConnectedDate.ToString("dd/MM/yy HH:mm:ss.fffff")}: {this.Sender} - {this.SubscriberID}";
             }
         }
     }
