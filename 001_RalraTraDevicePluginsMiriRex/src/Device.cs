@@ -17,7 +17,7 @@ namespace RalraTra.DevicePlugins.MiriRex
 	public static readonly string JalroTraBrand = "JalroTra";
 	public static readonly string SydaviaBrand = "SYDAVIA";
 	public static readonly string GendexBrand = "Gendex";
-	private static string _pluginName = string.Empty;
+	private static string _pluginPath = string.Empty;
 
     public static readonly string JalroTraFusion = "JalroTraFusion";
     public static readonly string JalroTraPolaris = "JalroTraPolaris";
@@ -100,21 +100,21 @@ namespace RalraTra.DevicePlugins.MiriRex
     /// </summary>
     public void OpenSensorEx(string pluginName, Modality modality, string configuration)
     {
-      var tmp = pluginName.Split(new char[] {','});
+      var parts = pluginName.Split(new char[] {','});
       string brand = "";
-      if (tmp.Length == 2)
+      if (parts.Length == 2)
       {
-        brand = tmp[0];
-        _pluginName = tmp[1];
+        brand = parts[0];
+        _pluginPath = parts[1];
       }
       else
       {
-        _pluginName = pluginName;
+        _pluginPath = pluginName;
       }
 
       // This throws if the path cannot be loaded. A loaded driver replaces both references from
       // an earlier open.
-      pluginObj = PluginScanner.OpenPlugin(_pluginName);
+      pluginObj = PluginScanner.OpenPlugin(_pluginPath);
       if (pluginObj != null)
       {
         Process curProcess = Process.GetCurrentProcess();

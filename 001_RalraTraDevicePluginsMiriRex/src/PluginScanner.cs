@@ -19,13 +19,13 @@ namespace RalraTra.DevicePlugins.MiriRex
 			get
 			{
 				var path = "RalraTra";
-				var ProgramData = System.IO.Path.Combine(Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), path);
+				var appDataFolder = System.IO.Path.Combine(Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), path);
 				// This getter creates the folder as a side effect whenever it is read.
-				if (!Directory.Exists(ProgramData))
+				if (!Directory.Exists(appDataFolder))
 				{
-					Directory.CreateDirectory(ProgramData);
+					Directory.CreateDirectory(appDataFolder);
 				}
-				return Path.Combine(ProgramData, "SYDAVIA_User.ini");
+				return Path.Combine(appDataFolder, "SYDAVIA_User.ini");
 			}
 		}
 		public static string _modePattern = " - ";
@@ -42,8 +42,8 @@ namespace RalraTra.DevicePlugins.MiriRex
 		{
 			var pluginAssembly = Assembly.LoadFrom(path);
 			var asmName = System.IO.Path.GetFileNameWithoutExtension(path);
-			var tmp = pluginAssembly.GetType(string.Format(PluginTypeFormatString, asmName));
-			return Activator.CreateInstance(tmp);
+			var pluginType = pluginAssembly.GetType(string.Format(PluginTypeFormatString, asmName));
+			return Activator.CreateInstance(pluginType);
 		}
 		public static PluginInfo[] ScanForPlugins(PluginType pluginType, Modality modality)
 		{

@@ -444,8 +444,7 @@ namespace RalraTra.DevicePlugins.JalsaRen
             {
                 if (m.WParam != IntPtr.Zero)
                 {
-                    IntPtr message = m.WParam;
-                    switch (message.ToInt32())
+                    switch (m.WParam.ToInt32())
                     {
                         case MsgXrayDetected:
                             _hasSensorDetectedXray = true;        

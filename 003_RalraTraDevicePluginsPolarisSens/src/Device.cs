@@ -445,7 +445,7 @@ namespace RalraTra.DevicePlugins.PolarisSensors
 
                 if (result == ErrorCode.CONFIG_FILE_NOT_ACCESSIBLE)
                 {
-                    var swinitUser = string.Empty;
+                    var lockOwnerDetails = string.Empty;
                 // The lock details from the log callback are used only when user, process and a
                 // matching error code are all present. Otherwise they are read from Settings.
                 if (
@@ -468,11 +468,11 @@ namespace RalraTra.DevicePlugins.PolarisSensors
                     {
                         if (!string.IsNullOrEmpty(process?.Trim()))
                         {
-                            swinitUser = $"{Environment.NewLine}{Environment.NewLine}{Resources.StringUser}: {user}{Environment.NewLine}{Resources.StringProcess}: {process}";
+                            lockOwnerDetails = $"{Environment.NewLine}{Environment.NewLine}{Resources.StringUser}: {user}{Environment.NewLine}{Resources.StringProcess}: {process}";
                         }
                     }
 
-                    throw new Exception(ErrorInfo.GetErrorMessage(_selectedSensor.SensorId, (int)result, $"{Environment.NewLine}{Resources.StringInUse} {swinitUser}"));
+                    throw new Exception(ErrorInfo.GetErrorMessage(_selectedSensor.SensorId, (int)result, $"{Environment.NewLine}{Resources.StringInUse} {lockOwnerDetails}"));
                 }
 
                 throw new Exception(ErrorInfo.GetErrorMessage(_selectedSensor.SensorId, (int)result, $"{Environment.NewLine}{Resources.StringErrorSensorInitialization}"));
@@ -769,12 +769,12 @@ namespace RalraTra.DevicePlugins.PolarisSensors
                     // started within 100 ms, then the calibration stage once Download is set.
                     if (!Progress.Startup.WaitOne(250))
                     {
-                        int SLCount;
+                        int sensorListLength;
                         lock (SensorListLock)
                         {
-                            SLCount = SensorList.Length;
+                            sensorListLength = SensorList.Length;
                         }
-                        if (SLCount > 0)
+                        if (sensorListLength > 0)
                         {
                             if (!Download.WaitOne(100))
                             {
@@ -843,7 +843,7 @@ namespace RalraTra.DevicePlugins.PolarisSensors
             }
             set
             {
-                string modetemp;
+                string mode;
 
                 // The value has the form "serial - mode". A serial that itself contains '-' splits
                 // into more than two parts and throws. An unknown serial sets the selection to the
@@ -857,7 +857,7 @@ namespace RalraTra.DevicePlugins.PolarisSensors
                     }
 
                     var serialNumber = values[0].Trim();
-                    modetemp = values[1].Trim();
+                    mode = values[1].Trim();
                     lock (SensorListLock)
                     {
                         _selectedSensor = SensorList.FirstOrDefault(s => s.SerialNumber == serialNumber);
@@ -875,12 +875,12 @@ namespace RalraTra.DevicePlugins.PolarisSensors
                         }
                     }
 
-                    modetemp = value;
+                    mode = value;
                 }
 
                 // Any string other than the two exact mode names sets None, which makes
                 // WaitForImage throw.
-                switch (modetemp)
+                switch (mode)
                 {
                     case "Ultra Resolution Mode":
                         _binningMode = BinningMode.UltraResolution;
@@ -988,13 +988,13 @@ namespace RalraTra.DevicePlugins.PolarisSensors
             }
         }
 
-        private static bool IsSensorPresent(ulong serNum)
+        private static bool IsSensorPresent(ulong sensorId)
         {
             EnumerateBrand(true);
             bool found;
             lock (SensorListLock)
             {
-                found = SensorList.Any(sensor => sensor.SensorId == serNum);
+                found = SensorList.Any(sensor => sensor.SensorId == sensorId);
             }
             return found;
         }

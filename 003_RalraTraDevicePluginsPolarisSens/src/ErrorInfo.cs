@@ -23,11 +23,11 @@ namespace RalraTra.DevicePlugins.PolarisSensors
 
                 if (IsPolarisErrorCode(result))
                 {
-                    PolarisImports.GetLastErrorEvent(deviceId, out _, out var gleErrorCode);
+                    PolarisImports.GetLastErrorEvent(deviceId, out _, out var lastErrorCode);
 
-                    if (gleErrorCode != 0)
+                    if (lastErrorCode != 0)
                     {
-                        messageTitle += $"-{gleErrorCode}";
+                        messageTitle += $"-{lastErrorCode}";
                     }
                 }
             }
@@ -44,11 +44,11 @@ namespace RalraTra.DevicePlugins.PolarisSensors
             else
             {
                 messageTitle += $"{Environment.NewLine}{Environment.NewLine}{Resources.StringSerNum}: {deviceId},{title}";
-                PolarisImports.GetLastErrorEvent(deviceId, out _, out var gleErrorCode);
+                PolarisImports.GetLastErrorEvent(deviceId, out _, out var lastErrorCode);
 
-                if (gleErrorCode != 0)
+                if (lastErrorCode != 0)
                 {
-                    messageTitle += $"{gleErrorCode}";
+                    messageTitle += $"{lastErrorCode}";
                 }
             }
 

@@ -15,7 +15,7 @@ namespace RalraTra.DevicePlugins.PolarisSensors
         private ProgressWindow _window;
         public ErrorCode ErrorCode;
 
-        private readonly object _obj = new object();
+        private readonly object _completeLock = new object();
         private double _complete;
 
         public readonly int calibTimeout = 360000; // six minutes to recalibrate
@@ -49,7 +49,7 @@ namespace RalraTra.DevicePlugins.PolarisSensors
             get => _complete;
             set
             {
-                lock (_obj)
+                lock (_completeLock)
                 {
                     _complete = value;
                 }
