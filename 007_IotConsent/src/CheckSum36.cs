@@ -10,10 +10,10 @@ namespace IotConsent
         {
             // Sums the digits mod 36 starting from 18, then takes 35 minus that sum: {1, 2} gives
             // 35-21=14. A null array gives 17.
-            return TwosCompliment(number?.Aggregate(Seed, (current, digit) =>(byte)((current + digit) % 36)) ?? Seed);
+            return ComplementTo35(number?.Aggregate(Seed, (current, digit) =>(byte)((current + digit) % 36)) ?? Seed);
         }
 
-        private static byte TwosCompliment(byte value)
+        private static byte ComplementTo35(byte value)
         {
             return (byte) (35 - value);
         }

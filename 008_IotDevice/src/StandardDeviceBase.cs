@@ -110,7 +110,7 @@ namespace IotDevice
                 {
                     var jobj = JObject.Parse(reader.ReadToEnd());
 
-                    var message = ((JToken) jobj).ToObject<DeviceAlertMessage>();
+                    var message = jobj.ToObject<DeviceAlertMessage>();
                     string otherMessage = null;
 
                     // Files with a messageType must also carry serialNum, date and alertId; a
@@ -178,9 +178,9 @@ namespace IotDevice
             string serNum = "";
             try
             {
-                var msgTyp = DeviceLogging.LoggingPaths.GetDateAndSerialNumberFromFilePath(logFile);
-                serNum = msgTyp?.SerNum;
-                if (!string.IsNullOrWhiteSpace(msgTyp?.SerNum))
+                var dateAndSerNum = DeviceLogging.LoggingPaths.GetDateAndSerialNumberFromFilePath(logFile);
+                serNum = dateAndSerNum?.SerNum;
+                if (!string.IsNullOrWhiteSpace(dateAndSerNum?.SerNum))
                 {
                     using (var fileStream = File.OpenRead(logFile))
                     {
@@ -195,7 +195,7 @@ namespace IotDevice
 
                 // The file is archived even when a blank serial number stopped it from being
                 // copied.
-                new LogFileWriter(DeviceLogging, msgTyp?.SerNum).ArchiveFile(logFile).Wait();
+                new LogFileWriter(DeviceLogging, dateAndSerNum?.SerNum).ArchiveFile(logFile).Wait();
             }
             catch
             {
