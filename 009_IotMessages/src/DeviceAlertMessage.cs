@@ -38,7 +38,7 @@ namespace IotMessages
         [JsonProperty("alertId")]
         public Guid AlertId { get; set; }
 
-        public DeviceAlertMessage():base(2, "devicealert")
+        public DeviceAlertMessage():base(IotMessageVersion.Ver2, IotMessageTypeNames.DeviceAlert)
         {
             MessageId = "N/A";
         }

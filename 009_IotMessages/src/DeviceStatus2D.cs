@@ -125,7 +125,7 @@ namespace IotMessages
         [JsonProperty("private")]
         public List<KeyValPair> PrivateData { get; set; } = new List<KeyValPair>();
 
-        public DeviceStatus2D() : base(2, "devicestatus2d")
+        public DeviceStatus2D() : base(IotMessageVersion.Ver2, IotMessageTypeNames.DeviceStatus2D)
         { }
     }
 }

@@ -8,7 +8,7 @@ namespace IotMessages
     /// </summary>
     public class DorbefenStatus : IotMessageBase
     {
-        public DorbefenStatus() : base(2, "kvcstatus")
+        public DorbefenStatus() : base(IotMessageVersion.Ver2, IotMessageTypeNames.DorbefenStatus)
         {
         }
 

@@ -59,18 +59,18 @@ namespace IotMessages
         {
             // First call with a one-slot buffer only learns the process count; a second call with
             // a sized buffer fetches the ids.
-            uint ct = GetConsoleProcessList(new uint[1], 1);
+            uint processCount = GetConsoleProcessList(new uint[1], 1);
 
-            if (ct > 0)
+            if (processCount > 0)
             {
-                uint[] pl = new uint[ct];
+                uint[] processIds = new uint[processCount];
 
-                ct = GetConsoleProcessList(pl, (uint) pl.Length);
+                processCount = GetConsoleProcessList(processIds, (uint) processIds.Length);
 
-                int cpid = Process.GetCurrentProcess().Id;
+                int currentProcessId = Process.GetCurrentProcess().Id;
                 // True when this process is attached to a console, meaning it was started from a
                 // command line.
-                return pl.Any(pid => pid == cpid);
+                return processIds.Any(pid => pid == currentProcessId);
             }
 
             return false;
@@ -117,9 +117,7 @@ namespace IotMessages
 
         private void SendMessageToListener()
         {
-            string jsonMessage = JsonConvert.SerializeObject(_message, IotJsonSerialization.Settings);
-
-            SendMessageViaPipe(jsonMessage);
+            SendMessageViaPipe(JsonConvert.SerializeObject(_message, IotJsonSerialization.Settings));
         }
 
         private void SendMessageViaPipe(string iotMessage)

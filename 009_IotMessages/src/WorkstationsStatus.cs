@@ -21,7 +21,7 @@ namespace IotMessages
         [JsonProperty("serialNum")]
         public string SerialNum { get; set; } = MacAddrUtil.GetFirstMacAddress();
 
-        public WorkstationsStatus() : base(1, "workstationstatus")
+        public WorkstationsStatus() : base(IotMessageVersion.Ver1, IotMessageTypeNames.WorkstationStatusMsg)
         {
         }
 

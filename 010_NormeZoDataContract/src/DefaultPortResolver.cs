@@ -19,8 +19,7 @@ namespace NormeZo.DataContract
             {
                 // GetValueOrDefault evaluates GetPort() before the null check, so every read
                 // touches the registry even once a port has been set.
-                int r = _port.GetValueOrDefault(GetPort());
-                return r;
+                return _port.GetValueOrDefault(GetPort());
             }
 
             set

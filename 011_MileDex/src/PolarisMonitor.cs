@@ -518,8 +518,7 @@ namespace MileDex
                                     // This maps the value onto a defined DetectorState member. A
                                     // number that is not a defined member matches nothing, and
                                     // Array.Find then returns default(DetectorState).
-                                    DetectorState temp = Array.Find((DetectorState[])Enum.GetValues(typeof(DetectorState)), st => st.Equals(sensor.DetectorState));
-                                    sensor.DetectorState = temp;
+                                    sensor.DetectorState = Array.Find((DetectorState[])Enum.GetValues(typeof(DetectorState)), st => st.Equals(sensor.DetectorState));
                                 }
                                 catch (Exception) { }
                             }
@@ -596,7 +595,7 @@ namespace MileDex
                     case "state":
                         ServiceUp.Set();
                         var state = PolarisStateRequest.Parse(req);
-                        string sensorList1 = state.Parameters["SensorList"];
+                        string stateSensorList = state.Parameters["SensorList"];
 
                         // An unparsable State or Stopped drops the whole message, so the sensor
                         // list is not refreshed.
@@ -650,21 +649,21 @@ namespace MileDex
                                 break;
                         }
 
-                        MonitorInformationViewModel.SensorMonitor[] sensorArrayBackup1 = new MonitorInformationViewModel.SensorMonitor[0];
+                        MonitorInformationViewModel.SensorMonitor[] stateSensorBackup = new MonitorInformationViewModel.SensorMonitor[0];
 
                         Application.Current?.Dispatcher?.Invoke(new Action(() =>
                         {
                             lock (MonitorInformationViewModel.Sensors)
                             {
-                                sensorArrayBackup1 = MonitorInformationViewModel.Sensors.ToArray();
+                                stateSensorBackup = MonitorInformationViewModel.Sensors.ToArray();
                             }
                         }));
 
                         lock (sensorArray)
                         {
-                            sensorArray = JsonConvert.DeserializeObject<ObservableCollection<MonitorInformationViewModel.SensorMonitor>>(sensorList1, new JsonSerializerSettings { Culture = CultureInfo.InvariantCulture });
+                            sensorArray = JsonConvert.DeserializeObject<ObservableCollection<MonitorInformationViewModel.SensorMonitor>>(stateSensorList, new JsonSerializerSettings { Culture = CultureInfo.InvariantCulture });
 
-                            foreach (MonitorInformationViewModel.SensorMonitor sensorBackup in sensorArrayBackup1)
+                            foreach (MonitorInformationViewModel.SensorMonitor sensorBackup in stateSensorBackup)
                             {
                                 foreach (MonitorInformationViewModel.SensorMonitor sensor in sensorArray)
                                 {
@@ -725,23 +724,23 @@ namespace MileDex
                         // Idle/Connected, then Unconfigure/Error. The first match becomes the
                         // monitor state, so with one sensor in Error and one Idle, the monitor
                         // shows Idle. Sensors in other states never set it.
-                        List<MonitorInformationViewModel.SensorMonitor> sensors1 = new List<MonitorInformationViewModel.SensorMonitor>();
+                        List<MonitorInformationViewModel.SensorMonitor> rankedSensors = new List<MonitorInformationViewModel.SensorMonitor>();
                         Application.Current?.Dispatcher?.Invoke(new Action(() =>
                         {
                             lock (MonitorInformationViewModel.Sensors)
                             {
-                                sensors1 = MonitorInformationViewModel.Sensors.Where(sensor => sensor.DetectorState == CommonData.DetectorState.Ready || sensor.DetectorState == CommonData.DetectorState.SteadyState || sensor.DetectorState == CommonData.DetectorState.Exposed).ToList();
-                                sensors1.AddRange(MonitorInformationViewModel.Sensors.Where(sensor => sensor.DetectorState == CommonData.DetectorState.Developed));
-                                sensors1.AddRange(MonitorInformationViewModel.Sensors.Where(sensor => sensor.DetectorState == CommonData.DetectorState.Idle || sensor.DetectorState == CommonData.DetectorState.Connected));
-                                sensors1.AddRange(MonitorInformationViewModel.Sensors.Where(sensor => sensor.DetectorState == CommonData.DetectorState.Unconfigure || sensor.DetectorState == CommonData.DetectorState.Error));
+                                rankedSensors = MonitorInformationViewModel.Sensors.Where(sensor => sensor.DetectorState == CommonData.DetectorState.Ready || sensor.DetectorState == CommonData.DetectorState.SteadyState || sensor.DetectorState == CommonData.DetectorState.Exposed).ToList();
+                                rankedSensors.AddRange(MonitorInformationViewModel.Sensors.Where(sensor => sensor.DetectorState == CommonData.DetectorState.Developed));
+                                rankedSensors.AddRange(MonitorInformationViewModel.Sensors.Where(sensor => sensor.DetectorState == CommonData.DetectorState.Idle || sensor.DetectorState == CommonData.DetectorState.Connected));
+                                rankedSensors.AddRange(MonitorInformationViewModel.Sensors.Where(sensor => sensor.DetectorState == CommonData.DetectorState.Unconfigure || sensor.DetectorState == CommonData.DetectorState.Error));
                             }
 
-                            if (sensors1?.Count > 0)
+                            if (rankedSensors?.Count > 0)
                             {
-                                DetectorState = sensors1.First().DetectorState;
+                                DetectorState = rankedSensors.First().DetectorState;
                                 // MonitorCommand "parameter" runs only when the chosen state is an
                                 // active one.
-                                if (sensors1.First().DetectorState == CommonData.DetectorState.Ready || sensors1.First().DetectorState == CommonData.DetectorState.SteadyState || sensors1.First().DetectorState == CommonData.DetectorState.Exposed)
+                                if (rankedSensors.First().DetectorState == CommonData.DetectorState.Ready || rankedSensors.First().DetectorState == CommonData.DetectorState.SteadyState || rankedSensors.First().DetectorState == CommonData.DetectorState.Exposed)
                                 {
                                     AutomationBridgeViewModel.MonitorCommand.Execute("parameter");
                                 }
@@ -751,22 +750,22 @@ namespace MileDex
 
                     case "error":
                         ServiceUp.Set();
-                        var status1 = req.Parameters["Status"];
+                        var errorStatusText = req.Parameters["Status"];
                         var param = req.Parameters["Param"];
                         var exceptionType = req.Parameters["ExceptionType"];
                         var errorCode = req.Parameters["ErrorCode"];
                         ErrorCode tempErrorCode = ErrorCode.NotDef;
                         DetectorEvent tempStatus = DetectorEvent.None;
-                        bool EventParse1 = Enum.TryParse(errorCode, out tempErrorCode) &&
-                                          Enum.TryParse(status1, out tempStatus);
+                        bool errorParsed = Enum.TryParse(errorCode, out tempErrorCode) &&
+                                          Enum.TryParse(errorStatusText, out tempStatus);
 
                         // Only a SensorError exception or a battery or temperature error code is
                         // handled. Other errors still mark the service as up but change nothing
                         // else.
                         if (exceptionType == ExceptionType.SensorError.ToString() || tempErrorCode == ErrorCode.NotEnoughBattery || tempErrorCode == ErrorCode.HighTemperature)
                         {
-                            var serialNum1 = req.Parameters["SerialNumber"];
-                            if (!((System.Collections.IEnumerable)serialNum1).IsNullOrEmpty())
+                            var errorSerialNum = req.Parameters["SerialNumber"];
+                            if (!((System.Collections.IEnumerable)errorSerialNum).IsNullOrEmpty())
                             {
                                 lock (sensorArray)
                                 {
@@ -774,7 +773,7 @@ namespace MileDex
                                     {
                                         // The sensor's Error and DetectorStatus are written only
                                         // when both the error code and the status parsed.
-                                        if (EventParse1 && sensor.SerialNumber == serialNum1)
+                                        if (errorParsed && sensor.SerialNumber == errorSerialNum)
                                         {
                                             sensor.Error = tempErrorCode;
                                             sensor.DetectorStatus = tempStatus;
@@ -949,7 +948,7 @@ namespace MileDex
             catch (Exception) { }
         }
 
-        private void OnTimer(object serNum)
+        private void OnTimer(object state)
         {
             try
             { 

@@ -75,9 +75,9 @@ namespace NormeZo.SensorHealth
                         {
                             try
                             {
-                                string t;
-                                loggedRequests.TryPeek( out t );
-                                Trace.WriteLine( $"Queue Size: {loggedRequests.Count} : {t}" );
+                                string nextEntry;
+                                loggedRequests.TryPeek( out nextEntry );
+                                Trace.WriteLine( $"Queue Size: {loggedRequests.Count} : {nextEntry}" );
 
                                 // An abandoned mutex still passes ownership to this thread, so
                                 // writing goes ahead and the finally block releases it.

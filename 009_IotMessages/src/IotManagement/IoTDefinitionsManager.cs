@@ -357,18 +357,18 @@ namespace IotMessages.IotManagement
                     }
                     return valid;
                 case "object":
-                    var valid1 = messageToVerify.Type == JTokenType.Object;
+                    var isValidObject = messageToVerify.Type == JTokenType.Object;
                     if (property.AllowNull && messageToVerify.Type == JTokenType.Null)
                     {
                         return true;
                     }
 
                     // The object as a whole is checked against the object definitions.
-                    if (valid1)
+                    if (isValidObject)
                     {
-                        valid1 = ValidateObjectDefinitions(property.ObjectDefinitions, (JObject)messageToVerify, property.Name) ?? valid1;
+                        isValidObject = ValidateObjectDefinitions(property.ObjectDefinitions, (JObject)messageToVerify, property.Name) ?? isValidObject;
                     }
-                    return valid1;
+                    return isValidObject;
                 case "datetime":
                     if (messageToVerify.Type != JTokenType.String && messageToVerify.Type != JTokenType.Null)
                     {

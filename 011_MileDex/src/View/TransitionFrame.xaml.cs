@@ -123,8 +123,7 @@ namespace MileDex.View
                 return;
 
             // Clone the storyboard and start it
-            var animationClone = animation.Clone();
-            BeginStoryboard(animationClone);
+            BeginStoryboard(animation.Clone());
         }
     }
 }

@@ -21,7 +21,7 @@ namespace MileDex.ViewModel
     {
         /// <summary>
         /// Each value except None is set from the matching radio button parameter string in
-        /// Executemethod.
+        /// SelectGesture.
         /// </summary>
         private enum Activity
         {
@@ -340,8 +340,8 @@ namespace MileDex.ViewModel
             // Reset sets the starting state and also subscribes the timer handlers.
             Reset();
 
-            // Disabled when the parameter is null, because Executemethod calls ToString on it.
-            RadioButtonCommand  = new RelayCommand<Object>(Executemethod, Canexecutemethod);
+            // Disabled when the parameter is null, because SelectGesture calls ToString on it.
+            RadioButtonCommand  = new RelayCommand<Object>(SelectGesture, CanSelectGesture);
         }
 
         public void Reset()
@@ -430,7 +430,7 @@ namespace MileDex.ViewModel
 
         bool _sensorInMotion;
         /// <summary>
-        /// This stored flag is also read by the pause timer and Executemethod. When the sensor
+        /// This stored flag is also read by the pause timer and SelectGesture. When the sensor
         /// stops during Stop with a gesture selected, Go starts at once without waiting for the
         /// pause timer.
         /// </summary>
@@ -522,7 +522,7 @@ namespace MileDex.ViewModel
             }
         }
 
-        private bool Canexecutemethod(object parameter)
+        private bool CanSelectGesture(object parameter)
         {
             if (parameter != null)
                 return true;
@@ -530,7 +530,7 @@ namespace MileDex.ViewModel
                 return false;
         }
 
-        private void Executemethod(object parameter)
+        private void SelectGesture(object parameter)
         {
             // The previous selection is cleared before Stop is entered, so a pause timer already
             // running cannot start Go for the old gesture.

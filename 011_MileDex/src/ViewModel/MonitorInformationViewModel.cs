@@ -88,7 +88,7 @@ namespace MileDex.ViewModel
         {
             get
             {
-                lock (_obj)
+                lock (_serviceCheckLock)
                 {
                     try
                     {
@@ -109,7 +109,7 @@ namespace MileDex.ViewModel
         /// <summary>
         /// Guards only IsServiceRunning; ServiceStatus reads without this lock.
         /// </summary>
-        private static readonly object _obj = new object();
+        private static readonly object _serviceCheckLock = new object();
         public static ServiceControllerStatus ServiceStatus
         {
             get
@@ -147,7 +147,7 @@ namespace MileDex.ViewModel
         /// Only clears; repopulating is left to OnSensorList. Posting to the dispatcher keeps Clear
         /// on the UI thread that owns the bound collection.
         /// </summary>
-        private void OnTimer(Object serNum)
+        private void OnTimer(Object state)
         {
             if (!IsServiceRunning)
             {

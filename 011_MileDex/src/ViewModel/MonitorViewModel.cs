@@ -62,8 +62,7 @@ namespace MileDex.ViewModel
             {
                 return _okCommand ?? (_okCommand = new RelayCommand(() =>
                 {
-                    var mw = System.Windows.Application.Current.MainWindow;
-                    mw.Close();
+                    System.Windows.Application.Current.MainWindow.Close();
                 }));
             }
         }

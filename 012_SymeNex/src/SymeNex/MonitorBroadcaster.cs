@@ -32,8 +32,7 @@ namespace SymeNex
             var removed = subscriptions.Where(i => i.SubscriberID == subscriberID).ToList();
             removed.ForEach(i => i.DisconnectedDateTime = DateTime.Now);
             subscriptions.ExceptWith(removed);
-            SubscriptionsMonitor monitor = new SubscriptionsMonitor { ActiveSubscribers = subscriptions?.ToList(), RemovedSubscribers = removed?.ToList() };
-            this.AddMessage(monitor);
+            this.AddMessage(new SubscriptionsMonitor { ActiveSubscribers = subscriptions?.ToList(), RemovedSubscribers = removed?.ToList() });
         }
     }
 }
