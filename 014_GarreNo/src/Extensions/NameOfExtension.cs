@@ -21,8 +21,8 @@ namespace GarreNo.Extensions
         public override object ProvideValue(IServiceProvider serviceProvider)
         {
             // With no dot, LastIndexOf returns -1, so the whole path is returned.
-            var splits = propertyPath.Path.LastIndexOf('.');
-            return propertyPath.Path.Substring(splits + 1);
+            var lastDotIndex = propertyPath.Path.LastIndexOf('.');
+            return propertyPath.Path.Substring(lastDotIndex + 1);
         }
     }
 }

@@ -302,8 +302,7 @@ namespace GarreNo.Services
                         this._watcher.EnableRaisingEvents = false;
                     }
 
-                    var change = e.ChangeType;
-                    switch (change)
+                    switch (e.ChangeType)
                     {
                         case WatcherChangeTypes.Changed:
                         case WatcherChangeTypes.Created:
@@ -332,8 +331,7 @@ namespace GarreNo.Services
             this._logger?.Info($"Loading contacts from: {file}");
             // Replaces the whole list. A file containing only JSON null sets SupportContacts to
             // null.
-            var list = JsonConvert.DeserializeObject<List<Model.SupportContactInfo>>(File.ReadAllText(file));
-            this.SupportContacts = list;
+            this.SupportContacts = JsonConvert.DeserializeObject<List<Model.SupportContactInfo>>(File.ReadAllText(file));
         }
 
         /// <summary>

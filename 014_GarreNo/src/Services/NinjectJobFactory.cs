@@ -29,8 +29,7 @@ namespace GarreNo.Services
             }
             catch (Exception e)
             {
-                var s = $"Problem while instantiating job '{bundle.JobDetail.Key}' from the NinjectJobFactory.";
-                throw new SchedulerException(s, e);
+                throw new SchedulerException($"Problem while instantiating job '{bundle.JobDetail.Key}' from the NinjectJobFactory.", e);
             }
         }
     }

@@ -38,9 +38,9 @@ namespace GarreNo.Services
             var regEx = new Regex(@"[.][\d*].\d*.\d*.\d*" + extension);
             if (regEx.IsMatch(fileName))
             {
-                var bracketFileName = regEx.Match(fileName);
-                result.Name = fileName.Replace(bracketFileName.Value, "");
-                result.Version = bracketFileName.Value.Substring(1, bracketFileName.Length - extension.Length - 1);
+                var versionMatch = regEx.Match(fileName);
+                result.Name = fileName.Replace(versionMatch.Value, "");
+                result.Version = versionMatch.Value.Substring(1, versionMatch.Length - extension.Length - 1);
             }
 
             return result;

@@ -94,8 +94,7 @@ namespace GarreNo.View
             {
                 return;
             }
-            var clonedStory = story.Clone();
-            BeginStoryboard(clonedStory);
+            BeginStoryboard(story.Clone());
         }
     }
 }

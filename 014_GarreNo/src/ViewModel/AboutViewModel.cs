@@ -23,7 +23,7 @@ namespace GarreNo.ViewModel
         private List<AboutListItem> _aboutItems;
         private int _selectedIndex;
         private UserControl _aboutContent;
-        private readonly IExecutionMode _accessMode;
+        private readonly IExecutionMode _executionMode;
 
         public string Copyright
         {
@@ -69,7 +69,7 @@ namespace GarreNo.ViewModel
 
         public AboutViewModel(IExecutionMode accessMode)
         {
-            _accessMode = accessMode;
+            _executionMode = accessMode;
             PropertyChanged += OnPropertyChanged;
             CloseCommand = new RelayCommand<Window>(Close);
 
@@ -136,7 +136,7 @@ namespace GarreNo.ViewModel
         {
             // In command-line mode closing the dialog ends the application. Otherwise only the
             // window closes.
-            if (_accessMode.IsCommandLineExecution)
+            if (_executionMode.IsCommandLineExecution)
             {
                 Application.Current.Shutdown();
             }

@@ -15,13 +15,13 @@ namespace GarreNo.ViewModel
     {
         private bool _isKeycodeSignupVisible;
         private bool _isFullAccountSigningUpVisible;
-        private readonly IExecutionMode _accessMode;
+        private readonly IExecutionMode _executionMode;
 
         public MainViewModel(IAccountServiceProvider accountServiceProvider, IWindowLauncher windowLauncher, IExecutionMode accessMode)
         {
             _accountServiceProvider = accountServiceProvider;
             _windowLauncher = windowLauncher;
-            _accessMode = accessMode;
+            _executionMode = accessMode;
             SignupCommand = new RelayCommand(Signup);
             // Exactly one of the two signup panels is visible at start.
             if (accountServiceProvider.IsSignUpNeeded)
@@ -42,10 +42,10 @@ namespace GarreNo.ViewModel
 
         private bool CanMinimize()
         {
-            return !_accessMode.IsCommandLineExecution;
+            return !_executionMode.IsCommandLineExecution;
         }
 
-        public bool DisableWindowMinimizing => _accessMode.IsCommandLineExecution;
+        public bool DisableWindowMinimizing => _executionMode.IsCommandLineExecution;
 
         private void Minimize()
         {
@@ -59,7 +59,7 @@ namespace GarreNo.ViewModel
             _windowLauncher.CloseMainWindow();
             // Under command-line execution there is no tray to return to, so closing the window
             // ends the application.
-            if (_accessMode.IsCommandLineExecution)
+            if (_executionMode.IsCommandLineExecution)
             {
                 Application.Current.Shutdown();
             }
@@ -130,9 +130,9 @@ namespace GarreNo.ViewModel
                 // Cleared so later checks of IsSignUpNeeded see the account as registered.
                 _accountServiceProvider.IsSignUpNeeded = false;
 
-                ViewModelLocator localocator = new ViewModelLocator();
-                localocator.KeycodeView.RefreshBinding();
-                localocator.ControlView.NavigateToHomeCommand.Execute(null);
+                ViewModelLocator refreshLocator = new ViewModelLocator();
+                refreshLocator.KeycodeView.RefreshBinding();
+                refreshLocator.ControlView.NavigateToHomeCommand.Execute(null);
             }
         }
     }

@@ -54,19 +54,19 @@ namespace GarreNo.ViewModel
             // Sorting first keeps the other regions in alphabetical order after the matching ones
             // are moved forward.
             ICollection<SupportContactInfo> contactList = _contactProvider.SupportContacts.OrderBy(i => i.Region).ToList();
-            // use template to build up list of SupportContact
+            // use supportContact to build up list of SupportContact
             foreach (var contactInfo in contactList)
             {
-                SupportContact template = new SupportContact { Region = contactInfo.Region, PhoneNumber = contactInfo.PhoneNumber };
+                SupportContact supportContact = new SupportContact { Region = contactInfo.Region, PhoneNumber = contactInfo.PhoneNumber };
                 // Case-insensitive match. Each match is inserted at index 0, so several entries
                 // for the same region end up in reverse order at the top.
-                if (string.Compare(regionInfo.TwoLetterISORegionName, template.Region, true) == 0)
+                if (string.Compare(regionInfo.TwoLetterISORegionName, supportContact.Region, true) == 0)
                 {
-                    supportContactList.Insert(0, template);
+                    supportContactList.Insert(0, supportContact);
                 }
                 else
                 {
-                    supportContactList.Add(template);
+                    supportContactList.Add(supportContact);
                 }
 
             }

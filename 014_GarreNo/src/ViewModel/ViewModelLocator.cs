@@ -57,33 +57,33 @@ public class ViewModelLocator
         // Marks the run as command-line before resolving the launcher, so services built from here
         // on see that mode.
         ExecutionMode.IsCommandLineExecution = true;
-        IWindowLauncher visibleWindow = Kernel.Get<IWindowLauncher>();
-        visibleWindow.DefaultWindowState = isFullscreen ? WindowState.Maximized : WindowState.Normal;
-        return visibleWindow.TryLaunchRegistration().Result;
+        IWindowLauncher windowLauncher = Kernel.Get<IWindowLauncher>();
+        windowLauncher.DefaultWindowState = isFullscreen ? WindowState.Maximized : WindowState.Normal;
+        return windowLauncher.TryLaunchRegistration().Result;
     }
 
     internal bool LaunchAutoDetection(bool isFullscreen = false)
     {
         ExecutionMode.IsCommandLineExecution = true;
-        IWindowLauncher visibleWindow = Kernel.Get<IWindowLauncher>();
-        visibleWindow.DefaultWindowState = isFullscreen ? WindowState.Maximized : WindowState.Normal;
-        return visibleWindow.TrayLaunchAutoDetection().Result;
+        IWindowLauncher windowLauncher = Kernel.Get<IWindowLauncher>();
+        windowLauncher.DefaultWindowState = isFullscreen ? WindowState.Maximized : WindowState.Normal;
+        return windowLauncher.TrayLaunchAutoDetection().Result;
     }
 
     internal bool LaunchEula(bool isFullscreen)
     {
         ExecutionMode.IsCommandLineExecution = true;
-        IWindowLauncher visibleWindow = Kernel.Get<IWindowLauncher>();
-        visibleWindow.DefaultWindowState = isFullscreen ? WindowState.Maximized : WindowState.Normal;
-        return visibleWindow.TryLaunchEula().Result;
+        IWindowLauncher windowLauncher = Kernel.Get<IWindowLauncher>();
+        windowLauncher.DefaultWindowState = isFullscreen ? WindowState.Maximized : WindowState.Normal;
+        return windowLauncher.TryLaunchEula().Result;
     }
 
     internal bool LaunchEditSettings(bool isFullscreen = false)
     {
         ExecutionMode.IsCommandLineExecution = true;
-        IWindowLauncher visibleWindow = Kernel.Get<IWindowLauncher>();
-        visibleWindow.DefaultWindowState = isFullscreen ? WindowState.Maximized : WindowState.Normal;
-        return visibleWindow.TryLaunchSettings().Result;
+        IWindowLauncher windowLauncher = Kernel.Get<IWindowLauncher>();
+        windowLauncher.DefaultWindowState = isFullscreen ? WindowState.Maximized : WindowState.Normal;
+        return windowLauncher.TryLaunchSettings().Result;
     }
 
     internal void LaunchSystemTray()
