@@ -154,24 +154,24 @@ namespace fennoren.asdu.installation
         /// </summary>
         private void PopulateUpdates()
         {
-            var AvailableUpdates = new List<ComponentVersion>();
+            var matchedCandidates = new List<ComponentVersion>();
 
-            foreach (var cv1 in InstalledComponents)
+            foreach (var installed in InstalledComponents)
             {
-                foreach (var cv2 in NotInstalledComponents)
+                foreach (var candidate in NotInstalledComponents)
                 {
-                    if (cv2.Component_Id == cv1.Component_Id)
+                    if (candidate.Component_Id == installed.Component_Id)
                     {
-                        if (cv2.VersionInfo > cv1.VersionInfo)
-                            ComponentUpdates.Add(cv2);
-                        AvailableUpdates.Add(cv2);
+                        if (candidate.VersionInfo > installed.VersionInfo)
+                            ComponentUpdates.Add(candidate);
+                        matchedCandidates.Add(candidate);
                     }
                 }
             }
 
             // Removal is deferred because changing NotInstalledComponents while it is being
             // enumerated would throw.
-            foreach (var cv in AvailableUpdates)
+            foreach (var cv in matchedCandidates)
             {
                 NotInstalledComponents.Remove(cv);
             }
@@ -199,8 +199,8 @@ namespace fennoren.asdu.installation
         private void RemoveNonreleasedItems(HashSet<ComponentVersion> complist)
         {
             if (_config.ShowPreReleases) return;
-            var plist = complist.Where(ni => ni.ReleaseStatus != ReleaseStatusEnum.Released).ToList();
-            complist.ExceptWith(plist);
+            var unreleased = complist.Where(ni => ni.ReleaseStatus != ReleaseStatusEnum.Released).ToList();
+            complist.ExceptWith(unreleased);
         }
 
         /// <summary>

@@ -23,7 +23,7 @@ namespace fennoren.asdu.jobs
 
 		protected override void OnExecute(IJobExecutionContext context)
 		{
-			var cnt = 0;
+			var deletedDirectoryCount = 0;
 			Log?.Info("Starting installation media cleanup job");
 			try
 			{
@@ -59,7 +59,7 @@ namespace fennoren.asdu.jobs
 						{
 							Log?.Info(
 								$"Cleaning up non-modifiable installation media in: \"{di.FullName}\"");
-							cnt++;
+							deletedDirectoryCount++;
 							di.Delete(true);
 							continue;
 						}
@@ -80,7 +80,7 @@ namespace fennoren.asdu.jobs
 								new Version(option.Version))) continue;
 							Log?.Info(
 								$"Cleaning up older installation media in: \"{di.FullName}\"");
-							cnt++;
+							deletedDirectoryCount++;
 							di.Delete(true);
 							continue;
 						}
@@ -94,7 +94,7 @@ namespace fennoren.asdu.jobs
 
 						Log?.Info(
 							$"Cleaning up failed download installation media: \"{di.FullName}\"");
-						cnt++;
+						deletedDirectoryCount++;
 						di.Delete(true);
 					}
 					catch (Exception ex)
@@ -118,7 +118,7 @@ namespace fennoren.asdu.jobs
 			}
 			finally
 			{
-				Log?.Info($"Finished installation media cleanup job.  Cleaned {cnt} directories.");
+				Log?.Info($"Finished installation media cleanup job.  Cleaned {deletedDirectoryCount} directories.");
 			}
 		}
 

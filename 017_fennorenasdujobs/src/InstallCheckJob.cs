@@ -50,8 +50,8 @@ namespace fennoren.asdu.jobs
                 var downloadLocation = _downloadConfig.DownloadLocation;
                 // The install checker looks in the download location so it can report which
                 // components are already downloaded.
-                var installer = _serviceProvider.CreateNewInstallChecker(_installCheckConfig, downloadLocation);
-                var installList = installer.GetInstallOptions(true).ToList();
+                var installChecker = _serviceProvider.CreateNewInstallChecker(_installCheckConfig, downloadLocation);
+                var installList = installChecker.GetInstallOptions(true).ToList();
 
                 MessageParams msg = null;
                 if (context.MergedJobDataMap.ContainsKey("message"))
@@ -70,20 +70,20 @@ namespace fennoren.asdu.jobs
                     // log a message.
                     if (DateTime.Now.TimeOfDay.Hours == _updateConfig.StartTime.Hours && DateTime.Now.TimeOfDay.Minutes == _updateConfig.StartTime.Minutes)
                     {
-                        foreach (var key in installList.Where(i => i.State == SoftwareStates.Available))
+                        foreach (var option in installList.Where(i => i.State == SoftwareStates.Available))
                         {
                             // Each download job is told to move the component to Downloaded once
                             // it finishes.
                             var jobClassParams = new Dictionary<string, object>
                             {
-                                { "componentId", key.ComponentId.ToString() },
-                                { "componentVersion", key.Version },
+                                { "componentId", option.ComponentId.ToString() },
+                                { "componentVersion", option.Version },
                                 { "nextSoftwareState", SoftwareStates.Downloaded.ToString() }
                             };
 
-                            HistorianPublisher.AddEvent(ASDUConstants.ASDUEventGuid, Resources.Software_Manager, Environment.MachineName, key.Version, DateTime.Now, Resources.InstallCheckJob_AutoDownload, EventSeverity.Information, key.Title, "");
+                            HistorianPublisher.AddEvent(ASDUConstants.ASDUEventGuid, Resources.Software_Manager, Environment.MachineName, option.Version, DateTime.Now, Resources.InstallCheckJob_AutoDownload, EventSeverity.Information, option.Title, "");
 
-                            Log.Info("Scheduling automatic download for " + key.Title + " " + key.Version);
+                            Log.Info("Scheduling automatic download for " + option.Title + " " + option.Version);
                             SchedulerHubAgent.Scheduler.AddJob<DownloadJob>(jobClassParams);
                         }
                     }

@@ -57,8 +57,8 @@ namespace fennoren.asdu.jobs
                     //Send a message to the software manager with a command to install
                     SchedulerHubAgent.SendRunInstaller(comGuid, Version, fullPath, command.Command, msg);
 
-                    var component = ProductMatrixReader.GetComponentName(comGuid, Version) ?? "";
-                    HistorianPublisher?.AddEvent(comGuid, component, Environment.MachineName, Version, DateTime.Now, Resources.Category_Install, EventSeverity.Information, Resources.Installation_Title, Resources.InstallJob_OnExecute_Installation_initiated_for + component + " " + Version);
+                    var componentName = ProductMatrixReader.GetComponentName(comGuid, Version) ?? "";
+                    HistorianPublisher?.AddEvent(comGuid, componentName, Environment.MachineName, Version, DateTime.Now, Resources.Category_Install, EventSeverity.Information, Resources.Installation_Title, Resources.InstallJob_OnExecute_Installation_initiated_for + componentName + " " + Version);
                 }
                 else
                 {

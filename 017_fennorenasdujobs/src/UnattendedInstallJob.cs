@@ -41,11 +41,9 @@ namespace fennoren.asdu.jobs
             {
                 using (var softwareService = new ProductMatrixService())
                 {
-                    Guid component = new Guid(ComponentId);
-                    ProductMatrixItem item = softwareService.SelectComponentVersion(component, Version);
-                    var component1 = item.ComponentDefinition;
-
-                    return component1.RequiresASDURestart;
+                    Guid componentGuid = new Guid(ComponentId);
+                    ProductMatrixItem item = softwareService.SelectComponentVersion(componentGuid, Version);
+                    return item.ComponentDefinition.RequiresASDURestart;
                 }
             }
         }
@@ -85,8 +83,8 @@ namespace fennoren.asdu.jobs
             }
             using (var softwareService = new ProductMatrixService())
             {
-                Guid component = new Guid(ComponentId);
-                ProductMatrixItem item = softwareService.SelectComponentVersion(component, Version);
+                Guid componentGuid = new Guid(ComponentId);
+                ProductMatrixItem item = softwareService.SelectComponentVersion(componentGuid, Version);
                 var swItem = item.ModifiableInstall;
             }
 
