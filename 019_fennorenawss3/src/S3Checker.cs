@@ -13,10 +13,10 @@ namespace fennoren.aws.s3
     {
         private readonly string _bucket;
 
-        public S3Checker(CloudConfiguration config, Func<string, ILogger> theLogger = null)
+        public S3Checker(CloudConfiguration config, Func<string, ILogger> loggerFactory = null)
         {
             InitializeS3Client(config);
-            LoggerFactory = theLogger;
+            LoggerFactory = loggerFactory;
             _bucket = config.CloudAddress;
         }
 

@@ -19,9 +19,9 @@ namespace fennoren.aws.s3
         private readonly string _remotePath;
         private readonly DirectoryInfo _destinationFolder;
 
-        public S3DirectoryDownloader(string remotePath, string localPath, CloudConfiguration config, Func<string, ILogger> theLogger = null)
+        public S3DirectoryDownloader(string remotePath, string localPath, CloudConfiguration config, Func<string, ILogger> loggerFactory = null)
         {
-            LoggerFactory = theLogger;
+            LoggerFactory = loggerFactory;
             InitializeS3Client(config);
             _bucket = config.CloudAddress;
             _remotePath = remotePath;

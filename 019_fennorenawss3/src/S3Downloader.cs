@@ -247,8 +247,7 @@ namespace fennoren.aws.s3
         /// <returns>the size in bytes of the partial file</returns>
         private double GetPartialSize(string part)
         {
-            var fi = new FileInfo(part);
-            return fi.Length;
+            return new FileInfo(part).Length;
         }
     }
 }

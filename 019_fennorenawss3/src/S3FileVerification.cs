@@ -24,8 +24,7 @@ namespace fennoren.aws.s3
 
             // Comparison is exact and case-sensitive against the Base64 form, the same encoding
             // the uploader sends as MD5Digest.
-            bool checkSum = hash.Equals(md5Hash);
-            return checkSum;
+            return hash.Equals(md5Hash);
         }
 
         /// <summary>

@@ -17,9 +17,9 @@ namespace fennoren.aws.s3
     {
         private readonly string _bucket;
 
-        public S3Uploader(CloudConfiguration config, Func<string, ILogger> theLogger = null)
+        public S3Uploader(CloudConfiguration config, Func<string, ILogger> loggerFactory = null)
         {
-            LoggerFactory = theLogger;
+            LoggerFactory = loggerFactory;
             InitializeS3Client(config);
             _bucket = config.CloudAddress;
         }
@@ -125,8 +125,7 @@ namespace fennoren.aws.s3
             byte[] hashBytes = md5CryptoServiceProvider.ComputeHash(stream);
             stream.Position = 0;
 
-            string base64HashString = Convert.ToBase64String(hashBytes);
-            return base64HashString;
+            return Convert.ToBase64String(hashBytes);
         }
     }
 }

@@ -10,25 +10,24 @@ namespace fennoren.common
 
         /// <summary>
         /// Returns the first interface with a non-empty hardware address, formatted with dashes,
-        /// e.g. "001A2B3C4D5E" becomes "00-1A-2B-3C-4D-5E". Operational state is not checked
-        /// despite the variable name.
+        /// e.g. "001A2B3C4D5E" becomes "00-1A-2B-3C-4D-5E". Operational state is not checked.
         /// </summary>
         public static string GetFirstMacAddress()
         {
             var interfaces = NetworkInterface.GetAllNetworkInterfaces();
-            var firstUp = interfaces
+            var firstAddress = interfaces
                 .Where(nic => !string.IsNullOrEmpty(nic.GetPhysicalAddress().ToString()))
                 .Select(nic => nic.GetPhysicalAddress().ToString())
                 .FirstOrDefault();
 
             // Anything other than exactly 12 hex characters (no address, or a longer one) yields
             // "N/A" so AddDashes never indexes past the end.
-            if (string.IsNullOrWhiteSpace(firstUp) || firstUp.Length != 12)
+            if (string.IsNullOrWhiteSpace(firstAddress) || firstAddress.Length != 12)
             {
                 return "N/A";
             }
 
-            return AddDashes(firstUp);
+            return AddDashes(firstAddress);
         }
 
         /// <summary>

@@ -74,7 +74,7 @@ namespace fennoren.common
 
             const uint ERROR_SUCCESS = 0;
 
-            var dict = new List<SoftwareInfo>();
+            var installedSoftware = new List<SoftwareInfo>();
 
             // Index must climb from zero by one per call; enumeration stops at the first
             // non-success code, including the no-more-items result.
@@ -82,7 +82,7 @@ namespace fennoren.common
             {
                 var productCode = installedProductCode.ToString();
 
-                dict.Add(new SoftwareInfo()
+                installedSoftware.Add(new SoftwareInfo()
                 {
                     ProductCode = productCode,
                     Name = GetProductInfo(productCode, "InstalledProductName"),
@@ -98,18 +98,18 @@ namespace fennoren.common
 
             // Adds registry entries after the installer list, so the same product can appear twice
             // before Distinct.
-            FindWOW6432Installers(dict);
+            FindWOW6432Installers(installedSoftware);
 
             // Distinct relies on SoftwareInfo equality over ProductCode, Name and Version, so
             // duplicates with a different version survive.
-            return dict.Distinct().OrderBy(i => i.Name).ToArray();
+            return installedSoftware.Distinct().OrderBy(i => i.Name).ToArray();
         }
 
         /// <summary>
         /// Reads the Uninstall key from both user and machine hives in both 32- and 64-bit views
         /// and appends GUID-named entries.
         /// </summary>
-        private static void FindWOW6432Installers(List<SoftwareInfo> dict)
+        private static void FindWOW6432Installers(List<SoftwareInfo> installedSoftware)
         {
             string registryKey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall";
             try
@@ -147,7 +147,7 @@ namespace fennoren.common
                                             Publisher = $"{subkey.GetValue("Publisher")}"
                                     };
 
-                                        dict.Add(soft);
+                                        installedSoftware.Add(soft);
                                     }
                                 }
                             }

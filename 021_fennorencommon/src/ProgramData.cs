@@ -223,9 +223,9 @@ namespace fennoren.common
             // The drive value name depends on the same mode, defaulting to drive C when missing.
             var valueName = RegGetDatabaseMode() == 0 ? "DefaultImageDrive" : "Dbdrive";
 
-            var def = GetCurrentUserString(subKey, valueName, "C");
+            var driveLetter = GetCurrentUserString(subKey, valueName, "C");
 
-            return def + ":\\";
+            return driveLetter + ":\\";
         }
 
         private static int RegGetDatabaseMode()
@@ -236,35 +236,35 @@ namespace fennoren.common
             return GetCurrentUserInt(subKey, valueName, 1);
         }
 
-        private static string GetCurrentUserString(string strFieldName, string strValueName, string strDefault)
+        private static string GetCurrentUserString(string subKey, string strValueName, string strDefault)
         {
-            var objKey = Registry.CurrentUser?.OpenSubKey(strFieldName);
+            var objKey = Registry.CurrentUser?.OpenSubKey(subKey);
             if (objKey == null)
             {
                 return strDefault;
             }
 
             // Re-reads through the full key name, so a missing value returns the supplied default.
-            var name = Registry.GetValue(objKey.Name, strValueName, strDefault);
+            var value = Registry.GetValue(objKey.Name, strValueName, strDefault);
             // Closes the shared CurrentUser root rather than objKey.
             Registry.CurrentUser.Close();
 
-            return (string)name;
+            return (string)value;
         }
 
-        private static int GetCurrentUserInt(string strDatabase, string strDatabaseMode, int iDefault)
+        private static int GetCurrentUserInt(string subKey, string valueName, int iDefault)
         {
-            var objKey = Registry.CurrentUser?.OpenSubKey(strDatabase);
+            var objKey = Registry.CurrentUser?.OpenSubKey(subKey);
             if (objKey == null)
             {
                 return iDefault;
             }
 
-            var name = Registry.GetValue(objKey.Name, strDatabaseMode, iDefault);
+            var value = Registry.GetValue(objKey.Name, valueName, iDefault);
             Registry.CurrentUser.Close();
 
             // Cast throws if the value is not a DWORD; callers do not catch it.
-            return (int)name;
+            return (int)value;
         }
 
         /// <summary>

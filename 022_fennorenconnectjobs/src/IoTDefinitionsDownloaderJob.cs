@@ -21,10 +21,10 @@ namespace fennoren.connect.jobs
         private readonly IJalrotraConnectConfigurationService _configurationService;
 
         public IoTDefinitionsDownloaderJob(
-            ICloudServiceProvider serviceProviderProvider,
+            ICloudServiceProvider cloudServiceProvider,
             IJalrotraConnectConfigurationService configurationService)
         {
-            _cloudServiceProvider = serviceProviderProvider;
+            _cloudServiceProvider = cloudServiceProvider;
 
             _configurationService = configurationService;
         }

@@ -20,10 +20,10 @@ namespace fennoren.connect.jobs
         private readonly IJalrotraConnectConfigurationService _configurationService;
 
         public IoTProductAppDataDownloaderJob(
-            ICloudServiceProvider serviceProviderProvider,
+            ICloudServiceProvider cloudServiceProvider,
             IJalrotraConnectConfigurationService configurationService)
         {
-            _cloudServiceProvider = serviceProviderProvider;
+            _cloudServiceProvider = cloudServiceProvider;
 
             _configurationService = configurationService;
         }

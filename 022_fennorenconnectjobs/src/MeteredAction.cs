@@ -39,18 +39,18 @@ namespace fennoren.connect.jobs
             var settings = new IniSettings(_configFile);
 
             //if hashcode not in config file then treat it as 0
-            int i;
-            if (!int.TryParse(settings.GetSetting(_sectionName, HashCodeKey), out i)) i = 0;
+            int storedHashCode;
+            if (!int.TryParse(settings.GetSetting(_sectionName, HashCodeKey), out storedHashCode)) storedHashCode = 0;
 
             //if timestamp not found or timestamp is older than a month, replace using default
-            DateTime dt;
+            DateTime lastActionTimestamp;
             // A missing, unparsable or older-than-31-days timestamp becomes DateTime.MinValue, so
             // the quiet period always counts as expired.
             if (!DateTime.TryParse(settings.GetSetting(_sectionName, TimestampKey), DateTimeFormatInfo.InvariantInfo,
-                                   DateTimeStyles.None, out dt)
-                || DateTime.Now.Subtract(dt).TotalDays > 31)
+                                   DateTimeStyles.None, out lastActionTimestamp)
+                || DateTime.Now.Subtract(lastActionTimestamp).TotalDays > 31)
             {
-                dt = default(DateTime);
+                lastActionTimestamp = default(DateTime);
             }
 
             int days;
@@ -59,15 +59,15 @@ namespace fennoren.connect.jobs
                 days < 0 || days > 31)
                 days = 7;
 
-            _logger?.Info($"[{_sectionName}] Metered action constraints hashCode:{i}, meteredQuietPeriodDays:{days}, lastActionTimestamp:{dt}");
+            _logger?.Info($"[{_sectionName}] Metered action constraints hashCode:{storedHashCode}, meteredQuietPeriodDays:{days}, lastActionTimestamp:{lastActionTimestamp}");
 
             //checking if the interval has elapsed since last try or if the item changed
-            bool daysComparison = DateTime.Now.Subtract(dt).TotalDays > days;
-            bool isDifferent = hashCode != i;
+            bool quietPeriodExpired = DateTime.Now.Subtract(lastActionTimestamp).TotalDays > days;
+            bool isDifferent = hashCode != storedHashCode;
 
-            _logger?.Info($"[{_sectionName}] Item changed:{isDifferent}, Metered quiet period expired:{daysComparison}");
+            _logger?.Info($"[{_sectionName}] Item changed:{isDifferent}, Metered quiet period expired:{quietPeriodExpired}");
 
-            if (daysComparison || isDifferent)
+            if (quietPeriodExpired || isDifferent)
             {
                 _logger?.Info($"[{_sectionName}] Attempting metered action");
 

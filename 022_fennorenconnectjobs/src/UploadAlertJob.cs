@@ -44,8 +44,8 @@ namespace fennoren.connect.jobs
                     // Tries again, up to max 3 times, with limit based on job name and triggerName.
                     if (JobExtensions.TryAgain<UploadAlertJob>(_scheduler, context, "alert", () => ContactSerializer.Read()?.ContactKey) == false)
                     {
-                        var alert = context.JobDetail.JobDataMap["key"] as string;
-                        Log?.Error("Unable to successfully upload alert " + alert + ".");
+                        var alertKey = context.JobDetail.JobDataMap["key"] as string;
+                        Log?.Error("Unable to successfully upload alert " + alertKey + ".");
                     }
                 }
             });

@@ -134,13 +134,13 @@ namespace fennoren.connect.jobs
             }
 
             // Defaults to 1000 MB when the setting is absent or not a number.
-            if (!int.TryParse(dataMap["maxAssetSizeMB"] as string, out var maxFilenameSizeInMb))
+            if (!int.TryParse(dataMap["maxAssetSizeMB"] as string, out var maxAssetSizeInMb))
             {
-                maxFilenameSizeInMb = 1000;
+                maxAssetSizeInMb = 1000;
             }
 
             // The product is long arithmetic, for example 1000 MB gives 1,048,576,000 bytes.
-            var maxFilesizeInBytes = maxFilenameSizeInMb*1024L*1024;
+            var maxFilesizeInBytes = maxAssetSizeInMb*1024L*1024;
             if (sourceFile.Length > maxFilesizeInBytes)
             {
                 _kernel.Get<ILogDorbefenStatus>()

@@ -28,13 +28,13 @@ namespace fennoren.connect.jobs
                     // The message is built without an event time, so the serialized text differs
                     // only when the status itself changes.
                     var status = IotMessageFactory.CreateWorkstationStatusMessage(false);
-                    var hash = JsonConvert.SerializeObject(status, Formatting.None, IotJsonSerialization.Settings);
+                    var statusJson = JsonConvert.SerializeObject(status, Formatting.None, IotJsonSerialization.Settings);
 
                     var meteredAction = new MeteredAction("WorkstationStatus", Log);
                     // The key is a hash of that text, so MeteredAction can throttle repeat sends
                     // of an unchanged status. The event time and severity are set only inside the
                     // action, so they do not affect the key.
-                    meteredAction.Invoke(BitConverter.ToInt32(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes(hash)), 0), () =>
+                    meteredAction.Invoke(BitConverter.ToInt32(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes(statusJson)), 0), () =>
                     {
                         status.WithCurrentEventTime();
                         status.Severity = MessageSeverity.Info;

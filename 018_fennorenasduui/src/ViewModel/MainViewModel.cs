@@ -26,9 +26,8 @@ namespace fennoren.asdu.ui.ViewModel
             _navigationService = navigationService;
             _log = loggerFactory.Invoke(GetType().Name);
             _packageInstaller = packageInstaller;
-            // The handler is subscribed to the package installer, not to the software provider,
-            // despite its name.
-            _packageInstaller.PropertyChanged += ProviderOnPropertyChanged;
+            // The handler is subscribed to the package installer, not to the software provider.
+            _packageInstaller.PropertyChanged += PackageInstallerOnPropertyChanged;
 
 
             _navigationService = navigationService;
@@ -37,7 +36,7 @@ namespace fennoren.asdu.ui.ViewModel
             CheckForUpdatesCommand = new RelayCommand(UpdateCheck);
         }
 
-        private void ProviderOnPropertyChanged(object sender, PropertyChangedEventArgs e)
+        private void PackageInstallerOnPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName.Equals(nameof(IPackageInstaller.InstallingPackage)))
             {
@@ -93,7 +92,7 @@ namespace fennoren.asdu.ui.ViewModel
 
         public override void Cleanup()
         {
-            _packageInstaller.PropertyChanged -= ProviderOnPropertyChanged;
+            _packageInstaller.PropertyChanged -= PackageInstallerOnPropertyChanged;
             base.Cleanup();
         }
 

@@ -192,7 +192,7 @@ namespace fennoren.asdu.ui.ViewModel
             switch (SelectedModeFilter.Mode)
             {
                 case SoftwareMode.Installed:
-                    SyncModeUpdates();
+                    SyncModeInstalled();
                     break;
                 case SoftwareMode.AddFeature:
                     SyncModeAddFeature();
@@ -218,7 +218,7 @@ namespace fennoren.asdu.ui.ViewModel
             }
         }
 
-        private void SyncModeUpdates()
+        private void SyncModeInstalled()
         {
             var map = ModeFilters.ToDictionary(i => i.Mode);
 

@@ -79,8 +79,8 @@ namespace fennoren.connect.jobs.Agents
                     PipeSecurity ps = new PipeSecurity();
 
                     // network service, deny
-                    var everyone = new SecurityIdentifier(WellKnownSidType.NetworkServiceSid, null);
-                    var pipeAccessRuleDeny = new PipeAccessRule(everyone, PipeAccessRights.FullControl, AccessControlType.Deny);
+                    var networkServiceSid = new SecurityIdentifier(WellKnownSidType.NetworkServiceSid, null);
+                    var pipeAccessRuleDeny = new PipeAccessRule(networkServiceSid, PipeAccessRights.FullControl, AccessControlType.Deny);
                     ps.AddAccessRule(pipeAccessRuleDeny);
 
                     // authenticated users, read/write

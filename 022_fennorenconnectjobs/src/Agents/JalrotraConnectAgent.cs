@@ -88,15 +88,13 @@ namespace fennoren.connect.jobs.Agents
             var alertRoot = $"{args.ProductId}/Alerts/year={deviceAlert.DateTime.Year}/day={deviceAlert.DateTime.DayOfYear}";
             var alertFileName = deviceAlert.AlertId.ToString("N") + ".json";
             var contactKey = _contactDataSerializer.Read()?.ContactKey;
-            var uploadParameters = new UploadParameters
+            return new UploadParameters
             {
                 Content = args.OriginalAlertString ?? serializedAlert, 
                 Remote = alertRoot, 
                 Key = alertFileName, 
                 ContactKey = contactKey 
             };
-
-            return uploadParameters;
         }
 
         private static UploadParameters GetFileParameters(UploadFilesEventArgs args)
@@ -105,15 +103,13 @@ namespace fennoren.connect.jobs.Agents
             var localPath = args.Uri;
             var fileName = Path.GetFileName(Path.GetFileNameWithoutExtension(args.Uri)) + ".json";
             var contactKey = args.ContactKey;
-            var uploadParameters = new UploadParameters
+            return new UploadParameters
             {
                 Content = localPath,
                 Remote = remotePath,
                 Key = fileName,
                 ContactKey = contactKey
             };
-
-            return uploadParameters;
         }
 
         private void ScheduleAlertUpload(UploadParameters alertParams)
@@ -274,15 +270,15 @@ namespace fennoren.connect.jobs.Agents
                 return;
             }
 
-            var isScheduleDifferent = JsonConvert.DeserializeObject<JalrotraConnectJobConfiguration>(remoteSchedule);
-            if (isScheduleDifferent.Equals(_config.JobSchedule))
+            var remoteJobSchedule = JsonConvert.DeserializeObject<JalrotraConnectJobConfiguration>(remoteSchedule);
+            if (remoteJobSchedule.Equals(_config.JobSchedule))
             {
                 return;
             }
 
             Log?.Info("Upload schedule changed by remote configuration");
-            _allowedToUpload = isScheduleDifferent.StartTime != TimeSpan.MinValue;
-            _config.JobSchedule = isScheduleDifferent;
+            _allowedToUpload = remoteJobSchedule.StartTime != TimeSpan.MinValue;
+            _config.JobSchedule = remoteJobSchedule;
             Scheduler.RemoveJob<RequestLogsJob>(_logCollectionJobId);
             if (_allowedToUpload)
                 Scheduler.AddJob<RequestLogsJob>(_logCollectionJobId.ToString(), _config.JobSchedule);

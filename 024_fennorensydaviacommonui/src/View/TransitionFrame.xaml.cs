@@ -131,8 +131,7 @@ namespace fennoren.sydavia.common.ui.View
                 return;
             }
 
-            var currentShowStoryboard = showStoryboard.Clone();
-            this.BeginStoryboard(currentShowStoryboard);
+            this.BeginStoryboard(showStoryboard.Clone());
         }
     }
 }

@@ -55,7 +55,7 @@ namespace fennoren.sydavia.common.ui.ViewModel
         {
             // The list order defines SelectedIndex: 0 is application information and 1 is
             // third-party notices.
-            var menuItems = new List<SimpleNavigationLocation>
+            return new List<SimpleNavigationLocation>
             {
                 new SimpleNavigationLocation(
                     Resources.AboutView_ui_AboutHeader,
@@ -64,8 +64,6 @@ namespace fennoren.sydavia.common.ui.ViewModel
                     Resources.AboutView_ui_ThirdPartySoftwareHeader,
                     () => new NoticesControl()),
             };
-
-            return menuItems;
         }
         #endregion
 

@@ -46,14 +46,14 @@ namespace fennoren.asdu.ui.ViewModel.Configuration
         }
         protected override void DisplayFilterWindow()
         {
-            SelectDatesFilter severityFilterWindow = new SelectDatesFilter() {DataContext = this};
+            SelectDatesFilter datesFilterWindow = new SelectDatesFilter() {DataContext = this};
 
-            AdjustFilterWindowLocation(severityFilterWindow);
+            AdjustFilterWindowLocation(datesFilterWindow);
             var savedStartDate = StartDate;
             var savedEndDate = EndDate;
 
             // Only OK keeps the edits; Cancel or closing restores both dates.
-            bool? result = severityFilterWindow.ShowDialog();
+            bool? result = datesFilterWindow.ShowDialog();
             if (result == true)
             {
                 return;
