@@ -127,9 +127,9 @@ namespace fennoren.historian
 
             var startDate = filter.StartDate.Value;
             // Truncates to midnight, so the whole start day is included.
-            var today = new DateTime(startDate.Year, startDate.Month, startDate.Day);
+            var startDay = new DateTime(startDate.Year, startDate.Month, startDate.Day);
 
-            return events.Where(e => e.Date >= today);
+            return events.Where(e => e.Date >= startDay);
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -140,9 +140,9 @@ namespace fennoren.historian
             var endDate = filter.EndDate.Value.Date;
             // Exclusive bound at the next midnight; an end date of 5 March keeps events up to
             // 23:59:59 that day.
-            var tomorrow = endDate.AddDays(1);
+            var dayAfterEndDate = endDate.AddDays(1);
 
-            return events.Where(e => e.Date < tomorrow);
+            return events.Where(e => e.Date < dayAfterEndDate);
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]

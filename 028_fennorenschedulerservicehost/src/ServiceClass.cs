@@ -233,10 +233,10 @@ namespace fennoren.scheduler.servicehost
 
         static async Task<IScheduler> Scheduler(IKernel kernel)
         {
-            var x = await new StdSchedulerFactory().GetScheduler();
-            x.JobFactory = new NinjectJobFactory(kernel);
+            var scheduler = await new StdSchedulerFactory().GetScheduler();
+            scheduler.JobFactory = new NinjectJobFactory(kernel);
 
-            return x;
+            return scheduler;
         }
 
         public void CustomCommand(HostControl hostControl, int command)
