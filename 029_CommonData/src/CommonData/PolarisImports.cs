@@ -339,15 +339,15 @@ namespace CommonData
                     {
                         // Enumerating an XmlElement walks its child nodes, so comments and text
                         // nodes are visited too but never match a name.
-                        foreach (XmlNode childNode in xmlDocument.DocumentElement)
+                        foreach (XmlNode sectionNode in xmlDocument.DocumentElement)
                         {
-                            if (childNode.Name == xmlNode)
+                            if (sectionNode.Name == xmlNode)
                             {
-                                foreach (XmlNode childNode2 in childNode.ChildNodes)
+                                foreach (XmlNode paramNode in sectionNode.ChildNodes)
                                 {
-                                    if (childNode2.Name == paramName)
+                                    if (paramNode.Name == paramName)
                                     {
-                                        text = childNode2.InnerText;
+                                        text = paramNode.InnerText;
                                         break;
                                     }
                                 }

@@ -23,13 +23,13 @@ namespace PolarisAgentInterface
 
         private PolarisImports.PolarisSensor _sensor;
         private int outliers = 0;
-        private int i = 0;
+        private int sampleCount = 0;
 
         #endregion Constants and Fields
 
         #region Properties
 
-        private long ElapsedTime { get; set; }
+        private long PollIntervalMs { get; set; }
 
         #endregion Properties
 
@@ -38,7 +38,7 @@ namespace PolarisAgentInterface
         public void MotionData(MotionDescriptor md)
         {
             // Target polling period in milliseconds for each pass of the loop.
-            ElapsedTime = 15;
+            PollIntervalMs = 15;
             var waitHandles = new WaitHandle[] { md.MotionShutdown, MotionDispatcher.MotionShutdown };
             _log.Info("Collecting motion data for serial number: " + md.SerialNumber + ")");
 
@@ -65,13 +65,13 @@ namespace PolarisAgentInterface
                     // WaitAny with a zero timeout returns 258 (WaitTimeout) while neither shutdown
                     // event is set, so the loop runs until either this sensor or the whole
                     // dispatcher signals shutdown.
-                    while (WaitHandle.WaitAny(waitHandles, 0) == 258)
+                    while (WaitHandle.WaitAny(waitHandles, 0) == WaitHandle.WaitTimeout)
                     {
                         stopwatch.Restart();
 
                         // The shutdown events are checked again after the suspend check so that a
                         // shutdown signalled since the loop test skips the poll.
-                        if (!md.MotionSuspend.WaitOne(0, false) && WaitHandle.WaitAny(waitHandles, 0) == 258)
+                        if (!md.MotionSuspend.WaitOne(0, false) && WaitHandle.WaitAny(waitHandles, 0) == WaitHandle.WaitTimeout)
                         {
                             ErrorCode error;
                             PolarisImports.PositionInfo pi;
@@ -102,13 +102,13 @@ namespace PolarisAgentInterface
                             }
                         }
 
-                        // Busy-waits until ElapsedTime milliseconds have passed since the restart,
+                        // Busy-waits until PollIntervalMs milliseconds have passed since the restart,
                         // giving about one sample per 15 ms, while checking shutdown every
                         // millisecond.
                         do
                         { }
 
-                        while (stopwatch.ElapsedMilliseconds < ElapsedTime && WaitHandle.WaitAny(waitHandles, 1) == 258);
+                        while (stopwatch.ElapsedMilliseconds < PollIntervalMs && WaitHandle.WaitAny(waitHandles, 1) == WaitHandle.WaitTimeout);
                     }
                 }
 
@@ -196,7 +196,7 @@ namespace PolarisAgentInterface
                 outliers++;
             }
 
-            if (++i >= 1000)
+            if (++sampleCount >= 1000)
             {
                 if (outliers > 100)
                 {
@@ -204,7 +204,7 @@ namespace PolarisAgentInterface
                 }
 
                 outliers = 0;
-                i = 0;
+                sampleCount = 0;
             }
            
         }

@@ -31,15 +31,15 @@ namespace PolarisAgentInterface
         private const ushort CerberusProductId = 22099;
         private const ushort RufusProductId = 20534;
         private bool IsDisposed = false;
-        private bool curGesture;
+        private bool gesturesEnabled;
 
         public MotionDispatcher()
         {
             registry = new WMIRegistry(OnGestureRegistryKeyValueChanged);
-            // The switch is read before subscribing, so curGesture holds the starting state that
+            // The switch is read before subscribing, so gesturesEnabled holds the starting state that
             // later change events compare against.
-            curGesture = IsGesturesEnabled();
-            _log.Info(curGesture ? "Gestures enabled" : "Gestures disabled");
+            gesturesEnabled = IsGesturesEnabled();
+            _log.Info(gesturesEnabled ? "Gestures enabled" : "Gestures disabled");
             registry.SubscribeForRegistryKeyChange(GesturesSubKey, GesturesEnabledName);
         }
 
@@ -59,9 +59,9 @@ namespace PolarisAgentInterface
             bool enabled = IsGesturesEnabled();
             // Only a real change resumes or suspends, so repeated events with the same value have
             // no effect.
-            if (enabled != curGesture)
+            if (enabled != gesturesEnabled)
             {
-                curGesture = enabled;
+                gesturesEnabled = enabled;
                 if (enabled)
                 {
                     ResumeRecognition();
@@ -131,17 +131,17 @@ namespace PolarisAgentInterface
             // while already holding the MotionList lock.
             lock (MotionList)
             {
-                int MotionToRemove = MotionList.FindIndex(md => md.SensorId == id);
-                if (MotionToRemove != -1)
+                int indexToRemove = MotionList.FindIndex(md => md.SensorId == id);
+                if (indexToRemove != -1)
                 {
                     // All three events are set so the task is released from whichever wait it is
                     // blocked in.
-                    MotionList[MotionToRemove].MotionShutdown?.Set();
-                    MotionList[MotionToRemove].MotionSuspend?.Set();
-                    MotionList[MotionToRemove].StopRecognition?.Set();
-                    MotionList[MotionToRemove].Motion = null;
-                    MotionList[MotionToRemove] = null;
-                    MotionList.RemoveAt(MotionToRemove);
+                    MotionList[indexToRemove].MotionShutdown?.Set();
+                    MotionList[indexToRemove].MotionSuspend?.Set();
+                    MotionList[indexToRemove].StopRecognition?.Set();
+                    MotionList[indexToRemove].Motion = null;
+                    MotionList[indexToRemove] = null;
+                    MotionList.RemoveAt(indexToRemove);
                 }
             }
         }

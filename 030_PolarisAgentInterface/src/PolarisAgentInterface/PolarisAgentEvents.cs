@@ -46,14 +46,14 @@ namespace PolarisAgentInterface
                 lock (PolarisImports.SensorList)
                 {
                     // Only the first match is used. Without a match the event keeps an empty
-                    // serial number, which line 191 then writes back onto the local sensor.
-                    foreach (PolarisImports.PolarisSensor polarisSensor2 in from Sensor in PolarisImports.SensorList
+                    // serial number, which the write-back after the switch then writes back onto the local sensor.
+                    foreach (PolarisImports.PolarisSensor listedSensor in from Sensor in PolarisImports.SensorList
                                                                             where Sensor.SensorId == deviceId
                                                                             select Sensor)
                     {
-                        polarisStatusEventArgs.Parameters["ProductId"] = Convert.ToInt32(polarisSensor2.ProductId).ToString();
-                        polarisStatusEventArgs.Parameters["SerialNumber"] = polarisSensor2.SerialNumber;
-                        polarisSensor = polarisSensor2;
+                        polarisStatusEventArgs.Parameters["ProductId"] = Convert.ToInt32(listedSensor.ProductId).ToString();
+                        polarisStatusEventArgs.Parameters["SerialNumber"] = listedSensor.SerialNumber;
+                        polarisSensor = listedSensor;
                         break;
                     }
                 }
@@ -80,7 +80,7 @@ namespace PolarisAgentInterface
                         {
                             if (GDMList.Count > 0)
                             {
-                                // Clears any pending entry for a sensor that stops, so line 220
+                                // Clears any pending entry for a sensor that stops, so the SensorRemoved report below
                                 // cannot report it later.
                                 GDMList.Remove(polarisSensor.SensorId);
                             }
@@ -122,17 +122,17 @@ namespace PolarisAgentInterface
                         {
                             lock (PolarisImports.SensorList)
                             {
-                                foreach (PolarisImports.PolarisSensor polarisSensor3 in from Sensor in PolarisImports.SensorList
+                                foreach (PolarisImports.PolarisSensor detectedSensor in from Sensor in PolarisImports.SensorList
                                                                                         where Sensor.SensorId == deviceId
                                                                                         select Sensor)
                                 {
-                                    polarisStatusEventArgs.Parameters["ProductId"] = Convert.ToInt32(polarisSensor3.ProductId).ToString();
-                                    polarisStatusEventArgs.Parameters["SerialNumber"] = polarisSensor3.SerialNumber;
+                                    polarisStatusEventArgs.Parameters["ProductId"] = Convert.ToInt32(detectedSensor.ProductId).ToString();
+                                    polarisStatusEventArgs.Parameters["SerialNumber"] = detectedSensor.SerialNumber;
                                     // Copies the listed serial number and product onto the local
                                     // sensor, so the product check below sees the detected
                                     // sensor's real ProductId.
-                                    polarisSensor.SerialNumber = polarisSensor3.SerialNumber;
-                                    polarisSensor.ProductId = polarisSensor3.ProductId;
+                                    polarisSensor.SerialNumber = detectedSensor.SerialNumber;
+                                    polarisSensor.ProductId = detectedSensor.ProductId;
                                     break;
                                 }
                             }
@@ -205,7 +205,7 @@ namespace PolarisAgentInterface
                     break;
 
                 case DetectorEvent.AsyncStopReason:
-                    // Only a zero parameter records the sensor in GDMList; line 220 reports such
+                    // Only a zero parameter records the sensor in GDMList; the SensorRemoved report below reports such
                     // sensors later, after a sensor is removed.
                     if (param == 0)
                     {
@@ -234,16 +234,16 @@ namespace PolarisAgentInterface
                 // list here throws.
                 lock (PolarisImports.SensorList)
                 {
-                    foreach (PolarisImports.PolarisSensor polarisSensor5 in PolarisImports.SensorList)
+                    foreach (PolarisImports.PolarisSensor remainingSensor in PolarisImports.SensorList)
                     {
-                        DetectorState detectorState = polarisSensor5.DetectorState;
+                        DetectorState detectorState = remainingSensor.DetectorState;
                         if (detectorState != DetectorState.Standby)
                         {
                             // Sensors that are neither Standby nor Monitoring get one state
                             // message with their current state.
                             if (detectorState != DetectorState.Monitoring)
                             {
-                                PolarisInterface.PolarisStateEventArgs polarisStateEventArgs = new PolarisInterface.PolarisStateEventArgs(polarisSensor5.SensorId, polarisSensor5.DetectorState, polarisSensor5.SerialNumber, polarisSensor5.ProductId);
+                                PolarisInterface.PolarisStateEventArgs polarisStateEventArgs = new PolarisInterface.PolarisStateEventArgs(remainingSensor.SensorId, remainingSensor.DetectorState, remainingSensor.SerialNumber, remainingSensor.ProductId);
                                 PolarisAgentInterface._responseQueue.Enqueue(polarisStateEventArgs);
                                 PolarisAgentInterface._responseAvailable.Set();
                             }
@@ -252,10 +252,10 @@ namespace PolarisAgentInterface
                                 // A Monitoring sensor gets its state and then a SensorDetected
                                 // status with parameter -1, queued in that order and signalled
                                 // once.
-                                PolarisStatusEventArgs polarisStatusEventArgs2 = new PolarisStatusEventArgs(polarisSensor5.SerialNumber, polarisSensor5.ProductId, DetectorEvent.SensorDetected, -1);
-                                PolarisInterface.PolarisStateEventArgs polarisStateEventArgs2 = new PolarisInterface.PolarisStateEventArgs(polarisSensor5.SensorId, DetectorState.Monitoring, polarisSensor5.SerialNumber, polarisSensor5.ProductId);
-                                PolarisAgentInterface._responseQueue.Enqueue(polarisStateEventArgs2);
-                                PolarisAgentInterface._responseQueue.Enqueue(polarisStatusEventArgs2);
+                                PolarisStatusEventArgs sensorDetectedArgs = new PolarisStatusEventArgs(remainingSensor.SerialNumber, remainingSensor.ProductId, DetectorEvent.SensorDetected, -1);
+                                PolarisInterface.PolarisStateEventArgs monitoringStateArgs = new PolarisInterface.PolarisStateEventArgs(remainingSensor.SensorId, DetectorState.Monitoring, remainingSensor.SerialNumber, remainingSensor.ProductId);
+                                PolarisAgentInterface._responseQueue.Enqueue(monitoringStateArgs);
+                                PolarisAgentInterface._responseQueue.Enqueue(sensorDetectedArgs);
                                 PolarisAgentInterface._responseAvailable.Set();
                             }
                         }
@@ -265,12 +265,12 @@ namespace PolarisAgentInterface
                             // that event again, and is removed from GDMList so it is reported only
                             // once. GDMList is not locked here, unlike the other places that
                             // change it.
-                            if (GDMList.Count > 0 && GDMList.Contains(polarisSensor5.SensorId))
+                            if (GDMList.Count > 0 && GDMList.Contains(remainingSensor.SensorId))
                             {
-                                PolarisStatusEventArgs polarisStatusEventArgs3 = new PolarisStatusEventArgs(polarisSensor5.SerialNumber, polarisSensor5.ProductId, DetectorEvent.AsyncStopReason, 0);
-                                PolarisAgentInterface._responseQueue.Enqueue(polarisStatusEventArgs3);
+                                PolarisStatusEventArgs asyncStopArgs = new PolarisStatusEventArgs(remainingSensor.SerialNumber, remainingSensor.ProductId, DetectorEvent.AsyncStopReason, 0);
+                                PolarisAgentInterface._responseQueue.Enqueue(asyncStopArgs);
                                 PolarisAgentInterface._responseAvailable.Set();
-                                GDMList.Remove(polarisSensor5.SensorId);
+                                GDMList.Remove(remainingSensor.SensorId);
                             }
                         }
                     }
@@ -292,29 +292,29 @@ namespace PolarisAgentInterface
                 {
                     versionInfo.SerialNumber = polarisSensor.SerialNumber;
                 }
-                int statusMessages = 0;
-                int statusType = -1;
-                // The last error is read only in these four states. Otherwise statusType stays -1
-                // and statusMessages stays 0.
+                int lastErrorCode = 0;
+                int lastExceptionType = -1;
+                // The last error is read only in these four states. Otherwise lastExceptionType stays -1
+                // and lastErrorCode stays 0.
                 if (polarisSensor.DetectorState == DetectorState.EnableRetry ||
                     polarisSensor.DetectorState == DetectorState.Idle ||
                     polarisSensor.DetectorState == DetectorState.Armed ||
                     polarisSensor.DetectorState == DetectorState.Monitoring)
                 {
-                    GetLastErrorEvent(deviceId, out statusType, out statusMessages);
+                    GetLastErrorEvent(deviceId, out lastExceptionType, out lastErrorCode);
                 }
                 lock (PolarisImports.SensorList)
                 {
                     // A disconnect with no recorded error is reported with the fixed pair 1004 and
                     // type 2.
-                    if (statusEvent == DetectorEvent.DeviceDisconnected && statusMessages == 0)
+                    if (statusEvent == DetectorEvent.DeviceDisconnected && lastErrorCode == 0)
                     {
-                        statusMessages = 1004;
-                        statusType = 2;
+                        lastErrorCode = 1004;
+                        lastExceptionType = 2;
                     }
                     // The list is copied under the lock, so the automation agent gets a snapshot
                     // that later enumerations do not change.
-                    automationAgent.Status(polarisSensor.SerialNumber, polarisSensor.ProductId, statusEvent, param, (ExceptionType)statusType, (ErrorCode)statusMessages, (from Sensor in PolarisImports.SensorList
+                    automationAgent.Status(polarisSensor.SerialNumber, polarisSensor.ProductId, statusEvent, param, (ExceptionType)lastExceptionType, (ErrorCode)lastErrorCode, (from Sensor in PolarisImports.SensorList
                                                                                                                                                                             select Sensor).ToList<PolarisSensor>(), versionInfo);
                 }
             }
@@ -337,11 +337,11 @@ namespace PolarisAgentInterface
             {
                 lock (PolarisImports.SensorList)
                 {
-                    foreach (PolarisSensor polarisSensor2 in from Sensor in PolarisImports.SensorList
+                    foreach (PolarisSensor listedSensor in from Sensor in PolarisImports.SensorList
                                                              where Sensor.SensorId == deviceId
                                                              select Sensor)
                     {
-                        polarisSensor = polarisSensor2;
+                        polarisSensor = listedSensor;
                         break;
                     }
                 }
@@ -383,30 +383,30 @@ namespace PolarisAgentInterface
             PolarisAgentInterface._responseQueue.Enqueue(polarisStateEventArgs);
             PolarisAgentInterface._responseAvailable.Set();
             AutomationAgent automationAgent = new AutomationAgent();
-            int statusMsg = 0;
-            int statusType = 0;
-            int statusMessages = 0;
-            int statusType2 = -1;
+            int lastEvent = 0;
+            int lastEventParam = 0;
+            int lastErrorCode = 0;
+            int lastExceptionType = -1;
             // These checks use the state stored in SensorList, which may differ from stateEvent.
             if (polarisSensor.DetectorState == DetectorState.Armed ||
                 polarisSensor.DetectorState == DetectorState.Monitoring ||
                 polarisSensor.DetectorState == DetectorState.Idle ||
                 polarisSensor.DetectorState == DetectorState.EnableRetry)
             {
-                GetLastStatusEvent(deviceId, out statusMsg, out statusType);
-                GetLastErrorEvent(deviceId, out statusType2, out statusMessages);
+                GetLastStatusEvent(deviceId, out lastEvent, out lastEventParam);
+                GetLastErrorEvent(deviceId, out lastExceptionType, out lastErrorCode);
             }
             // Status 22 with no error gets the same 1004 / type 2 pair that StatusEventCb uses for
             // a disconnect.
-            if (statusMsg == 22 && statusMessages == 0)
+            if (lastEvent == (int)DetectorEvent.EXPOSED_IMAGE_NOT_PLAUSIBLE_EVENT && lastErrorCode == 0)
             {
-                statusMessages = 1004;
-                statusType2 = 2;
+                lastErrorCode = (int)ErrorCodeEx.POLARIS_IMAGE_NOT_PLAUSIBLE;
+                lastExceptionType = 2;
             }
             lock (PolarisImports.SensorList)
             {
                 automationAgent.State(polarisSensor.SerialNumber, polarisSensor.ProductId, stateEvent, (from Sensor in PolarisImports.SensorList
-                                                                                                        select Sensor).ToList<PolarisSensor>(), (DetectorEvent)statusMsg, statusType, (ExceptionType)statusType2, (ErrorCode)statusMessages);
+                                                                                                        select Sensor).ToList<PolarisSensor>(), (DetectorEvent)lastEvent, lastEventParam, (ExceptionType)lastExceptionType, (ErrorCode)lastErrorCode);
             }
         };
 
@@ -428,12 +428,12 @@ namespace PolarisAgentInterface
             {
                 lock (PolarisImports.SensorList)
                 {
-                    foreach (PolarisImports.PolarisSensor polarisSensor2 in PolarisImports.SensorList)
+                    foreach (PolarisImports.PolarisSensor listedSensor in PolarisImports.SensorList)
                     {
-                        if (polarisSensor2.SensorId == deviceId)
+                        if (listedSensor.SensorId == deviceId)
                         {
-                            polarisSensor.DetectorState = polarisSensor2.DetectorState;
-                            polarisSensor.ModelName = polarisSensor2.ModelName;
+                            polarisSensor.DetectorState = listedSensor.DetectorState;
+                            polarisSensor.ModelName = listedSensor.ModelName;
                             break;
                         }
                     }
@@ -480,18 +480,18 @@ namespace PolarisAgentInterface
             PolarisAgentInterface._responseQueue.Enqueue(polarisErrorEventArgs);
             PolarisAgentInterface._responseAvailable.Set();
             AutomationAgent automationAgent = new AutomationAgent();
-            int statusMsg = 0;
-            int statusType = 0;
+            int lastEvent = 0;
+            int lastEventParam = 0;
             if (polarisSensor.DetectorState == DetectorState.Armed ||
                 polarisSensor.DetectorState == DetectorState.Monitoring ||
                 polarisSensor.DetectorState == DetectorState.Idle ||
                 polarisSensor.DetectorState == DetectorState.EnableRetry)
             {
-                GetLastStatusEvent(deviceId, out statusMsg, out statusType);
+                GetLastStatusEvent(deviceId, out lastEvent, out lastEventParam);
             }
             lock (PolarisImports.SensorList)
             {
-                automationAgent.Error(polarisSensor.SerialNumber, polarisSensor.ProductId, errorEvent, errorCode, (DetectorEvent)statusMsg, statusType, (from Sensor in PolarisImports.SensorList
+                automationAgent.Error(polarisSensor.SerialNumber, polarisSensor.ProductId, errorEvent, errorCode, (DetectorEvent)lastEvent, lastEventParam, (from Sensor in PolarisImports.SensorList
                                                                                                                                                         select Sensor).ToList<PolarisSensor>());
             }
         };
@@ -508,11 +508,11 @@ namespace PolarisAgentInterface
                     PolarisSensor[] sensorList = PolarisImports.SensorList;
                     if (sensorList != null && sensorList.Length != 0)
                     {
-                        foreach (PolarisSensor polarisSensor2 in from Sensor in PolarisImports.SensorList
+                        foreach (PolarisSensor listedSensor in from Sensor in PolarisImports.SensorList
                                                                  where Sensor.SensorId == deviceId
                                                                  select Sensor)
                         {
-                            polarisSensor = polarisSensor2;
+                            polarisSensor = listedSensor;
                             break;
                         }
                     }
@@ -577,7 +577,7 @@ namespace PolarisAgentInterface
             {
                 // Gesture capability needs both product id 0x6021 and Is9DPresent for the device;
                 // every other device stores false.
-                tmpVersion.GestureCap = sensorInfo.ProductID == 0x6021 && PolarisAgentInterface.Is9DPresent(devId);
+                tmpVersion.GestureCap = sensorInfo.ProductID == (int)ProductId.PolarisSydavia9000 && PolarisAgentInterface.Is9DPresent(devId);
                 // Newer information always replaces any existing entry for the device.
                 VersionInfoDic.AddOrUpdate(devId, tmpVersion,
                     (key, value) => tmpVersion);

@@ -1110,9 +1110,9 @@ namespace PolarisAgentInterface
                 {
                     lock (_subscribers)
                     {
-                        var tmp = _subscribers.Where(item => item.Client != subscriber.Client).ToList();
+                        var remainingSubscribers = _subscribers.Where(item => item.Client != subscriber.Client).ToList();
                         _subscribers.Clear();
-                        _subscribers.UnionWith(tmp);
+                        _subscribers.UnionWith(remainingSubscribers);
                     }
                     Log.Info("Closing connection.");
                     subscriber.Dispose();

@@ -29,7 +29,7 @@ namespace WMITools
         /// </summary>
         public string GetSId()
         {
-            string sx = string.Empty;
+            string sid = string.Empty;
             try
             {
                 ManagementObjectSearcher ms = new ManagementObjectSearcher("SELECT UserName FROM Win32_ComputerSystem");
@@ -42,14 +42,14 @@ namespace WMITools
                 if (!string.IsNullOrEmpty(user))
                 {
                     NTAccount currentUserNTAccount = new NTAccount(user);
-                    sx = ((SecurityIdentifier)currentUserNTAccount.Translate(typeof(SecurityIdentifier))).Value;
+                    sid = ((SecurityIdentifier)currentUserNTAccount.Translate(typeof(SecurityIdentifier))).Value;
                 }
             }
             catch (Exception e)
             {
                 _log.Error("GetSID: ", e);
             }
-            return sx;
+            return sid;
         }
 
         /// <summary>
@@ -61,11 +61,11 @@ namespace WMITools
         {
             try
             {
-                string str = GetSId();
+                string sid = GetSId();
                 // KeyPath is relative to HKEY_USERS, so the SID selects the signed-in user's hive.
                 // The doubled backslash in the C# literal reaches WQL as an escaped single
                 // separator.
-                WqlEventQuery query = new WqlEventQuery(String.Format("SELECT * FROM RegistryValueChangeEvent WHERE Hive='HKEY_USERS' AND KeyPath='{0}\\\\{1}' AND ValueName='{2}'", EscapeQuotes(str), EscapeQuotes(subKey), EscapeQuotes(valueName)));
+                WqlEventQuery query = new WqlEventQuery(String.Format("SELECT * FROM RegistryValueChangeEvent WHERE Hive='HKEY_USERS' AND KeyPath='{0}\\\\{1}' AND ValueName='{2}'", EscapeQuotes(sid), EscapeQuotes(subKey), EscapeQuotes(valueName)));
                 _watcher = new ManagementEventWatcher(query);
                 // EventArrived is raised on a thread other than the caller's.
                 _watcher.EventArrived += _handler;

@@ -20,12 +20,11 @@ namespace Sensor.LSM9DS1
 
             // Ties never win the strict comparisons, so equal magnitudes and the all-zero vector
             // fall through to the X branch and give PortraitDown.
-            var orientation1 = (absZ > absX && absZ > absY)
+            return (absZ > absX && absZ > absY)
                 ? (az > 0 ? OrientationTypes.FaceUp : OrientationTypes.FaceDown)
                 : (absY > absX && absY > absZ
                     ? (ay > 0 ? OrientationTypes.LandscapeUp : OrientationTypes.LandscapeDown)
                     : (ax < 0 ? OrientationTypes.PortraitUp : OrientationTypes.PortraitDown));
-            return orientation1;
         }
     }
 }

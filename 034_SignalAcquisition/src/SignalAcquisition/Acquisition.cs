@@ -250,8 +250,8 @@ namespace SignalAcquisition
                             // Lines are fixed-width: a two-letter prefix, the register as two hex
                             // digits at offset 3, and its value as two hex digits at offset 6.
                             // Lines shorter than eight characters throw.
-                            string line = current.Substring(0, 2);
-                            switch (line)
+                            string prefix = current.Substring(0, 2);
+                            switch (prefix)
                             {
                                 case "Ac":
                                     _serialPort.Send("*w" + current.Substring(3, 2) + current.Substring(6, 2));
@@ -259,20 +259,20 @@ namespace SignalAcquisition
                                     {
                                         // Bits 3 and 4 of the written value; for example, 0x18
                                         // gives (0x18 >> 3) & 3 = 3.
-                                        int gyroDescale = Convert.ToByte(current.Substring(6, 2), 16) >> 3 & 3;
-                                        switch (gyroDescale)
+                                        int accelScaleIndex = Convert.ToByte(current.Substring(6, 2), 16) >> 3 & 3;
+                                        switch (accelScaleIndex)
                                         {
                                             case 0:
-                                                gyroDescale = 0;
+                                                accelScaleIndex = 0;
                                                 break;
                                             case 2:
-                                                gyroDescale = 1;
+                                                accelScaleIndex = 1;
                                                 break;
                                             case 1:
-                                                gyroDescale = 3;
+                                                accelScaleIndex = 3;
                                                 break;
                                             case 3:
-                                                gyroDescale = 2;
+                                                accelScaleIndex = 2;
                                                 break;
                                         }
                                     }
@@ -281,17 +281,17 @@ namespace SignalAcquisition
                                     {
                                         _serialPort.Send("*gw" + current.Substring(3, 2) + current.Substring(6, 2));
 
-                                        int acelDescale = Convert.ToByte(current.Substring(6, 2), 16) >> 3 & 3;
-                                        switch (acelDescale)
+                                        int gyroScaleIndex = Convert.ToByte(current.Substring(6, 2), 16) >> 3 & 3;
+                                        switch (gyroScaleIndex)
                                         {
                                             default:
-                                                acelDescale = 0;
+                                                gyroScaleIndex = 0;
                                                 break;
                                             case 1:
-                                                acelDescale = 1;
+                                                gyroScaleIndex = 1;
                                                 break;
                                             case 3:
-                                                acelDescale = 2;
+                                                gyroScaleIndex = 2;
                                                 break;
                                         }
                                     }

@@ -339,10 +339,10 @@ namespace SignalAcquisition
                     // "{0, 2:X}" pads with a space, not a zero, so the key is two hex digits only
                     // for registers 0x10 and above. The "Ac" or "Ma" prefix is what separates
                     // entries sharing an address, such as 0x20.
-                    string expACT_THS = String.Format("{0, 2:X}", Registers.CTRL_REG6_XL);
+                    string registerKey = String.Format("{0, 2:X}", Registers.CTRL_REG6_XL);
 
                     string strUCF = File.ReadAllText("9D.ucf");
-                    int startIndex = strUCF.IndexOf("Ac " + expACT_THS);
+                    int startIndex = strUCF.IndexOf("Ac " + registerKey);
                     if (startIndex != -1) //if the string exists then continue
                     {
                         // An entry is assumed to look like "Ac 20 4F": eight characters, with the
@@ -354,7 +354,7 @@ namespace SignalAcquisition
                         // 0xFF - 0xE0 = 0x1F clears bits 7:5 before the index is added. For
                         // example, 0x40 with index 3 gives 0x60. An index above 7 prints three
                         // digits, so 8 gives "100".
-                        string sub_rstring = "Ac " + expACT_THS + " " + String.Format("{0, 2:X2}", ((regValue & (0xFF - (0x07 << 5))) + (index << 5)));
+                        string sub_rstring = "Ac " + registerKey + " " + String.Format("{0, 2:X2}", ((regValue & (0xFF - (0x07 << 5))) + (index << 5)));
                         // Replace rewrites every identical eight-character entry in the file, not
                         // only the one found.
                         string strUCFsub = strUCF.Replace(sub_string, sub_rstring);
@@ -365,19 +365,19 @@ namespace SignalAcquisition
 
 
 
-                    expACT_THS = String.Format("{0, 2:X}", Registers.CTRL_REG1_G);
+                    registerKey = String.Format("{0, 2:X}", Registers.CTRL_REG1_G);
 
                     // The file is read again so this edit starts from the text that already holds
                     // the accelerometer change; reusing the first text would drop that change.
                     strUCF = File.ReadAllText("9D.ucf");
-                    startIndex = strUCF.IndexOf("Ac " + expACT_THS);
+                    startIndex = strUCF.IndexOf("Ac " + registerKey);
                     if (startIndex != -1) //if the string exists then continue
                     {
 
                         string sub_string = strUCF.Substring(startIndex, 8);
 
                         byte regValue = Convert.ToByte(sub_string.Substring(6, 2), 16);
-                        string sub_rstring = "Ac " + expACT_THS + " " + String.Format("{0, 2:X2}", ((regValue & (0xFF - (0x07 << 5))) + (index << 5)));
+                        string sub_rstring = "Ac " + registerKey + " " + String.Format("{0, 2:X2}", ((regValue & (0xFF - (0x07 << 5))) + (index << 5)));
                         string strUCFsub = strUCF.Replace(sub_string, sub_rstring);
 
                         File.WriteAllText("9D.ucf", strUCFsub);
@@ -405,10 +405,10 @@ namespace SignalAcquisition
                 {
 
 
-                    string expACT_DUR = String.Format("{0, 2:X}", Registers.CTRL_REG1_M);
+                    string registerKey = String.Format("{0, 2:X}", Registers.CTRL_REG1_M);
 
                     string strUCF = File.ReadAllText("9D.ucf");
-                    int startIndex = strUCF.IndexOf("Ma " + expACT_DUR);
+                    int startIndex = strUCF.IndexOf("Ma " + registerKey);
                     if (startIndex != -1) //if the string exists then continue
                     {
 
@@ -417,7 +417,7 @@ namespace SignalAcquisition
                         byte regValue = Convert.ToByte(sub_string.Substring(6, 2), 16);
                         // The mask 0xE3 clears bits 4:2, and the index must be 0-7. For example,
                         // 0x7C with index 5 gives 0x60 + 0x14 = 0x74.
-                        string sub_rstring = "Ma " + expACT_DUR + " " + String.Format("{0, 2:X2}", ((regValue & (0xFF - (0x07 << 2))) + (index << 2)));
+                        string sub_rstring = "Ma " + registerKey + " " + String.Format("{0, 2:X2}", ((regValue & (0xFF - (0x07 << 2))) + (index << 2)));
                         string strUCFsub = strUCF.Replace(sub_string, sub_rstring);
                         File.WriteAllText("9D.ucf", strUCFsub);
 
@@ -443,10 +443,10 @@ namespace SignalAcquisition
                 if (File.Exists("9D.ucf"))
                 {
 
-                    string expACT_DUR = String.Format("{0, 2:X}", Registers.CTRL_REG6_XL);
+                    string registerKey = String.Format("{0, 2:X}", Registers.CTRL_REG6_XL);
 
                     string strUCF = File.ReadAllText("9D.ucf");
-                    int startIndex = strUCF.IndexOf("Ac " + expACT_DUR);
+                    int startIndex = strUCF.IndexOf("Ac " + registerKey);
                     if (startIndex != -1) //if the string exists then continue
                     {
                         string sub_string = strUCF.Substring(startIndex, 8);
@@ -473,7 +473,7 @@ namespace SignalAcquisition
                         }
                         // The mask 0xE7 clears bits 4:3 before the code shifted by 3 is added. For
                         // example, 0x40 with index 2 gives 0x58.
-                        string sub_rstring = "Ac " + expACT_DUR + " " + String.Format("{0, 2:X2}", ((regValue & (0xFF - (0x03 << 3))) + (index << 3)));
+                        string sub_rstring = "Ac " + registerKey + " " + String.Format("{0, 2:X2}", ((regValue & (0xFF - (0x03 << 3))) + (index << 3)));
                         string strUCFsub = strUCF.Replace(sub_string, sub_rstring);
 
                         File.WriteAllText("9D.ucf", strUCFsub);
@@ -497,10 +497,10 @@ namespace SignalAcquisition
                 if (File.Exists("9D.ucf"))
                 {
 
-                    string expACT_DUR = String.Format("{0, 2:X}", Registers.CTRL_REG1_G);
+                    string registerKey = String.Format("{0, 2:X}", Registers.CTRL_REG1_G);
 
                     string strUCF = File.ReadAllText("9D.ucf");
-                    int startIndex = strUCF.IndexOf("Ac " + expACT_DUR);
+                    int startIndex = strUCF.IndexOf("Ac " + registerKey);
                     if (startIndex != -1) //if the string exists then continue
                     {
                         string sub_string = strUCF.Substring(startIndex, 8);
@@ -524,7 +524,7 @@ namespace SignalAcquisition
                                 break;
                         }
                         // For example, 0xC0 with index 2 gives (0xC0 & 0xE7) + 0x18 = 0xD8.
-                        string sub_rstring = "Ac " + expACT_DUR + " " + String.Format("{0, 2:X2}", ((regValue & (0xFF - (0x03 << 3))) + index));
+                        string sub_rstring = "Ac " + registerKey + " " + String.Format("{0, 2:X2}", ((regValue & (0xFF - (0x03 << 3))) + index));
                         string strUCFsub = strUCF.Replace(sub_string, sub_rstring);
 
                         File.WriteAllText("9D.ucf", strUCFsub);
@@ -547,10 +547,10 @@ namespace SignalAcquisition
                 if (File.Exists("9D.ucf"))
                 {
 
-                    string expACT_DUR = String.Format("{0, 2:X}", Registers.CTRL_REG1_G);
+                    string registerKey = String.Format("{0, 2:X}", Registers.CTRL_REG1_G);
 
                     string strUCF = File.ReadAllText("9D.ucf");
-                    int startIndex = strUCF.IndexOf("Ac " + expACT_DUR);
+                    int startIndex = strUCF.IndexOf("Ac " + registerKey);
                     if (startIndex != -1) //if the string exists then continue
                     {
 
@@ -560,7 +560,7 @@ namespace SignalAcquisition
 
                         // The index goes unshifted into bits 1:0 and must be 0-3, or it carries
                         // into the bits above. For example, 0xC0 with index 2 gives 0xC2.
-                        string sub_rstring = "Ac " + expACT_DUR + " " + String.Format("{0, 2:X2}", (regValue & (0xFF - (0x03))) + index);
+                        string sub_rstring = "Ac " + registerKey + " " + String.Format("{0, 2:X2}", (regValue & (0xFF - (0x03))) + index);
                         string strUCFsub = strUCF.Replace(sub_string, sub_rstring);
 
                         File.WriteAllText("9D.ucf", strUCFsub);
@@ -582,10 +582,10 @@ namespace SignalAcquisition
                 if (File.Exists("9D.ucf"))
                 {
 
-                    string expACT_DUR = String.Format("{0, 2:X}", Registers.CTRL_REG2_M);
+                    string registerKey = String.Format("{0, 2:X}", Registers.CTRL_REG2_M);
 
                     string strUCF = File.ReadAllText("9D.ucf");
-                    int startIndex = strUCF.IndexOf("Ma " + expACT_DUR);
+                    int startIndex = strUCF.IndexOf("Ma " + registerKey);
                     if (startIndex != -1) //if the string exists then continue
                     {
 
@@ -596,7 +596,7 @@ namespace SignalAcquisition
                         // Index 0-3 selects 4, 8, 12 or 16 as in initMag, placed in bits 6:5 with
                         // mask 0x9F. For example, 0x00 with index 3 gives 0x60, and a larger index
                         // carries into bit 7.
-                        string sub_rstring = "Ma " + expACT_DUR + " " + String.Format("{0, 2:X2}", ((regValue & (0xFF - (0x03 << 5))) + (index << 5)));
+                        string sub_rstring = "Ma " + registerKey + " " + String.Format("{0, 2:X2}", ((regValue & (0xFF - (0x03 << 5))) + (index << 5)));
                         string strUCFsub = strUCF.Replace(sub_string, sub_rstring);
 
                         File.WriteAllText("9D.ucf", strUCFsub);

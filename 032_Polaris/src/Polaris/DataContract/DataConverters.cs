@@ -16,27 +16,27 @@ namespace Polaris.DataContract
         /// </summary>
         public static IDictionary<string, string> Struct2Dict(this object obj)
         {
-            var d = new Dictionary<string, string>();
+            var dict = new Dictionary<string, string>();
 
             var fields = obj.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 
-            foreach (var field_mm in fields)
+            foreach (var field in fields)
             {
-                var val = field_mm.GetValue(obj);
+                var val = field.GetValue(obj);
 
                 // Enums and bools are written as their integer values, so true becomes "1" and
                 // false becomes "0".
-                if (field_mm.FieldType.BaseType == typeof(Enum))
+                if (field.FieldType.BaseType == typeof(Enum))
                     val = Convert.ToInt32(val, CultureInfo.InvariantCulture);
-                else if (field_mm.FieldType == typeof(bool))
+                else if (field.FieldType == typeof(bool))
                     val = Convert.ToInt32(val, CultureInfo.InvariantCulture);
 
                 // Keys are field names, so auto-property backing fields show up under their
                 // generated names.
-                d[field_mm.Name] = val.ToString();
+                dict[field.Name] = val.ToString();
             }
 
-            return d;
+            return dict;
         }
 
     }
