@@ -35,8 +35,8 @@ namespace DeviceHostExample
             var drivers = hub.PluginInformationEx;
             foreach (var driver in drivers)
             {
-                var id = driver.InternalID.Split(',');
-                Console.WriteLine($"  {driver.Name} | brand: {id[0]} | {id[id.Length - 1]}");
+                var idParts = driver.InternalID.Split(',');
+                Console.WriteLine($"  {driver.Name} | brand: {idParts[0]} | {idParts[idParts.Length - 1]}");
             }
 
             var name = args.FirstOrDefault(a => !a.StartsWith("--")) ?? UserDefault();

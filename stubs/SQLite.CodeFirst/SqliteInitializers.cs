@@ -52,8 +52,7 @@ namespace SQLite.CodeFirst
     {
         public static IEnumerable<EntitySet> Tables(DbModelBuilder modelBuilder, DbContext context)
         {
-            DbModel model = modelBuilder.Build(context.Database.Connection);
-            return model.StoreModel.Container.EntitySets;
+            return modelBuilder.Build(context.Database.Connection).StoreModel.Container.EntitySets;
         }
 
         public static IEnumerable<string> CreateTables(DbModelBuilder modelBuilder, DbContext context)

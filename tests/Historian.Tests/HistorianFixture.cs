@@ -26,7 +26,7 @@ namespace Historian.Tests
         public static readonly TimeSpan Timeout = TimeSpan.FromSeconds(15);
         private readonly WebApplication _hub;
         private readonly ServiceClass _service = new ServiceClass();
-        private readonly StandardKernel _clients = new StandardKernel();
+        private readonly StandardKernel _kernel = new StandardKernel();
         private readonly TrackingClientFactory _factory = new TrackingClientFactory();
 
         public HistorianFixture()
@@ -35,12 +35,12 @@ namespace Historian.Tests
             Environment.SetEnvironmentVariable(AgentConfiguration.HubUrlSetting, HubServer.HubUrl(_hub));
             _service.Start(null);
 
-            _clients.Bind<IMessageClientFactory>().ToMethod(c => _factory).InSingletonScope();
-            _clients.Bind<IHistorianPublisher>().To<HistorianPublisher>().InSingletonScope()
+            _kernel.Bind<IMessageClientFactory>().ToMethod(c => _factory).InSingletonScope();
+            _kernel.Bind<IHistorianPublisher>().To<HistorianPublisher>().InSingletonScope()
                 .WithConstructorArgument(typeof(string), "HistorianPublisher");
-            _clients.Bind<IHistorianSubscriber>().To<HistorianSubscriber>().WithConstructorArgument(typeof(string), "HistorianDataAgent");
+            _kernel.Bind<IHistorianSubscriber>().To<HistorianSubscriber>().WithConstructorArgument(typeof(string), "HistorianDataAgent");
 
-            Publisher = _clients.Get<IHistorianPublisher>();
+            Publisher = _kernel.Get<IHistorianPublisher>();
             Publisher.Start();
             Subscriber = NewSubscriber();
             var firstPage = Subscriber.Collect(1);
@@ -53,7 +53,7 @@ namespace Historian.Tests
 
         public SubscriberProbe Subscriber { get; }
 
-        public SubscriberProbe NewSubscriber() => new SubscriberProbe(_clients.Get<IHistorianSubscriber>());
+        public SubscriberProbe NewSubscriber() => new SubscriberProbe(_kernel.Get<IHistorianSubscriber>());
 
         public static void Wait(Func<bool> condition, string what)
         {
@@ -67,7 +67,7 @@ namespace Historian.Tests
 
         public void Dispose()
         {
-            _clients.Dispose();
+            _kernel.Dispose();
             _service.Stop(null);
             _hub.StopAsync().GetAwaiter().GetResult();
         }

@@ -21,13 +21,13 @@ namespace Historian.Tests
 
         private static string NewSource() => "HistorianTests-" + Guid.NewGuid().ToString("N");
 
-        private void Add(int count, Func<int, (Guid component, string source, string version, string category, EventSeverity severity, DateTime date)> e)
+        private void Add(int count, Func<int, (Guid component, string source, string version, string category, EventSeverity severity, DateTime date)> makeEvent)
         {
             var broadcasts = _f.Subscriber.Collect(count);
             for (int i = 0; i < count; i++)
             {
-                var x = e(i);
-                _f.Publisher.AddEvent(x.component, x.source, "machine", x.version, x.date, x.category, x.severity, $"title {i}", "details");
+                var ev = makeEvent(i);
+                _f.Publisher.AddEvent(ev.component, ev.source, "machine", ev.version, ev.date, ev.category, ev.severity, $"title {i}", "details");
             }
             broadcasts.Wait();
         }

@@ -20,14 +20,14 @@ namespace SoftwareManager.Tests
     /// </summary>
     public class S3Tests
     {
-        private const string Endpoint = "AWS_ENDPOINT_URL_S3";
+        private const string EndpointVariable = "AWS_ENDPOINT_URL_S3";
         private readonly DownloadConfiguration _config;
         private readonly AmazonS3Client _s3;
 
         public S3Tests()
         {
-            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable(Endpoint)))
-                Environment.SetEnvironmentVariable(Endpoint, "http://127.0.0.1:5000");
+            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable(EndpointVariable)))
+                Environment.SetEnvironmentVariable(EndpointVariable, "http://127.0.0.1:5000");
             var dir = Directory.CreateTempSubdirectory("s3").FullName;
             var credentials = Path.Combine(dir, "credentials");
             File.WriteAllText(credentials, "[softwaremanager]\naws_access_key_id = testing\naws_secret_access_key = testing\nregion = us-east-1\n");
@@ -36,7 +36,7 @@ namespace SoftwareManager.Tests
                 CloudAddress = "sm-" + Guid.NewGuid().ToString("N"), CredentialsFile = credentials, CredentialsName = "softwaremanager",
                 DownloadLocation = Path.Combine(dir, "downloads")
             };
-            _s3 = new AmazonS3Client("testing", "testing", new AmazonS3Config { ServiceURL = Environment.GetEnvironmentVariable(Endpoint), ForcePathStyle = true });
+            _s3 = new AmazonS3Client("testing", "testing", new AmazonS3Config { ServiceURL = Environment.GetEnvironmentVariable(EndpointVariable), ForcePathStyle = true });
             _s3.PutBucketAsync(_config.CloudAddress).GetAwaiter().GetResult();
         }
 

@@ -37,7 +37,7 @@ namespace SoftwareManagerUi.Tests
         public void ServiceList_Download_AndRefusedInstall_RunThroughTheProvider()
         {
             // The UI comes after the service's first update check: an install check asked for while
-            // that check replaces the product matrix can break the download (reported to swm).
+            // that check replaces the product matrix can break the download.
             _fx.Ui.Next<AddEventMsgV1>(e => e.Category == "Update Check");
             using var provider = new SoftwareProvider(new SignalRMessageClientFactory(), "SoftwareProviderAgent");
             var lists = 0;

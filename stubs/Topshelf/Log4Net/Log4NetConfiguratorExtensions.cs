@@ -11,8 +11,7 @@ namespace Topshelf
         public static void UseLog4Net(this HostConfigurator configurator)
         {
             XmlConfigurator.Configure();
-            ILog log = LogManager.GetLogger("Topshelf");
-            configurator.HostLog = log.Info;
+            configurator.HostLog = LogManager.GetLogger("Topshelf").Info;
         }
     }
 }
