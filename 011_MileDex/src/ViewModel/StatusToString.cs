@@ -108,7 +108,7 @@ namespace MileDex.ViewModel
 
                 if(start > -1 && end > -1)
                 {
-                    state = state.Substring(start + 1, (end - start) - 1);
+                    state = state.Substring(start + 1, Math.Max((end - start) - 1, 0));
                     state = Resources.ResourceManager.GetString(state.ToUpperInvariant(), Resources.Culture) ?? "";
                 }
 
@@ -194,9 +194,11 @@ namespace MileDex.ViewModel
         {
             string msg = string.Empty;
 
-            // The unboxing casts throw if either binding is unset or null.
-            CommonData.FileType status = (CommonData.FileType)values[0];
-            DetectorEvent detectorStatus = (DetectorEvent)values[1];
+            // A binding that is still unset or null gives no text.
+            if (!(values[0] is CommonData.FileType status) || !(values[1] is DetectorEvent detectorStatus))
+            {
+                return msg;
+            }
 
             if (status == CommonData.FileType.DT_NONE && detectorStatus == DetectorEvent.EV_ERROR_EVENT)
             {
