@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -200,6 +201,18 @@ namespace Polaris.Tests
                 subscriber.UnSubscribe();
                 Assert.True(disconnected.WaitOne(0));
             }
+
+            // The service wrapper starts again after a stop, and its debug log still takes lines.
+            var service = new DraraVan.BrokerServiceWrapper();
+            service.Start(null, true, IPAddress.Loopback);
+            service.Stop();
+            var marker = Guid.NewGuid().ToString();
+            const string debugLog = @"C:\AutomationLog\Log.txt";
+            service.Start(marker, true, IPAddress.Loopback);
+            Assert.True(SpinWait.SpinUntil(() => File.Exists(debugLog) && File.ReadAllText(debugLog).Contains(marker), 5000));
+            NormeZo.Logging.DebugLogger.Instance.WriteLine("after " + marker, "test");
+            Assert.True(SpinWait.SpinUntil(() => File.ReadAllText(debugLog).Contains("after " + marker), 5000));
+            service.Stop();
         }
 
         [Fact]

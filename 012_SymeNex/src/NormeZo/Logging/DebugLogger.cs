@@ -8,7 +8,7 @@ namespace NormeZo.Logging
 {
     public class DebugLogger
     {
-        private static readonly Lazy<DebugLogger> Lazy = new Lazy<DebugLogger>(() => new DebugLogger());
+        private static Lazy<DebugLogger> Lazy = new Lazy<DebugLogger>(() => new DebugLogger());
 
         public static DebugLogger Instance { get { return Lazy.Value; } }
 
@@ -96,6 +96,8 @@ namespace NormeZo.Logging
 
         public void Close()
         {
+            // Later uses, e.g. a broker started again, get a new logger.
+            Lazy = new Lazy<DebugLogger>(() => new DebugLogger());
             _messagesAvailable.Close();
             _messagesAvailable.Dispose();
         }
