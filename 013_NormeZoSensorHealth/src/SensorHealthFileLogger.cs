@@ -65,7 +65,8 @@ namespace NormeZo.SensorHealth
 
         private void ProcessLogs()
         {
-            while( !stopProcessing )
+            // After a stop, entries still queued are written before the loop ends.
+            while( !stopProcessing || loggedRequests.Count > 0 )
             {
                 if( loggedRequests.Count > 0 )
                 {
@@ -130,9 +131,15 @@ namespace NormeZo.SensorHealth
                     }
                     catch( Exception ex )
                     {
-                        // Items not yet dequeued stay queued and are retried on the next pass.
+                        // Items not yet dequeued stay queued and are retried on the next Log call
+                        // or after 10 seconds; once stopped, they are dropped.
                         Trace.WriteLine( ex );
                         Console.WriteLine( ex );
+                        if( stopProcessing )
+                        {
+                            break;
+                        }
+                        triggerProcessor?.WaitOne( 10000 );
                     }
                 }
                 else

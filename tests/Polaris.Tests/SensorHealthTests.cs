@@ -35,6 +35,13 @@ namespace Polaris.Tests
                 var line = Assert.Single(text.Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries));
                 Assert.Contains("\"Temperature\":\"31\"", line);
                 Assert.Contains("\"Command\":\"soh\"", line);
+
+                // An entry logged just before the logger is disposed is still written.
+                var closing = new SensorHealthFileLogger(dir);
+                Thread.Sleep(200); // its worker is idle
+                closing.Log(request);
+                closing.Dispose();
+                Assert.True(SpinWait.SpinUntil(() => File.ReadAllLines(file).Length == 2, 5000));
             }
             finally
             {
