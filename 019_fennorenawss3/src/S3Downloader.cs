@@ -75,6 +75,7 @@ namespace fennoren.aws.s3
 
         public void Download()
         {
+            FileStream output = null;
             try
             {
                 if (Client == null)
@@ -111,8 +112,8 @@ namespace fennoren.aws.s3
 
                 var savePath = SavePath;
 
-                // The directory part is derived by removing the file name text from the save path.
-                string savedRemoteDirName = savePath.Replace(Path.GetFileName(savePath) ?? string.Empty, "");
+                // The directory part is the save path with the file name cut off its end.
+                string savedRemoteDirName = savePath.Substring(0, savePath.Length - Path.GetFileName(savePath).Length);
 
                 if (!Directory.Exists(savedRemoteDirName))
                 {
@@ -141,7 +142,7 @@ namespace fennoren.aws.s3
                     UpdateStatus(1);
                 }
 
-                var output = new FileStream(partialDownloadSaveFile, FileMode.OpenOrCreate, FileAccess.Write);
+                output = new FileStream(partialDownloadSaveFile, FileMode.OpenOrCreate, FileAccess.Write);
                 output.Seek((long)currentDataTransferred, SeekOrigin.Begin);
 
                 while (currentDataTransferred < dataSize)
@@ -195,7 +196,7 @@ namespace fennoren.aws.s3
 
                     // The checksum is checked before the signing certificate; a failure in either
                     // moves the file aside and reports an error rather than throwing.
-                    File.Move(partialDownloadSaveFile, Path.Combine(_downloadLocation, errPath));
+                    File.Move(partialDownloadSaveFile, errPath);
                     ReportError(Resource.S3Downloader_Download_Error_validating_download_, "");
                 }
                 else if (_filerVerifier.IsCertificateValid(new string[] { partialDownloadSaveFile }) == false)
@@ -205,7 +206,7 @@ namespace fennoren.aws.s3
                         File.Delete(errPath);
                     }
 
-                    File.Move(partialDownloadSaveFile, Path.Combine(_downloadLocation, errPath));
+                    File.Move(partialDownloadSaveFile, errPath);
                     ReportError(Resource.S3Downloader_Download_Invalid_signing_certificate_, "");
                 }
                 else
@@ -220,6 +221,7 @@ namespace fennoren.aws.s3
             }
             catch (Exception e)
             {
+                output?.Close();
                 ReportError(Resource.S3Downloader_Download_Error_downloading_file, e.Message);
             }
         }

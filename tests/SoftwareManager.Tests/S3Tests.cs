@@ -116,6 +116,14 @@ namespace SoftwareManager.Tests
             // two ranged requests: fresh start, first range, second range (capped), complete
             Assert.Equal(new[] { 1, 98, 99 }, new[] { progress[0], progress[^2], progress[^1] });
             Assert.Equal(4, progress.Count);
+
+            // the file's name also names its folder
+            Put("Delta/setup.bin/setup.bin", Encoding.ASCII.GetBytes("nested"));
+            var nested = new S3ServiceProviderFactory(_config).CreateNewDownloader("Delta/setup.bin/setup.bin");
+            nested.Error += (e, inner) => errors.Add(e + inner);
+            nested.Download();
+            Assert.Empty(errors);
+            Assert.Equal("nested", File.ReadAllText(Path.Combine(_config.DownloadLocation, "Delta", "setup.bin", "setup.bin")));
         }
 
         [Fact]
@@ -126,8 +134,13 @@ namespace SoftwareManager.Tests
             // a PE image must carry a valid signature
             Put("base/Gamma/setup.exe", Encoding.ASCII.GetBytes("MZ unsigned"));
 
-            foreach (var (file, error) in new[] { ("Beta/setup.bin", "Error validating download"), ("Gamma/setup.exe", "Invalid signing certificate.") })
+            var absolute = _config.DownloadLocation;
+            // a folder below the working folder, named relative to it
+            var relative = "s3-" + Guid.NewGuid().ToString("N");
+            foreach (var (file, error, location) in new[] { ("Beta/setup.bin", "Error validating download", absolute), ("Gamma/setup.exe", "Invalid signing certificate.", absolute),
+                ("Beta/setup.bin", "Error validating download", relative), ("Gamma/setup.exe", "Invalid signing certificate.", relative) })
             {
+                _config.DownloadLocation = location;
                 var errors = new List<string>();
                 var downloader = new S3ServiceProviderFactory(_config).CreateNewDownloader(file);
                 downloader.Error += (e, inner) => errors.Add(e);
@@ -138,6 +151,7 @@ namespace SoftwareManager.Tests
                 Assert.True(File.Exists(Path.ChangeExtension(local, ".err")));
                 Assert.False(File.Exists(local));
             }
+            Directory.Delete(relative, true);
         }
 
         [Fact]
