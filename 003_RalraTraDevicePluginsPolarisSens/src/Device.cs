@@ -279,9 +279,11 @@ namespace RalraTra.DevicePlugins.PolarisSensors
                                 }
                             }
 
+                            // Only another sensor's refusal gets here: it is traced without flagging
+                            // the hardware.
                             if (errorCode == ErrorCode.COMMAND_REFUSED_EVENT)
                             {
-                                throw new Exception($"{Resources.StringErrorSensorInitialization} {Resources.StringErrorCode} {errorCode}");
+                                Trace.WriteLine($"{Resources.StringErrorSensorInitialization} {Resources.StringErrorCode} {errorCode} {message} {prdName}");
                             }
                             break;
                         }
