@@ -220,8 +220,8 @@ namespace SignalAcquisition
                     _busy.Reset();
 
                     _serialPort.Send("*single");
-                    // Blocks with no timeout; if no reply arrives, polling stops.
-                    _busy.WaitOne();
+                    // Waits at most a second; a lost reply is polled again.
+                    _busy.WaitOne(1000);
 
                     Thread.Sleep(10);
                 }
