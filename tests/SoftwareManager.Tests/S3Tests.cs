@@ -134,11 +134,10 @@ namespace SoftwareManager.Tests
             // a PE image must carry a valid signature
             Put("base/Gamma/setup.exe", Encoding.ASCII.GetBytes("MZ unsigned"));
 
-            var absolute = _config.DownloadLocation;
-            // a folder below the working folder, named relative to it
+            // the configured folder, then a folder below the working folder, named relative to it
             var relative = "s3-" + Guid.NewGuid().ToString("N");
-            foreach (var (file, error, location) in new[] { ("Beta/setup.bin", "Error validating download", absolute), ("Gamma/setup.exe", "Invalid signing certificate.", absolute),
-                ("Beta/setup.bin", "Error validating download", relative), ("Gamma/setup.exe", "Invalid signing certificate.", relative) })
+            foreach (var location in new[] { _config.DownloadLocation, relative })
+            foreach (var (file, error) in new[] { ("Beta/setup.bin", "Error validating download"), ("Gamma/setup.exe", "Invalid signing certificate.") })
             {
                 _config.DownloadLocation = location;
                 var errors = new List<string>();
